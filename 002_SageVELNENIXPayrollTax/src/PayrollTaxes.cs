@@ -69,7 +69,8 @@ namespace Sage.VELNENIX.PayrollTax
         #region Properties
 
         /// <summary>
-        /// TaxYear reports this field. The Compute methods do not consult it.
+        /// TaxYear reports this field. ComputeFederalTax uses the previous table for a check dated
+        /// in an earlier year.
         /// </summary>
         private int _taxYear = 2017;
 
@@ -242,8 +243,12 @@ namespace Sage.VELNENIX.PayrollTax
                 else
                 {
                     // Salaried employees go through the table with pay periods, marital status and
-                    // allowances. checkDate is not used in choosing the table.
-                    taxWH = TaxTables.Federal_CurrentTable(grossPay, annualNumberPayPeriods, maritalStatus, federalAllowances);
+                    // allowances. A check dated before the tax year uses the previous table.
+                    DateTime paidOn;
+                    if (DateTime.TryParse(checkDate, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out paidOn) && paidOn.Year < _taxYear)
+                        taxWH = TaxTables.Federal_PreviousTable(grossPay, annualNumberPayPeriods, maritalStatus, federalAllowances);
+                    else
+                        taxWH = TaxTables.Federal_CurrentTable(grossPay, annualNumberPayPeriods, maritalStatus, federalAllowances);
                 }
             }
             //Additional Federal Withholding is added after rounding
