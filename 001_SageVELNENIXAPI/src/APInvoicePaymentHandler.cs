@@ -58,7 +58,7 @@ namespace Sage.VELNENIX.API
                 PeriodHelper.GetPostingPeriodFromDate(mbAPIGlobal.GetController().Session.Connection, baseDH.GetValue("apipay.trndte"), out curPostingPeriod, out curPostingYear, false);
                 if (curPostingYear == -1)
                 {
-                    eh.SetError(enumErrorNumber.ePeriodMissing);
+                    eh.SetError((int)enumErrorNumber.ePeriodMissing);
                     return (int)enumErrorNumber.ePeriodMissing;
                 }
 
@@ -92,14 +92,14 @@ namespace Sage.VELNENIX.API
             // Check the fiscal year.
             if (!PeriodHelper.IsFiscalYearAvailable(mbAPIGlobal.GetController().Session.Connection, curPostingYear, false))
             {
-                eh.SetError(enumErrorNumber.ePeriodMissing);
+                eh.SetError((int)enumErrorNumber.ePeriodMissing);
                 return (int)enumErrorNumber.ePeriodMissing;
             }
 
             // Check whether the posting period is locked.
             if (PeriodHelper.Is_Period_Locked(mbAPIGlobal.GetController().Session.Connection, curPostingPeriod, curPostingYear))
             {
-                eh.SetError(enumErrorNumber.ePeriodLocked);
+                eh.SetError((int)enumErrorNumber.ePeriodLocked);
                 return (int)enumErrorNumber.ePeriodLocked;
             }
 
@@ -114,7 +114,7 @@ namespace Sage.VELNENIX.API
             // Validating posting account in the chart of accounts.
             if (!Sage.VELNENIX.DataAccess.MiddleMan.RecordExists(mbAPIGlobal.GetController().Session.Connection, "LgrAct", mbGlobals.LgrDed(6).ToString(), "recnum"))
             {
-                eh.SetError(enumErrorNumber.eLedgerAccount, "Posting account " + mbGlobals.LgrDed(6).ToString() + " is designated in Ledger Setup but not found in the chart of accounts.");
+                eh.SetError((int)enumErrorNumber.eLedgerAccount, "Posting account " + mbGlobals.LgrDed(6).ToString() + " is designated in Ledger Setup but not found in the chart of accounts.");
                 return (int)enumErrorNumber.eLedgerAccount;
             }
 
@@ -139,7 +139,7 @@ namespace Sage.VELNENIX.API
 
                     if (subAccount == decimal.Zero)
                         {
-                        eh.SetError(enumErrorNumber.eCreditCardPaymentMethodWithoutSubledgerAccount);
+                        eh.SetError((int)enumErrorNumber.eCreditCardPaymentMethodWithoutSubledgerAccount);
                         return (int)enumErrorNumber.eCreditCardPaymentMethodWithoutSubledgerAccount;
                     }
 
@@ -148,7 +148,7 @@ namespace Sage.VELNENIX.API
                     int actType = (int)MBString.Str_Num_Val(MiddleMan.GetField(mbAPIGlobal.GetController().Session.Connection, "lgract", "acttyp", cashAccount.ToString(), "recnum"));
                     if (actType != 1)
                     {
-                        eh.SetError(enumErrorNumber.eCashOrBankAccountIsRequired);
+                        eh.SetError((int)enumErrorNumber.eCashOrBankAccountIsRequired);
                         return (int)enumErrorNumber.eCashOrBankAccountIsRequired;
                     }
                     break;
@@ -194,13 +194,13 @@ namespace Sage.VELNENIX.API
                     if (warningMessage != wrnLast)
                     {
                         // Programmer has not passed the right string back in AddWithWarning
-                        eh.SetError(enumErrorNumber.eProgram);
+                        eh.SetError((int)enumErrorNumber.eProgram);
                         return (int)enumErrorNumber.eProgram;
                     }
                 }
                 else
                 {
-                    eh.SetError(enumErrorNumber.eWarned);
+                    eh.SetError((int)enumErrorNumber.eWarned);
                     return (int)enumErrorNumber.eWarned;
                 }
                 baseDH.PutValue("apipay.wrnnte", warningMessage); // Store in the DB anyway
@@ -320,7 +320,7 @@ namespace Sage.VELNENIX.API
                             string wString = String.Empty;
                             if (HasStopPayForExpiredCertificates(vendorNumber, curJobRecordNo, out wString))
                             {
-                                eh.SetError(enumErrorNumber.eLedgerAccount, wString);
+                                eh.SetError((int)enumErrorNumber.eLedgerAccount, wString);
                                 return (int)enumErrorNumber.eLedgerAccount;
 
                             }
@@ -345,7 +345,7 @@ namespace Sage.VELNENIX.API
                                     // Validating discount taken posting account in the chart of accounts.
                                     if (!MiddleMan.RecordExists(mbAPIGlobal.GetController().Session.Connection, "LgrAct", mbGlobals.LgrDed(11).ToString(), "recnum"))
                                     {
-                                        eh.SetError(enumErrorNumber.eLedgerAccount, "Posting account " + mbGlobals.LgrDed(11).ToString() + " for discounts is designated in Ledger Setup but not found in the chart of accounts.");
+                                        eh.SetError((int)enumErrorNumber.eLedgerAccount, "Posting account " + mbGlobals.LgrDed(11).ToString() + " for discounts is designated in Ledger Setup but not found in the chart of accounts.");
                                         return (int)enumErrorNumber.eLedgerAccount;
                                     }
                                 }

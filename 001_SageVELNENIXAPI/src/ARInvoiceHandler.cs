@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Sage.RENBEREN.SQL;
+using Sage.S100C.SQL;
 using Sage.VELNENIX.BusinessLogic;
 using Sage.VELNENIX.DataAccess;
 using Sage.VELNENIX.StringUtilities;

@@ -1,6 +1,6 @@
 using Sage.Diagnostics;
-using Sage.RENBEREN.SQL;
-using Sage.RENBEREN.SQL.Exceptions;
+using Sage.S100C.SQL;
+using Sage.S100C.SQL.Exceptions;
 using Sage.VELNENIX.DataAccess;
 using Sage.VELNENIX.StringUtilities;
 

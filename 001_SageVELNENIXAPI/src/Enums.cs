@@ -12,7 +12,8 @@ namespace Sage.VELNENIX.API
   {
     eReadWrite = 0,
     eReadOnly,
-    eAddOnly
+    eAddOnly,
+    eEditable = eReadWrite
   }
 
     public enum SetBuffer
@@ -219,12 +220,59 @@ namespace Sage.VELNENIX.API
     eLicenseManagementServiceUnspecifiedError = 15035,
     eAPIDisabledInHostedEnvironment = 15036,
 
+    //names the handlers use for the codes above
+    eSQLExecuteError = eSqlServerDataUpdateError,
+    eUnexpectedError = eInternalError,
+    eUnknownRequest = eInvalidRequest,
+    eEmployeeNumberWithSnapShot = eCannotAddReservedObject,
+    eInvalidInvoiceUseTax = eUseTaxRateFieldDeprecated,
+    eNoPermissionToGrantAdminRights = eFailedRequirePayrollAccess,
+    eLedgerAccount = eFailedCodedConstraint,
+    eWarned = eFailedWithFollowingWarnings,
+    eProgram = eFailedWarningMessagesMatch,
+    ePayTypeDoesntMatchSysType = eFailedPayTypeMatch,
+    eAllowedHoursMustBeZero = eFailedDurationNotAllowed,
+    eMustHaveValidPayTypeIfRateIsEntered = eFailedSystemPayTypePayRate,
+    eMustHaveValidPayTypeForCertCost = eFailedSystemPayTypePieceRequired,
+    ePeriodMissing = ePostingYearNotInCurrentBooks,
+    ePeriodLocked = eLockedAccountingPeriod,
+    eInvalidApInvoicePOAndSubcontractConnected = eInvoiceHasBothPOAndSubcontract,
+    eInvalidNoApInvoicePOConnected = ePurchaseOrderNotFound,
+    eInvalidApInvoiceNoAccessToJobRecord = eJobSecurityAccessViolationOnPOJob,
+    eInvalidVendorNumberOnApInvoicePOConnected = eVendorMismatchWithPO,
+    eInvalidJobNumberOnApInvoicePOConnected = eJobMismatchWithPO,
+    eInvalidPhaseNumberOnApInvoicePOConnected = ePhaseMismatchWithPO,
+    eInvalidApInvoiceNoAccessToSubcontractJob = eJobSecurityAccessViolationOnSubcontractJob,
+    eInvalidStatusOnSubcontract = eSubcontractHasRefusedStatus,
+    eInvalidVendorOnApInvoiceSubcontractConnected = eVendorMismatchWithSubcontract,
+    eInvalidJobOnApInvoiceSubcontractConnected = eJobMismatchWithSubcontract,
+    eInvalidPhaseOnApInvoiceSubcontractConnected = ePhaseMismatchWithSubcontract,
+    eInvalidSubcontractLinenumField = eInvoiceMissingSubcontractLineRef,
+    eInvalidSubcontractReferenceOnApInvoice = eInvoiceSubcontractLineRefNotFound,
+    eInvalidSubcontractQuantityOnApInvoice = eInvalidInvoiceSubcontractLineQuantity,
+    eInvalidSubconRecordLocator = eInvoiceSubcontractRecordNotFound,
+    eInconsistentLines = eAPInvoiceRecordNotFound,
+    ePaymentOnUnpostedInvoice = eAPInvoiceAlreadyPaid,
+    ePaymentVendorMismatch = eAPInvoiceVendorNotMatchingVendorPaid,
+    ePaymentGreaterDiscountAllowed = eAPInvoiceDiscountTakenExceedsDiscountAvailable,
+    eNotCreditCardAccount = eAPInvoicePayByCreditCardInvalidAccount,
+    eCreditCardPaymentMethodWithoutSubledgerAccount = eAPInvoicePayByCreditCardMissingSubaccount,
+    eInvalidPayment = eAPInvoicePayNegativeTotal,
+    eInvoicePaidForSubcontractWithPRFormWithoutContractor = eAPInvoicePaySubcontractHoldPayment,
+    eCashOrBankAccountIsRequired = eAPInvoicePayAccountNotCashRange,
+    eInvoicePaymentIsLocked = eAPInvoicePayForInvoiceWithSetToPay,
+    ePaymentsAndDiscountsBlockedByRetention = eAPinvoicePayExceedBalanceLessDiscountLessRetention,
+    ePaymentsAndDiscountsBlockedByRetentionB = eAPinvoicePayExceedBalanceLessDiscount,
+    ePaymentOnCanceledInvoice = eAPInvoicePayForVoidedInvoice,
+
     }
 
   enum ProductEdition
   {
-    USA = 0,
-    Canada = 1
+    US = 0,
+    Canada = 1,
+    Measure = US,
+    BaseLine = 2
   }
 
   

@@ -101,7 +101,7 @@ namespace Sage.VELNENIX.API
 
 
 			// Bypass all calculations if connecting to a Pro/Premium company
-			if (Mod_Gate.GetProductEdition() == mbGlobals.ProductEdition.BaseLine)
+			if (Mod_Gate.GetProductEdition() == ProductEdition.BaseLine)
 			{
 				// Calculate subtotal, taxes, and total.
 				dh2.PutValue("reqprp.subttl", Sage.VELNENIX.StringUtilities.MBString.Str_Fmt_Cur(dh2.GetColumnTotal("rqprln.extttl")));

@@ -132,7 +132,7 @@ namespace Sage.VELNENIX.API
             int retCode = 0;
 
             // Validations for Add, AddNext and Mod verbs
-            if (strVerb == mbAPIGlobalVerbNames.DH_VERB_ADD || strVerb == mbAPIGlobalVerbNames.DH_VERB_ADDNEXT || strVerb == mbAPIGlobalVerbNames.DH_VERB_MOD)
+            if (strVerb == mbAPIConst.strRqVerbAdd || strVerb == mbAPIConst.strRqVerbAddNext || strVerb == mbAPIConst.strRqVerbMod)
             {
                 // If any of the deprecated contact fields has data,
                 // clear all of them and report an error.

@@ -2,7 +2,7 @@ using System;
 using Sage.VELNENIX.API;
 using Sage.VELNENIX.DataAccess;
 using Sage.VELNENIX.StringUtilities;
-using Sage.VELNENIX.DataAccess.DatabaseConnection;
+using static Sage.VELNENIX.DataAccess.DatabaseConnection;
 using Sage.Diagnostics;
 using System.Collections.Generic;
 using System.IO;

@@ -85,6 +85,25 @@ namespace Sage.VELNENIX.API
 
         private static string _companyCustomFieldsImportFile = string.Empty;
 
+        // the request verbs, as the data request helper names them
+        public static class enum_VELNENIX_VERB
+        {
+            public const string Add = mbAPIConst.strRqVerbAdd;
+            public const string AddNext = mbAPIConst.strRqVerbAddNext;
+            public const string AddWithWarning = mbAPIConst.strRqVerbAddWithWarning;
+            public const string AddWithTaxability = mbAPIConst.strRqVerbAddWithTaxability;
+            public const string AddWithCustomPayTypes = mbAPIConst.strRqVerbAddWithCustomPayTypes;
+            public const string AddWithCustomJobStatus = mbAPIConst.strRqVerbAddWithCustomJobStatus;
+            public const string AddNextWithCustomJobStatus = mbAPIConst.strRqVerbAddNextWithCustomJobStatus;
+            public const string Mod = mbAPIConst.strRqVerbMod;
+            public const string ModWithTaxability = mbAPIConst.strRqVerbModWithTaxability;
+            public const string ModWithCustomPayTypes = mbAPIConst.strRqVerbModWithCustomPayTypes;
+            public const string ModWithCustomJobStatus = mbAPIConst.strRqVerbModWithCustomJobStatus;
+            public const string Del = mbAPIConst.strRqVerbDel;
+            public const string Qry = mbAPIConst.strRqVerbQry;
+            public const string QryWithCustomJobStatus = mbAPIConst.strRqVerbQryWithCustomJobStatus;
+        }
+
         #endregion Application Variables
 
         #region Properties
@@ -176,7 +195,7 @@ namespace Sage.VELNENIX.API
             }
             else
             {
-                Mod_Gate.SetProductEdition(ProductEdition.USA);
+                Mod_Gate.SetProductEdition(ProductEdition.US);
                 MBDate.SetDateFormat("US");
             }
 
@@ -1542,7 +1561,7 @@ namespace Sage.VELNENIX.API
             string fmttedDate = STRDATE.Replace("-", "/");
             fmttedDate = fmttedDate.Substring(fmttedDate.Length - Math.Min(fmttedDate.Length, 10));
 
-            if ((int)Mod_Gate.GetProductEdition() == (int)ProductEdition.USA || !Date.IsCanadaDateFormat())
+            if ((int)Mod_Gate.GetProductEdition() == (int)ProductEdition.US || !Date.IsCanadaDateFormat())
             {
                 fmttedDate = fmttedDate.Substring(fmttedDate.Length - Math.Min(fmttedDate.Length, 5)) + "/" + fmttedDate.Substring(0, Math.Min(fmttedDate.Length, 4));
             }
@@ -1567,7 +1586,7 @@ namespace Sage.VELNENIX.API
 
             string fmttedDate = STRDATE.Replace("/", "-");
 
-            if ((int)Mod_Gate.GetProductEdition() == (int)ProductEdition.USA || !Date.IsCanadaDateFormat())
+            if ((int)Mod_Gate.GetProductEdition() == (int)ProductEdition.US || !Date.IsCanadaDateFormat())
             {
                 fmttedDate = fmttedDate.Substring(fmttedDate.Length - Math.Min(fmttedDate.Length, 4)) + "-" + fmttedDate.Substring(0, Math.Min(fmttedDate.Length, 5));
             }

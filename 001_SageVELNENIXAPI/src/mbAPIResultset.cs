@@ -1,7 +1,7 @@
 using Sage.VELNENIX.DataAccess;
 using Sage.VELNENIX.StringUtilities;
 using System;
-using Sage.RENBEREN.SQL;
+using Sage.S100C.SQL;
 
 namespace Sage.VELNENIX.API
 {

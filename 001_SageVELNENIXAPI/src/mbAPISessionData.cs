@@ -2,7 +2,7 @@ using Sage.VELNENIX.DataAccess;
 using System;
 using System.Data.Odbc;
 
-using Sage.RENBEREN.SQL;
+using Sage.S100C.SQL;
 
 namespace Sage.VELNENIX.API
 {
@@ -70,7 +70,7 @@ namespace Sage.VELNENIX.API
             }
         }
 
-        public Sage.RENBEREN.SQL.Connection Connection { get; set; }
+        public Sage.S100C.SQL.Connection Connection { get; set; }
 
         public mbAPIFieldLibrary FieldLibrary
         {

@@ -1,4 +1,4 @@
-using Sage.RENBEREN.SQL;
+using Sage.S100C.SQL;
 using Sage.VELNENIX.DataAccess;
 using Sage.VELNENIX.StringUtilities;
 

@@ -1,0 +1,137 @@
+// Stand-in for the unavailable Sage.S100C.Database library (company databases, their server, UDF column types and
+// reservations), which the project also names Sage.RENBEREN.Database. The server is a folder: each company is one
+// SQLite database file <company>.db in it, archived companies are in its subfolder Archive.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Sage.S100C.SQL;
+using Sage.VELNENIX.DataAccess;
+
+namespace Sage.S100C.Database
+{
+  public class DatabaseServer
+  {
+    public DatabaseServer(string folder)
+    {
+      Folder = folder;
+    }
+
+    public string Folder { get; }
+
+    public Database GetDatabase(string name)
+    {
+      return new Database(name, Path.Combine(Folder, name + ".db"));
+    }
+
+    internal List<string> Companies(bool archive)
+    {
+      string folder = archive ? Path.Combine(Folder, "Archive") : Folder;
+      if (!Directory.Exists(folder))
+      {
+        return new List<string>();
+      }
+      return Directory.GetFiles(folder, "*.db").Select(Path.GetFileNameWithoutExtension).OrderBy(n => n).ToList();
+    }
+  }
+
+  public class Database
+  {
+    private Dictionary<string, Dictionary<string, string>> columns = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
+
+    internal Database(string name, string file)
+    {
+      Name = name;
+      File = file;
+    }
+
+    public string Name { get; }
+
+    internal string File { get; }
+
+    public Connection CreateConnection()
+    {
+      if (!System.IO.File.Exists(File))
+      {
+        throw new FileNotFoundException("No company database", File);
+      }
+      return new Connection(this);
+    }
+
+    public RowData ReadData(string sql, bool b)
+    {
+      using (Connection connection = CreateConnection())
+      {
+        string fieldList;
+        return connection.Query(sql, out fieldList);
+      }
+    }
+
+    public void ExecuteNonQuery(string sql)
+    {
+      using (Connection connection = CreateConnection())
+      {
+        connection.Execute(sql);
+      }
+    }
+
+    // The columns of a table with their declared types (upper case), case-insensitive by name.
+    internal Dictionary<string, string> Columns(Connection connection, string table)
+    {
+      Dictionary<string, string> result;
+      if (!columns.TryGetValue(table, out result))
+      {
+        result = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        string fieldList;
+        foreach (string row in connection.Query("PRAGMA table_info(" + table + ")", out fieldList).GetFieldData())
+        {
+          string[] values = row.Split('\t');
+          result[values[1]] = values[2].ToUpper();
+        }
+        columns[table] = result;
+      }
+      return result;
+    }
+
+    internal void ForgetColumns()
+    {
+      columns.Clear();
+    }
+  }
+
+  public static class Database_Extensions
+  {
+    public static int GetDependentRowCount(this Database db, string table, Guid id)
+    {
+      throw new NotImplementedException();
+    }
+  }
+
+  public class ReservationHost<T>
+  {
+    public static bool ReservationExists(Database db, T value, string where)
+    {
+      throw new NotImplementedException();
+    }
+  }
+
+  public enum UDFDataType
+  {
+    Char,
+    Float,
+    DateTime,
+    Calculated
+  }
+}
+
+namespace Sage.RENBEREN.Database
+{
+  // the same library under its other name
+  public class ReservationHost<T>
+  {
+    public static bool ReservationExists(Sage.S100C.Database.Database db, T value, string where)
+    {
+      return Sage.S100C.Database.ReservationHost<T>.ReservationExists(db, value, where);
+    }
+  }
+}
