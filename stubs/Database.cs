@@ -107,11 +107,16 @@ namespace Sage.S100C.Database
     }
   }
 
+  // Key values that other users have reserved while they enter a record are rows of the company table reserv.
   public class ReservationHost<T>
   {
     public static bool ReservationExists(Database db, T value, string where)
     {
-      throw new NotImplementedException();
+      using (Connection connection = db.CreateConnection())
+      {
+        string fieldList;
+        return connection.Query("select 1 from reserv where rsvkey = @p0 and trim(rsvval) = @p1", out fieldList, where, Convert.ToString(value).Trim()).Count() > 0;
+      }
     }
   }
 

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
@@ -24,7 +25,7 @@ namespace Sage.S100C.SQL
       Database = database;
       Sqlite = new SqliteConnection("Data Source=" + database.File + ";Version=3;");
       Sqlite.Open();
-      Execute("PRAGMA busy_timeout = 10000");
+      Execute("PRAGMA busy_timeout = 10000; PRAGMA foreign_keys = ON");
     }
 
     internal Sage.S100C.Database.Database Database { get; }
@@ -127,6 +128,13 @@ namespace Sage.S100C.SQL
 
     private SqliteCommand Command(string sql, object[] values)
     {
+      // "select *" reads the fields the field library knows, in their order, not the hidden _idnum and _idref.
+      Match all = Regex.Match(sql, @"^\s*select\s+\*\s+from\s+(\w+)", RegexOptions.IgnoreCase);
+      string[] fields = all.Success ? MiddleMan.fieldProps.Values.Where(f => string.Equals(f.TblNme, all.Groups[1].Value, StringComparison.OrdinalIgnoreCase)).Select(f => f.FldNme).ToArray() : new string[0];
+      if (fields.Length > 0)
+      {
+        sql = "select " + string.Join(",", fields) + sql.Substring(sql.IndexOf('*') + 1);
+      }
       SqliteCommand command = new SqliteCommand(Translate(sql), Sqlite);
       if (Current != null && Current.Sqlite != null && !Current.Done)
       {
@@ -147,7 +155,7 @@ namespace Sage.S100C.SQL
       }
       if (value is DateTime)
       {
-        return MBDate.FormatDate(((DateTime)value).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture));
+        return MBDate.FormatDate(((DateTime)value).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
       }
       if (value is double || value is float || value is decimal)
       {

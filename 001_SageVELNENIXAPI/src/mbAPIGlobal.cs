@@ -239,6 +239,7 @@ namespace Sage.VELNENIX.API
         public static bool SetRqDataSource(string serverName)
         {
             strDataSource = serverName;
+            DatabaseConnection.Server = new Sage.S100C.Database.DatabaseServer(serverName);
             return true;
         }
 

@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+using Sage.VELNENIX.API;
+
+// The caller's part: create the API class, initialise it, name the data source (the folder of company databases),
+// enable requests, submit one request file and print the response.
+internal static class Program
+{
+    private static int Main(string[] args)
+    {
+        if (args.Length != 2)
+        {
+            Console.Error.WriteLine("usage: ApiExample.exe <data source folder> <request file>");
+            return 2;
+        }
+
+        IIMBXML api = new IMBXML();
+        int status = api.IntializeAPI();
+        if (status == 0) status = api.SetDataSource(args[0]);
+        if (status == 0) status = api.EnableRequests();
+        if (status != 0)
+        {
+            Console.Error.WriteLine("The API could not be started: " + status);
+            return 1;
+        }
+
+        Console.WriteLine(api.submitXML(File.ReadAllText(args[1]), ""));
+        api.DeIntializeAPI();
+        return 0;
+    }
+}
