@@ -1,10 +1,12 @@
 // Stand-in for the unavailable Sage.VELNENIX.BusinessLogic library (GL posting and checks, ledger setup, periods, job
 // budget warnings, inventory, Canadian sales tax, vendor certificates, purchase order rules and their enums); Date and
-// RegistryIO are in BusinessLogicUtilities.cs. Only what 001_SageVELNENIXAPI calls; the work that needs the company
-// database is not written yet and throws NotImplementedException.
+// RegistryIO are in BusinessLogicUtilities.cs. Only what 001_SageVELNENIXAPI calls; posting periods come from the company
+// table lgrprd; the rest of the work that needs the company database is not written yet and throws NotImplementedException.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Sage.S100C.SQL;
+using Sage.VELNENIX.DateUtilities;
 
 namespace Sage.VELNENIX.BusinessLogic
 {
@@ -320,9 +322,14 @@ namespace Sage.VELNENIX.BusinessLogic
       throw new NotImplementedException();
     }
 
+    // The posting period and fiscal year (table lgrprd) whose dates hold the date; -1 and -1 when none does.
     public static void GetPostingPeriodFromDate(Connection connection, string date, out int per, out int yr, bool b = false)
     {
-      throw new NotImplementedException();
+      string fieldList;
+      List<string> rows = MBDate.MbIsDate(date) ? connection.Query("select actper, postyr from lgrprd where begdte <= @p0 and enddte >= @p0", out fieldList, MBDate.Parse(date).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)).GetFieldData() : new List<string>();
+      string[] found = rows.Count > 0 ? rows[0].Split('\t') : new[] { "-1", "-1" };
+      per = int.Parse(found[0]);
+      yr = int.Parse(found[1]);
     }
 
     public static bool Is_Period_Locked(Connection connection, int per, int yr)

@@ -1,6 +1,6 @@
 // Stand-in for the unavailable Sage.VELNENIX.DataAccess library (the company database connection, the generic record
 // access class MiddleMan, row data and the security classes), working on the SQLite company database of stubs/SQL.cs.
-// Field properties come from the company table fldprp; menu and field security from mnusec and fldsec; users from usrlst.
+// Field properties come from the company tables fldprp and udfdef (custom fields); menu and field security from mnusec and fldsec; users from usrlst.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,7 +30,23 @@ namespace Sage.VELNENIX.DataAccess
 
     public string UserName { get; private set; }
 
-    public bool ExclusiveAccess { get; internal set; }
+    // The company is open for exclusive access while the file <company>.exclusive lies beside its database; setting
+    // the flag takes or gives up that access.
+    public bool ExclusiveAccess
+    {
+      get { return File.Exists(Path.ChangeExtension(Database.File, ".exclusive")); }
+      set
+      {
+        if (value)
+        {
+          File.WriteAllText(Path.ChangeExtension(Database.File, ".exclusive"), UserName);
+        }
+        else
+        {
+          File.Delete(Path.ChangeExtension(Database.File, ".exclusive"));
+        }
+      }
+    }
 
     public void Dispose()
     {
@@ -129,13 +145,13 @@ namespace Sage.VELNENIX.DataAccess
       }
     }
 
-    // One row of fldprp per field, in table and field-number order.
+    // One row of fldprp per field, and of udfdef per custom field, in table and field-number order.
     public static void LoadStaticFieldProperties(CompanyDatabase database)
     {
       fieldProps.Clear();
       using (Connection connection = database.CreateConnection())
       {
-        foreach (string row in ReadData(connection, "select tblnme, tbldsc, fldnme, fldtyp, relfld, xmltag, canxml, fldnum, fldlen, flddec, scnrel, fldreq, usredt, rptmn1, rptmn2, rptmn3, lowval, hghval from fldprp order by tblnme, fldnum").GetFieldData())
+        foreach (string row in ReadData(connection, "select tblnme, tbldsc, fldnme, fldtyp, relfld, xmltag, canxml, fldnum, fldlen, flddec, scnrel, fldreq, usredt, rptmn1, rptmn2, rptmn3, lowval, hghval from fldprp union all select tblnam, tbldsc, fldnme, fldtyp, relfld, xmltag, xmltag, fldnum, fldlen, flddec, 0, 0, 0, rptmn1, rptmn2, rptmn3, lowval, hghval from udfdef order by tblnme, fldnum").GetFieldData())
         {
           string[] v = row.Split('\t');
           int[] n = v.Skip(7).Take(9).Select(x => (int)Number(x)).ToArray();
@@ -261,10 +277,10 @@ namespace Sage.VELNENIX.DataAccess
       return transaction.Connection.Execute("update " + table + " set " + set + Where(transaction.Connection, table, where, values), values.ToArray()) > 0;
     }
 
-    // fields and values are tab-separated lists of the same length.
+    // fields and values are tab-separated lists of the same length, each item maybe followed by a tab.
     public static bool IsUpdatedRecord(Transaction transaction, string table, string fields, string values, Dictionary<string, string> where)
     {
-      string[] names = fields.Split('\t');
+      string[] names = fields.TrimEnd('\t').Split('\t');
       string[] data = values.Split('\t');
       return IsUpdatedRecord(transaction, table, names.Select((n, i) => new RecordDataInfo(n, i < data.Length ? data[i] : "")).ToList(), where);
     }
@@ -309,9 +325,11 @@ namespace Sage.VELNENIX.DataAccess
       throw new NotImplementedException();
     }
 
-    public static bool CustomFieldXMLTagExists(Connection connection, string a, string b)
+    // Whether a custom field of the table (a row of udfdef) has the xml tag.
+    public static bool CustomFieldXMLTagExists(Connection connection, string table, string xmlTag)
     {
-      throw new NotImplementedException();
+      string fieldList;
+      return connection.Query("select 1 from udfdef where tblnam = @p0 and xmltag = @p1", out fieldList, table, xmlTag).Count() > 0;
     }
 
     // The company names of the data source folder (or of its archive).

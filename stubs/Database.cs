@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Sage.S100C.SQL;
 using Sage.VELNENIX.DataAccess;
 
@@ -67,8 +68,15 @@ namespace Sage.S100C.Database
       }
     }
 
+    // SQL Server's database triggers have no counterpart here (nothing to switch), and its procedure that refreshes
+    // the column-properties cache is the clearing of this database's column cache.
     public void ExecuteNonQuery(string sql)
     {
+      if (Regex.IsMatch(sql, @"^\s*(enable|disable)\s+trigger\s.*\son\s+database\s*$", RegexOptions.IgnoreCase) || Regex.IsMatch(sql, @"^\s*exec\s.*Refresh_LoadStaticColumnPropertiesCache", RegexOptions.IgnoreCase))
+      {
+        ForgetColumns();
+        return;
+      }
       using (Connection connection = CreateConnection())
       {
         connection.Execute(sql);

@@ -3,6 +3,7 @@
 // connection opens the company's database file, and the old SQL dialect the project writes is translated here.
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -41,21 +42,30 @@ namespace Sage.S100C.SQL
       return new Transaction(this, null);
     }
 
+    // A table's snapshot copy is kept in the attached database dbo_SnapShot, when the company has one attached.
     public bool HasSnapshotTable(string table)
     {
-      throw new NotImplementedException();
+      string fieldList;
+      return Query("select 1 from pragma_database_list where name = 'dbo_SnapShot'", out fieldList).Count() > 0 && Query("select 1 from dbo_SnapShot.sqlite_master where name = @p0", out fieldList, table).Count() > 0;
     }
 
-    public bool IsValidUDFColumnName(string a, string b, string c, string d)
+    // A column name is free for a custom-field table when the table has no column of that name yet.
+    public bool IsValidUDFColumnName(string schema, string parentTable, string table, string column)
     {
-      throw new NotImplementedException();
+      return !Database.Columns(this, table).ContainsKey(column);
     }
 
-    public void AddUDFColumn(string a, string b, string c, string d, UDFDataType type, int i1, int? i2 = null, int? i3 = null, int? i4 = null, decimal? d1 = null, decimal? d2 = null)
+    // Adds a column to a custom-field table (schema dbo is the company database itself) and registers it in udfdef and
+    // usrfld, whose rows the caller then fills in.
+    public void AddUDFColumn(string schema, string parentTable, string table, string column, UDFDataType type, int i1, int? i2 = null, int? i3 = null, int? i4 = null, decimal? d1 = null, decimal? d2 = null)
     {
-      throw new NotImplementedException();
+      Execute("alter table " + (schema == "dbo" ? "" : schema + ".") + table + " add column " + column + (type == UDFDataType.Float ? " numeric" : type == UDFDataType.DateTime ? " date" : " text"));
+      Database.ForgetColumns();
+      if (schema == "dbo")
+      {
+        Execute("insert into udfdef (tblnam, fldnme) values (@p0, @p1); insert into usrfld (tblnam, fldnme) values (@p0, @p1)", table, column);
+      }
     }
-
     // Runs a query in the project's dialect; each row comes back as its values joined by tabs, and fieldList names
     // the columns as table.field, comma-separated.
     internal RowData Query(string sql, out string fieldList, params object[] values)
@@ -67,9 +77,11 @@ namespace Sage.S100C.SQL
         using (SqliteDataReader reader = command.ExecuteReader())
         {
           string[] names = new string[reader.FieldCount];
+          DataTable schema = reader.GetSchemaTable();
           for (int i = 0; i < reader.FieldCount; i++)
           {
-            names[i] = reader.GetName(i).Contains(".") ? reader.GetName(i) : TableOf(command.CommandText) + "." + reader.GetName(i);
+            string table = Convert.ToString(schema.Rows[i]["BaseTableName"]);
+            names[i] = reader.GetName(i).Contains(".") ? reader.GetName(i) : (table.Length > 0 ? table : TableOf(command.CommandText)) + "." + reader.GetName(i);
           }
           fieldList = string.Join(",", names);
           while (reader.Read())

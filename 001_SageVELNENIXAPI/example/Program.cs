@@ -3,7 +3,7 @@ using System.IO;
 using Sage.VELNENIX.API;
 
 // The caller's part: create the API class, initialise it, name the data source (the folder of company databases),
-// enable requests, submit one request file and print the response.
+// enable requests, submit one request file (with SubmitCustomFieldsXML when its root is CFXML) and print the response.
 internal static class Program
 {
     private static int Main(string[] args)
@@ -24,7 +24,8 @@ internal static class Program
             return 1;
         }
 
-        Console.WriteLine(api.submitXML(File.ReadAllText(args[1]), ""));
+        string request = File.ReadAllText(args[1]);
+        Console.WriteLine(request.TrimStart().StartsWith("<CFXML") ? api.SubmitCustomFieldsXML(request, "") : api.submitXML(request, ""));
         api.DeIntializeAPI();
         return 0;
     }

@@ -63,3 +63,13 @@ insert into fldprp values
  ('vndcnt', 'Vendor Contacts', 4, 'phnnum', 'C', 14, 0, '', 0, 0, 0, 0, 0, 'Phone', 'Phone', 0, 0, 0),
  ('vndcnt', 'Vendor Contacts', 5, 'e_mail', 'C', 75, 0, '', 0, 0, 0, 0, 0, 'Email', 'Email', 0, 0, 0),
  ('vndcnt', 'Vendor Contacts', 6, 'linref', 'C', 36, 0, '', 0, 0, 0, 0, 1, 'LineReference', 'LineReference', 0, 0, 0);
+
+-- Custom fields (issue 9): an object's custom fields are columns of its table named <first four letters>_u, one row
+-- per record keyed by the record's _idnum; udfdef describes them (a field-property row each) and usrfld their prompts.
+-- Posting periods: lgrprd gives each period of a fiscal year its first and last date.
+create table udfdef (tblnam text, fldnme text, fldnum integer, xmltag text, fldtyp text, fldlen integer, flddec integer, lowval numeric, hghval numeric, relfld text, tbldsc text, author text, rptmn1 integer, rptmn2 integer, rptmn3 integer);
+alter table usrfld add column usrdsc text;
+create table actp_u (_idnum text unique references actpay (_idnum) on delete cascade);
+insert into objlib values ('VendorCustomField', 'actp_u', 'Vendor', 'Y', 'Y', 'Y', 'Y', 2, 1, 0);
+insert into objkey values ('actp_u', '_idnum', 1, 0);
+create table lgrprd (postyr integer, actper integer, begdte date, enddte date);

@@ -205,7 +205,7 @@ namespace Sage.VELNENIX.API
         // This function will map the custom field object name to it's corresponding custom field table
         // Used when we don't have a DataHandler to get the CF table name
 
-        private string GetCustomFieldTableName(string customFieldObjectName)
+        internal static string GetCustomFieldTableName(string customFieldObjectName)
         {
 
             string returnName = string.Empty;

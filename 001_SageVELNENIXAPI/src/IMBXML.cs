@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Xml;
+using Sage.VELNENIX.BusinessLogic;
 using Sage.VELNENIX.DataAccess;
 
 namespace Sage.VELNENIX.API
@@ -82,6 +83,7 @@ namespace Sage.VELNENIX.API
 
         public void DeIntializeAPI()
         {
+            ReleaseExclusiveAccess();
             mbAPIGlobal.EndApp();
         }
 
@@ -97,59 +99,92 @@ namespace Sage.VELNENIX.API
 
         public bool IsValidUser(string companyName, string userName, string password)
         {
-            throw new NotImplementedException();
+            return Close(Open(companyName, userName, password)) == enumErrorNumber.eSuccess;
         }
 
         public bool IsValidSCAConnection(string companyName, string userName, string password, out bool sqlServerNotMinimumVersion, out bool isAdminUser, out bool companyIsOpenedExclusivly, out bool companyIsInvalidVersion)
         {
-            throw new NotImplementedException();
+            enumErrorNumber status = Close(Open(companyName, userName, password));
+            sqlServerNotMinimumVersion = status == enumErrorNumber.eSqlServerDoesNotMeetMinumumRequirements;
+            isAdminUser = status == enumErrorNumber.eSuccess && Security.IsUserSupervisor(userName);
+            companyIsOpenedExclusivly = status == enumErrorNumber.eCompanyExclusiveAccess;
+            companyIsInvalidVersion = status == enumErrorNumber.eVersionMismatch;
+            return status == enumErrorNumber.eSuccess;
         }
 
         public Int32 GetExclusiveAccess(string companyName, string userName, string password)
         {
-            throw new NotImplementedException();
+            return (int)Close(Open(companyName, userName, password, false, true));
         }
 
         public void ReleaseExclusiveAccess()
         {
-            throw new NotImplementedException();
+            mbAPICompany company = mbAPIGlobal.IsAppInit ? mbAPIGlobal.GetController().aCompany : null;
+            if (company != null && company.ThisInstanceHasExclusiveAccess)
+            {
+                DatabaseConnection.Open(company.name, DatabaseConnection.singleton.UserName);
+                DatabaseConnection.singleton.ExclusiveAccess = false;
+                company.ThisInstanceHasExclusiveAccess = false;
+            }
         }
 
         public Int32 GetCompanyAvailability(string companyName, string userName, string password)
         {
-            throw new NotImplementedException();
+            return (int)Close(Open(companyName, userName, password));
         }
 
         public string SubmitCustomFieldsXML(string customFieldsXMLRequest, string password)
         {
-            throw new NotImplementedException();
+            return Submit(customFieldsXMLRequest, true);
         }
 
         public bool CustomFieldExists(string companyName, string userName, string password, string customFieldObjectName, string customFieldXMLTag, out bool sqlServerNotMinimumVersion, out bool companyIsInvalidVersion, out bool isInvalidUser)
         {
-            throw new NotImplementedException();
+            enumErrorNumber status = Open(companyName, userName, password);
+            sqlServerNotMinimumVersion = status == enumErrorNumber.eSqlServerDoesNotMeetMinumumRequirements;
+            companyIsInvalidVersion = status == enumErrorNumber.eVersionMismatch;
+            isInvalidUser = status == enumErrorNumber.eUserIsNotAMemberOfAPIGroup;
+            bool exists = status == enumErrorNumber.eSuccess && new CustomFieldAPIDataHandler().CustomFieldXMLTagExists(CustomFieldXMLDataRequestHelper.GetCustomFieldTableName(customFieldObjectName), customFieldXMLTag);
+            Close(status);
+            return exists;
         }
 
         public Int32 GetPostingPeriodAndYearFromDate(string companyName, string userName, string password, string postingDate, out Int32 postingPeriod, out Int32 postingYear)
         {
-            throw new NotImplementedException();
+            postingPeriod = 0;
+            postingYear = 0;
+            enumErrorNumber status = Open(companyName, userName, password);
+            if (status == enumErrorNumber.eSuccess)
+            {
+                PeriodHelper.GetPostingPeriodFromDate(mbAPIGlobal.GetController().Session.Connection, postingDate, out postingPeriod, out postingYear);
+                status = postingYear == -1 ? enumErrorNumber.ePostingYearNotInCurrentBooks : status;
+            }
+
+            return (int)Close(status);
         }
 
+        // The code holds no licence or hosting check: a started API allows any named user.
         public Int32 IsApplicationAllowed(string userName, string password)
         {
-            throw new NotImplementedException();
+            return (int)(!mbAPIGlobal.IsAppInit ? enumErrorNumber.eAPINotIntialized : userName.Trim().Length == 0 ? enumErrorNumber.eMissingUsername : enumErrorNumber.eSuccess);
         }
 
         public string submitXML(string strRQXML, string strPassword)
         {
+            return Submit(strRQXML, false);
+        }
+
+        // Answers an MBXML envelope, or a CFXML one of custom-field requests, which differs only in its names and handlers.
+        private string Submit(string strRQXML, bool customFields)
+        {
             XmlDocument rsDoc = new XmlDocument();
-            XmlElement rsRoot = rsDoc.CreateElement(mbAPIConst.strMBRootName);
+            XmlElement rsRoot = rsDoc.CreateElement(customFields ? mbAPIConst.CustomFieldRootName : mbAPIConst.strMBRootName);
             rsDoc.AppendChild(rsRoot);
-            XmlElement sessionRs = rsDoc.CreateElement(mbAPIConst.strMsgRsLoginTagName);
+            XmlElement sessionRs = rsDoc.CreateElement(customFields ? mbAPIConst.CustomFieldMsgRsLoginTagName : mbAPIConst.strMsgRsLoginTagName);
             rsRoot.AppendChild(sessionRs);
 
             XmlDocument rqDoc = new XmlDocument();
-            enumErrorNumber status = OpenSession(strRQXML, rqDoc);
+            enumErrorNumber status = OpenSession(strRQXML, rqDoc, customFields);
             if (status != enumErrorNumber.eSuccess)
             {
                 mbAPIGlobal.addStatusAttributes(sessionRs, status, mbApiErrCodes.eStatusError);
@@ -158,10 +193,10 @@ namespace Sage.VELNENIX.API
 
             mbAPIGlobal.addStatusAttributes(sessionRs, status, mbApiErrCodes.eStatusInfo);
             mbAPIController controller = mbAPIGlobal.GetController();
-            foreach (XmlElement msgsRq in rqDoc.DocumentElement.GetElementsByTagName(mbAPIConst.strMsgRqTagName))
+            foreach (XmlElement msgsRq in rqDoc.DocumentElement.GetElementsByTagName(customFields ? mbAPIConst.CustomFieldMsgRqTagName : mbAPIConst.strMsgRqTagName))
             {
                 string msgID = mbAPIGlobal.getAttrValue(msgsRq, mbAPIConst.strMsgSetAttrName);
-                XmlElement msgsRs = rsDoc.CreateElement(mbAPIConst.strMsgRsTagName);
+                XmlElement msgsRs = rsDoc.CreateElement(customFields ? mbAPIConst.CustomFieldMsgRsTagName : mbAPIConst.strMsgRsTagName);
                 msgsRs.SetAttribute(mbAPIConst.strMsgSetAttrName, msgID);
                 rsRoot.AppendChild(msgsRs);
 
@@ -174,23 +209,32 @@ namespace Sage.VELNENIX.API
                     }
 
                     string obj = string.Empty, verb = string.Empty, rqID = string.Empty;
-                    int parsed = mbAPIGlobal.parseRqNode(rqNode, ref obj, ref verb, ref rqID, false);
+                    int parsed = mbAPIGlobal.parseRqNode(rqNode, ref obj, ref verb, ref rqID, customFields);
                     string rsName = rqNode.LocalName.EndsWith("Rq") ? rqNode.LocalName.Substring(0, rqNode.LocalName.Length - 2) + "Rs" : rqNode.LocalName + "Rs";
                     mbAPIResponseHandler rs = new mbAPIResponseHandler();
                     rs.Init(obj, verb, rqID, rsDoc.CreateElement(rsName));
                     responses.Add(rs);
 
-                    mbAPIRequestHandler rq = new mbAPIRequestHandler();
+                    mbAPIRequestHandler rq = customFields ? null : new mbAPIRequestHandler();
+                    CustomFieldAPIRequestHandler cfRq = customFields ? new CustomFieldAPIRequestHandler() : null;
                     string key = mbAPIGlobal.fmtMsgRqKey(msgID, rqID);
-                    if (parsed != 0 || !rq.create(obj, verb))
+                    if (parsed != 0 || !(customFields ? cfRq.create(obj, verb) : rq.create(obj, verb)))
                     {
                         rs.getErrH().SetError((int)enumErrorNumber.eInvalidRequest, rqNode.LocalName);
                         continue;
                     }
 
-                    controller.RqHandlers.addObj(rq, key);
                     controller.RsHandlers.addObj(rs, key);
-                    rq.load(rqNode, rs.getErrH());
+                    if (customFields)
+                    {
+                        controller.RqHandlers.CustomFieldAddObj(cfRq, key);
+                        cfRq.load(rqNode, rs.getErrH());
+                    }
+                    else
+                    {
+                        controller.RqHandlers.addObj(rq, key);
+                        rq.load(rqNode, rs.getErrH());
+                    }
                 }
 
                 if (responses.Count == 0)
@@ -199,7 +243,16 @@ namespace Sage.VELNENIX.API
                     continue;
                 }
 
-                controller.processMsgRqSet(msgID, mbAPIGlobal.getAttrValue(msgsRq, mbAPIConst.strMsgSetOnErrorAttrName) == mbAPIConst.strMsgSetOnErrorAttrContinueValue);
+                bool continueOnError = mbAPIGlobal.getAttrValue(msgsRq, mbAPIConst.strMsgSetOnErrorAttrName) == mbAPIConst.strMsgSetOnErrorAttrContinueValue;
+                if (customFields)
+                {
+                    controller.processCustomFieldMsgRqSet(msgID, continueOnError);
+                }
+                else
+                {
+                    controller.processMsgRqSet(msgID, continueOnError);
+                }
+
                 foreach (mbAPIResponseHandler rs in responses)
                 {
                     msgsRs.AppendChild(rs.getFormatedNode());
@@ -209,12 +262,18 @@ namespace Sage.VELNENIX.API
                 controller.clearRsSet(msgID);
             }
 
-            controller.Session.Dispose();
+            // the custom fields just added join the field library
+            if (customFields)
+            {
+                mbAPIGlobal.GetFldLib().InitCommon(controller.Session.Connection, controller.Session.company, true);
+            }
+
+            Close(status);
             return rsDoc.OuterXml;
         }
 
-        // Checks the envelope and the user, then opens the company and prepares the session and the field library.
-        private enumErrorNumber OpenSession(string strRQXML, XmlDocument rqDoc)
+        // Checks the envelope, then opens the company for its user.
+        private enumErrorNumber OpenSession(string strRQXML, XmlDocument rqDoc, bool customFields)
         {
             if (!mbAPIGlobal.IsAppInit)
             {
@@ -235,8 +294,8 @@ namespace Sage.VELNENIX.API
                 return enumErrorNumber.eInvalidXml;
             }
 
-            XmlNode sessionRq = rqDoc.DocumentElement.SelectSingleNode(mbAPIConst.strMsgLoginTagName);
-            if (rqDoc.DocumentElement.LocalName != mbAPIConst.strMBRootName || sessionRq == null)
+            XmlNode sessionRq = rqDoc.DocumentElement.SelectSingleNode(customFields ? mbAPIConst.CustomFieldMsgLoginTagName : mbAPIConst.strMsgLoginTagName);
+            if (rqDoc.DocumentElement.LocalName != (customFields ? mbAPIConst.CustomFieldRootName : mbAPIConst.strMBRootName) || sessionRq == null)
             {
                 return enumErrorNumber.eMissingMBXMLSessionRqNode;
             }
@@ -267,14 +326,34 @@ namespace Sage.VELNENIX.API
 
             XmlNode passwordNode = sessionRq.SelectSingleNode(mbAPIConst.strMsgPasswordTagName);
             string password = passwordNode == null ? string.Empty : passwordNode.InnerText;
-            if (rqDoc.DocumentElement.SelectSingleNode(mbAPIConst.strMsgRqTagName) == null)
+            if (rqDoc.DocumentElement.SelectSingleNode(customFields ? mbAPIConst.CustomFieldMsgRqTagName : mbAPIConst.strMsgRqTagName) == null)
             {
                 return enumErrorNumber.eNoMBXMLRequests;
+            }
+
+            return Open(company, user, password, customFields);
+        }
+
+        // Opens the company for the user, as every call naming them does: the company must exist and be free of another's
+        // exclusive access, the user must be on its user list; then the session and the field library are ready. With
+        // exclusive, this instance takes exclusive access to the company until ReleaseExclusiveAccess.
+        private static enumErrorNumber Open(string company, string user, string password, bool customFields = false, bool exclusive = false)
+        {
+            if (!mbAPIGlobal.IsAppInit)
+            {
+                return enumErrorNumber.eAPINotIntialized;
             }
 
             if (!MiddleMan.GetCompanyDatabases(DatabaseConnection.Server, false, 0, false, false, true).Exists(c => string.Equals(c, company, StringComparison.OrdinalIgnoreCase)))
             {
                 return enumErrorNumber.eInvalidCompanyName;
+            }
+
+            mbAPIController controller = mbAPIGlobal.GetController();
+            bool held = controller.aCompany.ThisInstanceHasExclusiveAccess;
+            if (held && !string.Equals(company, controller.aCompany.name, StringComparison.OrdinalIgnoreCase))
+            {
+                return enumErrorNumber.eCompanyDifferentFromExclusiveAccessCompany;
             }
 
             Sage.S100C.SQL.Connection connection;
@@ -283,6 +362,11 @@ namespace Sage.VELNENIX.API
             try
             {
                 DatabaseConnection.Open(company, user);
+                if (!held && !controller.aCompany.Attach())
+                {
+                    return enumErrorNumber.eCompanyExclusiveAccess;
+                }
+
                 connection = DatabaseConnection.singleton.Database.CreateConnection();
                 validUser = ModuleVfy.Dbs_Vfy_Usr_Internal(connection, ref user, groups) == -1;
             }
@@ -298,7 +382,6 @@ namespace Sage.VELNENIX.API
                 return enumErrorNumber.eUserIsNotAMemberOfAPIGroup;
             }
 
-            mbAPIController controller = mbAPIGlobal.GetController();
             mbAPIGlobal.ResetRqAcceptState();
             controller.Session.Init(mbAPIGlobal.strDataSource, company, user, password, ref groups, mbAPIGlobal.GetFldLib());
             controller.Session.Connection = connection;
@@ -306,14 +389,26 @@ namespace Sage.VELNENIX.API
             mbAPIGlobal.UserSubjectToPayrollSecurity = PayrollSecurity.PayrollAdminExists && !PayrollSecurity.UserHasPayrollAdminRights;
 
             string message;
-            if (!mbAPIGlobal.GetFldLib().InitCommon(connection, company, false) || !mbAPIGlobal.GetFldLib().LoadCompanySpecific(company, out message, false))
+            if (!mbAPIGlobal.GetFldLib().InitCommon(connection, company, customFields) || !mbAPIGlobal.GetFldLib().LoadCompanySpecific(company, out message, false))
             {
                 return enumErrorNumber.eVersionMismatch;
             }
 
-            controller.aCompany.Init(company, false);
+            if (exclusive)
+            {
+                DatabaseConnection.singleton.ExclusiveAccess = true;
+            }
+
+            controller.aCompany.Init(company, held || exclusive);
             mbAPIdbs.setApiFldLib(mbAPIGlobal.GetFldLib());
             return enumErrorNumber.eSuccess;
+        }
+
+        // Closes the session's connection, if Open made one, and hands on the status.
+        private static enumErrorNumber Close(enumErrorNumber status)
+        {
+            mbAPIGlobal.GetController()?.Session?.Dispose();
+            return status;
         }
     }
 }
