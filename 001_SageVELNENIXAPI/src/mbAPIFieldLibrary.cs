@@ -181,6 +181,7 @@ namespace Sage.VELNENIX.API
 
             mvarFieldLibraryCount = MiddleMan.fieldProps.Count;
             mvarFieldLibrary = new FldLibRcd[mvarFieldLibraryCount + 1];
+            setTableNameCache("", -1);
 
             string PrvTbl = "";
             int TblCount = 0;
