@@ -63,14 +63,13 @@ namespace ADODB
     void Save(object destination, PersistFormatEnum persistFormat);
   }
 
-  // A recordset made in memory: fields are appended, the recordset opened, then each AddNew adds a row whose values
-  // are set through Fields[i].Value. Save writes it in the persisted XML form: the columns described under s:Schema,
+  // A recordset made in memory: fields are appended, then each AddNew adds a row whose values are set through
+  // Fields[i].Value. Save writes it in the persisted XML form: the columns described under s:Schema,
   // then one z:row per record under rs:data, an attribute per value that is not null.
   public class RecordsetClass : Recordset, Fields
   {
     private readonly List<Column> columns = new List<Column>();
     private readonly List<object[]> rows = new List<object[]>();
-    private bool open;
 
     public Fields Fields
     {
@@ -79,29 +78,25 @@ namespace ADODB
 
     public Field this[object index]
     {
-      get { return index is string ? columns.First(c => c.Name == (string)index) : columns[Convert.ToInt32(index)]; }
+      get { return columns[Convert.ToInt32(index)]; }
     }
 
     public void Append(string name, DataTypeEnum type, int definedSize, FieldAttributeEnum attrib, object fieldValue)
     {
-      if (open || columns.Any(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)))
+      if (columns.Any(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)))
       {
         throw new DataException("The field " + name + " cannot be appended.");
       }
       columns.Add(new Column(this, columns.Count, name, type, definedSize, attrib));
     }
 
+    // a recordset made in memory has no source to open
     public void Open(object source, object activeConnection, CursorTypeEnum cursorType, LockTypeEnum lockType, int options)
     {
-      open = true;
     }
 
     public void AddNew(object fieldList, object values)
     {
-      if (!open)
-      {
-        throw new InvalidOperationException("The recordset is not open.");
-      }
       rows.Add(new object[columns.Count]);
     }
 

@@ -1,6 +1,7 @@
 // Stand-in for the unavailable Sage.VELNENIX.DataAccess library (the company database connection, the generic record
 // access class MiddleMan, row data and the security classes), working on the SQLite company database of stubs/SQL.cs.
-// Field properties come from the company tables fldprp and udfdef (custom fields); menu and field security from mnusec and fldsec; users from usrlst.
+// Field properties come from the company tables fldprp and udfdef (custom fields); menu and field security from mnusec
+// and fldsec; users from usrlst.
 using System;
 using System.Collections.Generic;
 using System.IO;

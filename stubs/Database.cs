@@ -68,8 +68,8 @@ namespace Sage.S100C.Database
       }
     }
 
-    // SQL Server's database triggers have no counterpart here (nothing to switch), and its procedure that refreshes
-    // the column-properties cache is the clearing of this database's column cache.
+    // SQL Server's schema-protection trigger and its procedure that refreshes the column-properties cache have no
+    // counterpart here: switching the trigger, like the refresh, only clears this database's column cache.
     public void ExecuteNonQuery(string sql)
     {
       if (Regex.IsMatch(sql, @"^\s*(enable|disable)\s+trigger\s.*\son\s+database\s*$", RegexOptions.IgnoreCase) || Regex.IsMatch(sql, @"^\s*exec\s.*Refresh_LoadStaticColumnPropertiesCache", RegexOptions.IgnoreCase))

@@ -66,6 +66,7 @@ namespace Sage.S100C.SQL
         Execute("insert into udfdef (tblnam, fldnme) values (@p0, @p1); insert into usrfld (tblnam, fldnme) values (@p0, @p1)", table, column);
       }
     }
+
     // Runs a query in the project's dialect; each row comes back as its values joined by tabs, and fieldList names
     // the columns as table.field, comma-separated.
     internal RowData Query(string sql, out string fieldList, params object[] values)
