@@ -1,7 +1,8 @@
 // Stand-in for the unavailable Sage.VELNENIX.BusinessLogic library (GL posting and checks, ledger setup, periods, job
 // budget warnings, inventory, Canadian sales tax, vendor certificates, purchase order rules and their enums); Date and
-// RegistryIO are in BusinessLogicUtilities.cs. Only what 001_SageVELNENIXAPI calls; the work that needs the company
-// database is not written yet and throws NotImplementedException.
+// RegistryIO are in BusinessLogicUtilities.cs. Only what 001_SageVELNENIXAPI calls; the ledger setup reads the company
+// tables lgrset and lgrded, the rest of the work that needs the company database is not written yet and throws
+// NotImplementedException.
 using System;
 using System.Collections.Generic;
 using Sage.S100C.SQL;
@@ -307,9 +308,32 @@ namespace Sage.VELNENIX.BusinessLogic
 
   public static class LedgerSetup
   {
+    // The company's ledger setup: the row of lgrset, and the posting accounts of lgrded by their number (dednum).
     public static bool GetLedgerSetUp(Connection connection, ref decimal[] lgrDed, ref string fscYrd, ref int cmpPer, ref int vfyPrd, ref int avgHrl, ref int req)
     {
-      throw new NotImplementedException();
+      Func<string, decimal> Number = Sage.VELNENIX.DataAccess.MiddleMan.Number;
+      string fieldList;
+      foreach (string row in connection.Query("select dednum, lgract from lgrded", out fieldList).GetFieldData())
+      {
+        string[] v = row.Split('\t');
+        int number = (int)Number(v[0]);
+        if (number > 0 && number < lgrDed.Length)
+        {
+          lgrDed[number] = Number(v[1]);
+        }
+      }
+      List<string> setup = connection.Query("select fscyrd, cmpper, vfyprd, avghrl, requtx from lgrset", out fieldList).GetFieldData();
+      if (setup.Count == 0)
+      {
+        return false;
+      }
+      string[] values = setup[0].Split('\t');
+      fscYrd = values[0];
+      cmpPer = (int)Number(values[1]);
+      vfyPrd = (int)Number(values[2]);
+      avgHrl = (int)Number(values[3]);
+      req = (int)Number(values[4]);
+      return true;
     }
   }
 

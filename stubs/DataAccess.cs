@@ -24,6 +24,10 @@ namespace Sage.VELNENIX.DataAccess
     public static void Open(string company, string user)
     {
       singleton = new DatabaseConnection { Database = Server.GetDatabase(company), UserName = user };
+      using (Connection connection = singleton.Database.CreateConnection())
+      {
+        PayrollSecurity.PopulateRestrictedEmployeeList(connection);
+      }
     }
 
     public CompanyDatabase Database { get; private set; }
@@ -212,9 +216,14 @@ namespace Sage.VELNENIX.DataAccess
       return RecordExists(transaction.Connection, table, where);
     }
 
+    // The payroll snapshot keeps copies of tables in the attached database dbo_SnapShot, when the company has one.
     public static bool RecordExists_InSnapShot(Transaction transaction, string table, string keyValue, string keyField, int i)
     {
-      throw new NotImplementedException();
+      string fieldList;
+      Connection connection = transaction.Connection;
+      return connection.Query("select 1 from pragma_database_list where name = 'dbo_SnapShot'", out fieldList).Count() > 0
+        && connection.Query("select 1 from dbo_SnapShot.sqlite_master where name = @p0", out fieldList, table).Count() > 0
+        && connection.Query("select 1 from dbo_SnapShot." + table + " where " + keyField + " = @p0", out fieldList, connection.Value(table, keyField, keyValue)).Count() > 0;
     }
 
     // Inserts a header row with a new _idnum and returns its record number (the one given, else the next free one).
@@ -299,14 +308,17 @@ namespace Sage.VELNENIX.DataAccess
     // Sets one field on the rows that a "select ... from table where ..." query finds.
     public static void Dbs_Upd_Qry(Transaction transaction, string a, string b, string c)
     {
-      Match query = Regex.Match(a, @"\sfrom\s+(\w+)(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+      Match query = Regex.Match(a, @"\sfrom\s+(\w+).*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
       string table = query.Groups[1].Value;
-      transaction.Connection.Execute("update " + table + " set " + b + " = @p0" + query.Groups[2].Value, transaction.Connection.Value(table, b, c));
+      transaction.Connection.Execute("update " + table + " set " + b + " = @p0 where rowid in (select " + table + ".rowid" + query.Value + ")", transaction.Connection.Value(table, b, c));
     }
 
+    // The sum of the rates (taxent.taxrt1) of a tax district's entities, each entity counted once.
     public static decimal CalculateTaxDistrictTotalTaxRate(Transaction transaction, int a, int b, int c, int d, int e)
     {
-      throw new NotImplementedException();
+      object[] entities = new[] { a, b, c, d, e }.Where(x => x > 0).Distinct().Cast<object>().ToArray();
+      string fieldList;
+      return entities.Length == 0 ? 0 : Number(transaction.Connection.Query("select sum(taxrt1) from taxent where recnum in (" + string.Join(", ", entities.Select((x, i) => "@p" + i)) + ")", out fieldList, entities).GetFieldData()[0]);
     }
 
     public static bool CustomFieldXMLTagExists(Connection connection, string a, string b)
@@ -344,10 +356,12 @@ namespace Sage.VELNENIX.DataAccess
       return table.Length == 6 && table.ToLower().EndsWith("_u");
     }
 
+    // Whether the table has the inactive flag inactv; column tells its kind: Y for a yes/no field, N for a 0/1 check box.
     public static bool TableHasInactiveColumn(string table, out string column)
     {
-      column = "inactv";
-      return columnProps.ContainsKey(table.ToLower() + ".inactv");
+      FldPrp field;
+      column = fieldProps.TryGetValue(table.ToLower() + ".inactv", out field) ? field.FldTyp : "";
+      return column.Length > 0;
     }
 
     internal static decimal Number(string value)
@@ -468,7 +482,7 @@ namespace Sage.VELNENIX.DataAccess
         return true;
       }
       string users = DatabaseConnection.singleton.Database.ReadData("select usrlst from actrec where recnum = " + job.ToString(CultureInfo.InvariantCulture), false).GetFieldData().FirstOrDefault() ?? "";
-      return users.Split(',', ';', ' ').Any(u => string.Equals(u.Trim(), DatabaseConnection.singleton.UserName, StringComparison.OrdinalIgnoreCase));
+      return users.Split(',', ';', ' ', '|').Any(u => string.Equals(u.Trim(), DatabaseConnection.singleton.UserName, StringComparison.OrdinalIgnoreCase));
     }
 
     // The field of a table that holds a job number: the one related to actrec.recnum.

@@ -101,9 +101,21 @@ namespace Sage.S100C.Database
 
   public static class Database_Extensions
   {
+    // The rows of other tables that use a record (found by its _idnum): those whose field relates (fldprp.relfld) to a
+    // field of the record's table and holds the record's value of that field.
     public static int GetDependentRowCount(this Database db, string table, Guid id)
     {
-      throw new NotImplementedException();
+      using (Connection connection = db.CreateConnection())
+      {
+        string fieldList;
+        int count = 0;
+        foreach (string relation in connection.Query("select tblnme, fldnme, relfld from fldprp where lower(relfld) like @p0 and lower(tblnme) <> @p1", out fieldList, table.ToLower() + ".%", table.ToLower()).GetFieldData())
+        {
+          string[] v = relation.Split('\t');
+          count += (int)MiddleMan.Number(connection.Query("select count(*) from " + v[0] + " where " + v[1] + " = (select " + v[2].Substring(v[2].IndexOf('.') + 1) + " from " + table + " where _idnum = @p0)", out fieldList, id.ToString()).GetFieldData()[0]);
+        }
+        return count;
+      }
     }
   }
 

@@ -3331,7 +3331,8 @@ namespace Sage.VELNENIX.API
 
     	/// <summary>
     	/// Returns 0 when the verb may proceed, an error number or -1 otherwise, after setting the
-    	/// error on eh. Qry checks only job, payroll and ledger-source security. Other verbs first
+    	/// error on eh. Qry and QryWithCustomJobStatus check only job, payroll and, for the GL source
+    	/// objects, ledger-source security. Other verbs first
     	/// check the lock; Del then checks dependent records and job security and defers to the
     	/// state handler only for Subcontract and ChangeOrder. Every remaining verb goes to the
     	/// state handler.
@@ -3346,7 +3347,7 @@ namespace Sage.VELNENIX.API
 				eh.SetError(retVal);
 				return retVal;
 			}
-			if (strVerb == "Qry")
+			if (strVerb == "Qry" || strVerb == "QryWithCustomJobStatus")
 			{
                 if (mbAPIGlobal.UserSubjectToJobLevelSecurity && BlockAccessToJobRelatedData(mbAPIGlobal.GetController().Session.Connection))
 				{
@@ -3360,7 +3361,7 @@ namespace Sage.VELNENIX.API
                     eh.SetError(retVal);
                     return -1;
                 }
-                if (Sage.VELNENIX.DataAccess.GLSourceSecurity.UserSubjectToGLSourceSecurity)
+                if (mbAPIGlobal.isGLSourceObj(this.ObjName) && Sage.VELNENIX.DataAccess.GLSourceSecurity.UserSubjectToGLSourceSecurity)
                 {
                     // The header's lgrtrn.recnum is used to read the stored srcnum, which must be
                     // in the user's ledger-source access list.

@@ -25,8 +25,9 @@ internal class mbAPIRequestHandler
 	}
 
 	/// <summary>
-	/// Returns false only for a non-GL object with an unlisted verb, and then mHandlerType stays at
-	/// its default; for GL objects the result is whatever mGLH.create returns.
+	/// Returns false for a non-GL object with an unlisted verb, and then mHandlerType stays at its
+	/// default, or with a data verb but no data handler; for GL objects the result is whatever
+	/// mGLH.create returns.
 	/// </summary>
 	public bool create(string strObjName, string strVerb)
 	{	bool fret = false;
@@ -45,6 +46,7 @@ internal class mbAPIRequestHandler
 				case "Del":
 				case "Qry":
 				case "AddNext":
+				case "AddWithWarning":
 				case "AddWithTaxability":
 				case "ModWithTaxability":
 				case "AddWithCustomPayTypes":
@@ -54,10 +56,10 @@ internal class mbAPIRequestHandler
 				case "QryWithCustomJobStatus":
 				case "AddNextWithCustomJobStatus":
 					// The factory gets both object and verb, so a variant verb can yield a handler
-					// specific to that variant; fret is set to true whatever getInstance returns.
+					// specific to that variant; a line object or an unknown one gets none.
 					mDh = mbAPIGlobal.GetController().DHFactory.getInstance( strObjName, strVerb);
 					mHandlerType = enumMBHandlerType.eMBDataHandler;
-					fret = true;
+					fret = mDh != null;
 					break;
 				case "Run":
 					mQH = new mbXMLSQLQryRequestHandler();
