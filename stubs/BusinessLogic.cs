@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using Sage.S100C.SQL;
+using Sage.VELNENIX.DataAccess;
 
 namespace Sage.VELNENIX.BusinessLogic
 {
@@ -311,15 +312,14 @@ namespace Sage.VELNENIX.BusinessLogic
     // The company's ledger setup: the row of lgrset, and the posting accounts of lgrded by their number (dednum).
     public static bool GetLedgerSetUp(Connection connection, ref decimal[] lgrDed, ref string fscYrd, ref int cmpPer, ref int vfyPrd, ref int avgHrl, ref int req)
     {
-      Func<string, decimal> Number = Sage.VELNENIX.DataAccess.MiddleMan.Number;
       string fieldList;
       foreach (string row in connection.Query("select dednum, lgract from lgrded", out fieldList).GetFieldData())
       {
         string[] v = row.Split('\t');
-        int number = (int)Number(v[0]);
+        int number = (int)MiddleMan.Number(v[0]);
         if (number > 0 && number < lgrDed.Length)
         {
-          lgrDed[number] = Number(v[1]);
+          lgrDed[number] = MiddleMan.Number(v[1]);
         }
       }
       List<string> setup = connection.Query("select fscyrd, cmpper, vfyprd, avghrl, requtx from lgrset", out fieldList).GetFieldData();
@@ -329,10 +329,10 @@ namespace Sage.VELNENIX.BusinessLogic
       }
       string[] values = setup[0].Split('\t');
       fscYrd = values[0];
-      cmpPer = (int)Number(values[1]);
-      vfyPrd = (int)Number(values[2]);
-      avgHrl = (int)Number(values[3]);
-      req = (int)Number(values[4]);
+      cmpPer = (int)MiddleMan.Number(values[1]);
+      vfyPrd = (int)MiddleMan.Number(values[2]);
+      avgHrl = (int)MiddleMan.Number(values[3]);
+      req = (int)MiddleMan.Number(values[4]);
       return true;
     }
   }

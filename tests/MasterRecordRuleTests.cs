@@ -9,7 +9,7 @@ public class MasterRecordRuleTests
     private static bool prepared;
     private readonly ApiFixture api;
 
-    // Clients 801 (active) and 802 (inactive); jobs 801 (phase 1) and 802 (the clerk's); custom job status 17; a reserved
+    // Clients 801 (active) and 802 (inactive, with location 5); jobs 801 (phase 1) and 802 (the clerk's); custom job status 17; a reserved
     // equipment number 877; a locked ledger account 8010; a rule on tax rates; vendor type 81 used by vendor 81; a
     // restricted employee 801; users Clerk (group 2, job security), Payclerk (group 1) and Boss (group 1, payroll
     // administrator); employees only for group 1, job retention only for group 1.
@@ -20,6 +20,7 @@ public class MasterRecordRuleTests
         {
             api.Execute(@"insert into reccln (_idnum, recnum, clnnme, inactv) values ('00000000-0000-0000-0000-000000000801', 801, 'Active', 'N'), ('00000000-0000-0000-0000-000000000802', 802, 'Gone', 'Y');
                 insert into actrec (_idnum, recnum, jobnme, usrlst) values ('00000000-0000-0000-0000-000000000801', 801, 'Others', ''), ('00000000-0000-0000-0000-000000000802', 802, 'Clerks', '|CLERK|');
+                insert into srvloc values ('00000000-0000-0000-0000-000000000825', '00000000-0000-0000-0000-000000000802', 802, 5, 'Yard', '', '');
                 insert into jobphs values ('00000000-0000-0000-0000-000000000811', '00000000-0000-0000-0000-000000000801', 801, 1, 'Sitework');
                 insert or ignore into jobsts values ('00000000-0000-0000-0000-000000000017', 17, 'Punch list', 4);
                 insert into reserv values ('eqpmnt.recnum', '877');
@@ -48,6 +49,8 @@ public class MasterRecordRuleTests
     [InlineData("<JobAddRq requestID=\"1\"><JobNumber>811</JobNumber><Name>Unknown client</Name><ClientNumber>899</ClientNumber></JobAddRq>", "Supervisor", "14050")]
     [InlineData("<JobAddRq requestID=\"1\"><JobNumber>812</JobNumber><Name>Inactive client</Name><ClientNumber>802</ClientNumber></JobAddRq>", "Supervisor", "14057")]
     [InlineData("<EquipmentAddRq requestID=\"1\"><EquipmentNumber>811</EquipmentNumber><Name>Loader</Name><JobNumber>801</JobNumber><PhaseNumber>9</PhaseNumber></EquipmentAddRq>", "Supervisor", "14051")]
+    [InlineData("<ClientModRq requestID=\"1\"><ObjectRef><ClientNumber>801</ClientNumber></ObjectRef><ClientEquipmentAdd><EquipmentNumber>1</EquipmentNumber><LocationNumber>5</LocationNumber></ClientEquipmentAdd></ClientModRq>", "Supervisor", "14051")]
+    [InlineData("<PayTypeAddRq requestID=\"1\"><PayTypeNumber>811</PayTypeNumber><Name>Overtime</Name><LedgerAccount>8010</LedgerAccount><Subaccount>99</Subaccount></PayTypeAddRq>", "Supervisor", "14051")]
     [InlineData("<ClientAddRq requestID=\"1\"><ClientNumber>801</ClientNumber><Name>Again</Name></ClientAddRq>", "Supervisor", "12000")]
     [InlineData("<EquipmentAddRq requestID=\"1\"><EquipmentNumber>877</EquipmentNumber><Name>Reserved</Name></EquipmentAddRq>", "Supervisor", "12001")]
     [InlineData("<LedgerAccountModRq requestID=\"1\"><ObjectRef><AccountNumber>8010</AccountNumber></ObjectRef><Name>Reopened</Name></LedgerAccountModRq>", "Supervisor", "12804")]
