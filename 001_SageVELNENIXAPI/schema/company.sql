@@ -73,7 +73,7 @@ create table srvloc (_idnum text, _idref text references reccln (_idnum) on dele
 create table srveqp (_idnum text, _idref text references reccln (_idnum) on delete cascade, recnum numeric, eqpnum numeric, eqpnme text, locnum numeric);
 -- ClientArea: srvgeo, the areas clients are grouped in on the dispatch board.
 create table srvgeo (_idnum text unique, recnum numeric, geonme text, geoclr text);
--- Vendor remit-to address (one line of the vendor), and vendor types.
+-- Vendor remit-to address lines (payments read the first), and vendor types.
 create table vndrmt (_idnum text, _idref text references actpay (_idnum) on delete cascade, recnum numeric, linnum numeric, rmtnme text, rmtad1 text, rmtad2 text, rmtcty text, rmtste text, rmtzip text);
 alter table actpay add column vndtyp numeric;
 create table vndtyp (_idnum text unique, recnum numeric, typnme text);
