@@ -38,10 +38,10 @@ public class QueryTests
     [Theory]
     [InlineData("", "Supervisor", "12601")]
     [InlineData("<SQL>delete from Vendor where VendorNumber = 31</SQL>", "Supervisor", "12602")]
-    [InlineData("<SQL>select VendorNumber, Name from Vendor</SQL>", "Clerk", "12803")]
+    [InlineData("<SQL>select VendorNumber, Name from Vendor</SQL>", "Reader", "12803")]
     public void SqlRunRefusals(string sql, string user, string code)
     {
-        api.Execute("insert into usrlst (usrnme, group1) values ('Clerk', '1'); insert into fldsec values ('actpay', 'vndnme', 2)");
+        api.Execute("insert into usrlst (usrnme, group1) values ('Reader', '1'); insert into fldsec values ('actpay', 'vndnme', 2)");
         Assert.Equal(code, Run(sql, user).GetAttribute("statusCode"));
     }
 }
