@@ -172,7 +172,7 @@ namespace Sage.VELNENIX.API
                         oDta.PutValue("asmprt.extprc", "");
                     }
 
-                    CompType = (int) MBString.Str_Num_Val(oDta.GetValue("asmprt.prtyp"));
+                    CompType = (int) MBString.Str_Num_Val(oDta.GetValue("asmprt.prttyp"));
 
                     TempTotal[CompType] = TempTotal[CompType] + dBillTotal;
 

@@ -556,7 +556,7 @@ namespace Sage.VELNENIX.API
         {
             decimal taxAmount = 0;
 
-            baseDH.CurrentLine = ++row;
+            baseDH.CurrentLine = row + 1;
             decimal LinQty = MBString.Str_Num_Val(baseDH.get_LinesData(takeoffLineIndex, row, 14)) + quantityOffset;
             baseDH.PutValue("tkflin.extqty", MBString.Str_Fmt_Num(LinQty, 4));
 
