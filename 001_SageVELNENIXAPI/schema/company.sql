@@ -290,10 +290,11 @@ insert into fldprp values
 -- prime lines pmcgln and its subcontract lines sbcgln (status 1 approved; chgsts 1 changes the subcontract line vndctc,
 -- ctclin). WorkOrder: srvinv with its lines srvlin (a line with asmnum leads a kit; asmchk L multiplies a line by the
 -- kit's quantity, R by the line before).
--- Parts (tkfprt) as a purchase order reads them; Canadian sales tax rates of a province (ca_tax; pstcmp = 1: PST on
--- the amount plus GST, qstpad = 1: the PST is paid back, so no cost); over-budget settings (bdgwrn) per transaction
--- type (the JobWarnings.TransactionType name) and vendor (0 = all): msgtyp 0 none, 1 warning, 2 error; toltyp 1 any
--- overage, 2 amount, 3 percent, 4 the lesser of the percent and tolmax.
+-- Canadian sales tax rates of a province (ca_tax; pstcmp = 1: PST on the amount plus GST, qstpad = 1: the PST is paid
+-- back, so no cost); over-budget settings (bdgwrn) per transaction type (the JobWarnings.TransactionType name) and
+-- vendor (0 = all): msgtyp 0 none, 1 warning, 2 error; toltyp 1 any overage, 2 amount, 3 percent, 4 the lesser of the
+-- percent and tolmax. Parts, budgets, job costs and A/P invoices belong to other objects: here only with the fields
+-- these read, where their own tables are not made first.
 create table pchord (_idnum text unique, recnum numeric, ordnum text, dscrpt text, vndnum numeric, jobnum numeric, phsnum numeric, status numeric, issdat date, issbch numeric, taxdst numeric, rcvdte numeric, currnt numeric, cancel numeric, pchbal numeric, subttl numeric, slstax numeric, pchttl numeric, gstamt numeric, pstamt numeric, hstamt numeric, expcst numeric);
 create table pcorln (_idnum text, _idref text references pchord (_idnum) on delete cascade, recnum numeric, linnum numeric, prtnum numeric, prtdsc text, linqty numeric, linprc numeric, extttl numeric, rcvdte numeric, currnt numeric, cancel numeric, cstcde numeric, csttyp numeric, lgract numeric, invloc numeric, taxabl text, gstsbj text, pstsbj text, hstsbj text);
 create table subcon (_idnum text unique, recnum numeric, ctcnum text, dscrpt text, vndnum numeric, jobnum numeric, phsnum numeric, status numeric, cntttl numeric, chgttl numeric, ctcttl numeric, invttl numeric, balttl numeric, gstamt numeric, pstamt numeric, hstamt numeric);
@@ -305,9 +306,13 @@ create table pmcgln (_idnum text, _idref text references prmchg (_idnum) on dele
 create table sbcgln (_idnum text, _idref text references prmchg (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, vndnum numeric, vndctc numeric, ctclin numeric, cstcde numeric, csttyp numeric, bdgprc numeric, ovhmrk numeric, chgsts numeric, linref text);
 create table srvinv (_idnum text unique, recnum numeric, ordnum text, invnum text, dscrpt text, clnnum numeric, locnum numeric, jobnum numeric, status numeric, actper numeric, postyr numeric, taxdst numeric, exmnum text, state_ text, taxabl numeric, nontax numeric, slstax numeric, invamt numeric, invttl numeric, depost numeric, dsctkn numeric, amtpad numeric, ttlpad numeric, invbal numeric, invnet numeric, dscavl numeric, gstrte numeric, pstrte numeric, hstrte numeric, pstcmp numeric, gstsbj numeric, pstsbj numeric, hstsbj numeric, gstamt numeric, pstamt numeric, hstamt numeric);
 create table srvlin (_idnum text, _idref text references srvinv (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, clnnum numeric, eqpnum numeric, asmnum numeric, asmchk text, prtqty numeric, prtprc numeric, extqty numeric, extprc numeric, slstax text, gstsbj text, pstsbj text, hstsbj text, gstamt numeric, pstamt numeric, hstamt numeric);
-create table tkfprt (_idnum text unique, recnum numeric, prtnme text, serinv numeric, stkitm numeric);
 create table ca_tax (prvabr text, gstrte numeric, pstrte numeric, hstrte numeric, pstcmp numeric, qstpad numeric, ptclac numeric, gtclac numeric);
 create table bdgwrn (trntyp text, vndnum numeric, msgtyp numeric, toltyp numeric, tolamt numeric, tolpct numeric, tolmax numeric);
+create table if not exists tkfprt (recnum numeric, serinv numeric, stkitm numeric);
+create table if not exists bdglin (recnum numeric, phsnum numeric, cstcde numeric, matbdg numeric, labbdg numeric, eqpbdg numeric, subbdg numeric, othbdg numeric, usrcs6 numeric, usrcs7 numeric, usrcs8 numeric, usrcs9 numeric);
+create table if not exists jobcst (jobnum numeric, phsnum numeric, cstcde numeric, csttyp numeric, cstamt numeric, status numeric);
+create table if not exists acpinv (recnum numeric, pchord text, invtyp numeric, status numeric);
+create table if not exists apivln (recnum numeric, linref text, extttl numeric);
 insert into objlib values
  ('PurchaseOrder', 'pchord', '', 'Y', 'Y', 'Y', 'Y', 6, 6, 0),
  ('PurchaseOrderLine', 'pcorln', 'PurchaseOrder', 'Y', 'Y', 'Y', 'Y', 6, 6, 0),

@@ -201,7 +201,7 @@ namespace Sage.VELNENIX.API
                     {
 
                         asmNum = MBString.Str_Num_Val(base2.GetValue("srvlin.asmnum"));
-                        asmChk = MBString.Str_Num_Val(base2.GetValue("srvlin.asmchk")).ToString();
+                        asmChk = base2.GetValue("srvlin.asmchk");
 
                         if (asmNum > 0)         // asm
                         {
