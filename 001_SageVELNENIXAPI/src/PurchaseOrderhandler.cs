@@ -268,7 +268,7 @@ namespace Sage.VELNENIX.API
                 // Restrict issue date and batch to Open status
                 if (dh.get_HeaderFieldModified(dh.findHdrFld("pchord.issdat")) || dh.get_HeaderFieldModified(dh.findHdrFld("pchord.issbch")))
                 {
-                    if (MBString.Str_Num_Val(dh.GetValue("prmchg.status"))
+                    if (MBString.Str_Num_Val(dh.GetValue("pchord.status"))
                         == 1)
                     {
                         rc = 14201;
@@ -286,7 +286,7 @@ namespace Sage.VELNENIX.API
                     if (vendorChanged || jobChanged || phaseChanged)
                     {
                         string poFields = MiddleMan.GetField(mbAPIGlobal.GetController().Session.Connection, "pchord",
-                                        "rcvdte,issdat,ordnum,vndnum",
+                                        "recnum,issdat,ordnum,rcvdte",
                                         MBString.Str_Num_Val(dh.GetValue("pchord.recnum")).ToString(), "recnum");
                         decimal recordNumber = MBString.Str_Num_Val(MBString.Str_Nxt_Str(1, ref poFields, "\t"));
                         string issueDate = MBString.Str_Nxt_Str(1, ref poFields, "\t");

@@ -70,14 +70,14 @@ namespace Sage.VELNENIX.API
 
 						if (taxDist > 0)
 						{
-							string tax_flag = dh2.GetValue("pcorln.taxabl").ToUpper();
+							string tax_flag = dh2.GetValue("rqprln.taxabl").ToUpper();
                             bool tax_this_line = false;
 
 							if (tax_flag.Length == 0)
 							{
 								if ((verb == "Mod") || (verb == "Add"))
 								{
-									dh2.PutValue("pcorln.taxabl", "Y"); // Default it to Taxable
+									dh2.PutValue("rqprln.taxabl", "Y"); // Default it to Taxable
 
 									tax_this_line = true;
 								}
