@@ -298,7 +298,7 @@ insert into fldprp values
 -- tables are not made first.
 create table pchord (_idnum text unique, recnum numeric, ordnum text, dscrpt text, vndnum numeric, jobnum numeric, phsnum numeric, status numeric, issdat date, issbch numeric, taxdst numeric, rcvdte numeric, currnt numeric, cancel numeric, pchbal numeric, subttl numeric, slstax numeric, pchttl numeric, gstamt numeric, pstamt numeric, hstamt numeric, expcst numeric);
 create table pcorln (_idnum text, _idref text references pchord (_idnum) on delete cascade, recnum numeric, linnum numeric, prtnum numeric, prtdsc text, linqty numeric, linprc numeric, extttl numeric, rcvdte numeric, currnt numeric, cancel numeric, cstcde numeric, csttyp numeric, lgract numeric, invloc numeric, taxabl text, gstsbj text, pstsbj text, hstsbj text);
-create table subcon (_idnum text unique, recnum numeric, ctcnum text, dscrpt text, vndnum numeric, jobnum numeric, phsnum numeric, status numeric, cntttl numeric, chgttl numeric, ctcttl numeric, invttl numeric, balttl numeric, gstamt numeric, pstamt numeric, hstamt numeric);
+create table subcon (_idnum text unique, recnum numeric, ctcnum text, dscrpt text, vndnum numeric, jobnum numeric, phsnum numeric, status numeric, rtnrte numeric, paysts numeric, cntttl numeric, chgttl numeric, ctcttl numeric, invttl numeric, balttl numeric, gstamt numeric, pstamt numeric, hstamt numeric);
 create table sbcnln (_idnum text, _idref text references subcon (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, cstcde numeric, csttyp numeric, amount numeric, change numeric, cntrct numeric, billed numeric, remain numeric, linref text, gstsbj text, pstsbj text, hstsbj text);
 create table reqprp (_idnum text unique, recnum numeric, dscrpt text, jobnum numeric, taxdst numeric, subttl numeric, slstax numeric, reqttl numeric);
 create table rqprln (_idnum text, _idref text references reqprp (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, linqty numeric, linprc numeric, extttl numeric, taxabl text);
@@ -381,14 +381,16 @@ insert into fldprp (tblnme, tbldsc, fldnum, fldnme, fldtyp, fldlen, flddec, relf
  ('subcon', 'Subcontracts', 5, 'jobnum', 'N', 10, 0, 'actrec.recnum', 0, 0, 9999999999, 0, 'JobNumber'),
  ('subcon', 'Subcontracts', 6, 'phsnum', 'N', 5, 0, 'jobphs.phsnum', 0, 0, 99999, 0, 'PhaseNumber'),
  ('subcon', 'Subcontracts', 7, 'status', 'N', 1, 0, '', 0, 0, 6, 0, 'Status'),
- ('subcon', 'Subcontracts', 8, 'cntttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'OriginalTotal'),
- ('subcon', 'Subcontracts', 9, 'chgttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'ChangesTotal'),
- ('subcon', 'Subcontracts', 10, 'ctcttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'ContractTotal'),
- ('subcon', 'Subcontracts', 11, 'invttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'BilledTotal'),
- ('subcon', 'Subcontracts', 12, 'balttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'RemainingTotal'),
- ('subcon', 'Subcontracts', 13, 'gstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'GST'),
- ('subcon', 'Subcontracts', 14, 'pstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'PST'),
- ('subcon', 'Subcontracts', 15, 'hstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'HST'),
+ ('subcon', 'Subcontracts', 8, 'rtnrte', 'N', 6, 2, '', 0, 0, 100, 0, 'RetentionRate'),
+ ('subcon', 'Subcontracts', 9, 'paysts', 'N', 1, 0, '', 0, 0, 9, 0, 'PayStatus'),
+ ('subcon', 'Subcontracts', 10, 'cntttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'OriginalTotal'),
+ ('subcon', 'Subcontracts', 11, 'chgttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'ChangesTotal'),
+ ('subcon', 'Subcontracts', 12, 'ctcttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'ContractTotal'),
+ ('subcon', 'Subcontracts', 13, 'invttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'BilledTotal'),
+ ('subcon', 'Subcontracts', 14, 'balttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'RemainingTotal'),
+ ('subcon', 'Subcontracts', 15, 'gstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'GST'),
+ ('subcon', 'Subcontracts', 16, 'pstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'PST'),
+ ('subcon', 'Subcontracts', 17, 'hstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'HST'),
  ('sbcnln', 'Subcontract Lines', 1, 'recnum', 'N', 10, 0, 'subcon.recnum', 0, 0, 9999999999, 0, 'RecordNumber'),
  ('sbcnln', 'Subcontract Lines', 2, 'linnum', 'N', 5, 0, '', 0, 0, 99999, 0, 'LineNumber'),
  ('sbcnln', 'Subcontract Lines', 3, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
