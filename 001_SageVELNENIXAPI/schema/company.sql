@@ -294,8 +294,8 @@ insert into fldprp values
 -- back, so no cost) and a client's exemptions from them (reccln.catxex = 1 GST and HST, pstexm = 1 PST); over-budget
 -- settings (bdgwrn) per transaction type (the JobWarnings.TransactionType name) and vendor (0 = all): msgtyp 0 none,
 -- 1 warning, 2 error; toltyp 1 any overage, 2 amount, 3 percent, 4 the lesser of the percent and tolmax. Parts,
--- budgets, job costs and A/P invoices belong to other objects: here only with the fields these read, where their own
--- tables are not made first.
+-- budgets, job costs and A/P invoices belong to other objects, and daily payroll reads srvinv too: each is made here
+-- only where it is not made first, with the fields these read, and given the columns these add.
 create table pchord (_idnum text unique, recnum numeric, ordnum text, dscrpt text, vndnum numeric, jobnum numeric, phsnum numeric, status numeric, issdat date, issbch numeric, taxdst numeric, rcvdte numeric, currnt numeric, cancel numeric, pchbal numeric, subttl numeric, slstax numeric, pchttl numeric, gstamt numeric, pstamt numeric, hstamt numeric, expcst numeric);
 create table pcorln (_idnum text, _idref text references pchord (_idnum) on delete cascade, recnum numeric, linnum numeric, prtnum numeric, prtdsc text, linqty numeric, linprc numeric, extttl numeric, rcvdte numeric, currnt numeric, cancel numeric, cstcde numeric, csttyp numeric, lgract numeric, invloc numeric, taxabl text, gstsbj text, pstsbj text, hstsbj text);
 create table subcon (_idnum text unique, recnum numeric, ctcnum text, dscrpt text, vndnum numeric, jobnum numeric, phsnum numeric, status numeric, rtnrte numeric, paysts numeric, cntttl numeric, chgttl numeric, ctcttl numeric, invttl numeric, balttl numeric, gstamt numeric, pstamt numeric, hstamt numeric);
@@ -305,13 +305,47 @@ create table rqprln (_idnum text, _idref text references reqprp (_idnum) on dele
 create table prmchg (_idnum text unique, recnum numeric, dscrpt text, jobnum numeric, phsnum numeric, status numeric, aprdte date, actper numeric, postyr numeric, estamt numeric, estovh numeric, reqamt numeric, reqpft numeric, appamt numeric, cstamt numeric, ovhamt numeric, pftamt numeric, mrgamt numeric);
 create table pmcgln (_idnum text, _idref text references prmchg (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, estamt numeric, ovhmrk numeric, pftmrk numeric, reqprc numeric, aprprc numeric);
 create table sbcgln (_idnum text, _idref text references prmchg (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, vndnum numeric, vndctc numeric, ctclin numeric, cstcde numeric, csttyp numeric, bdgprc numeric, ovhmrk numeric, chgsts numeric, linref text);
-create table srvinv (_idnum text unique, recnum numeric, ordnum text, invnum text, dscrpt text, clnnum numeric, locnum numeric, jobnum numeric, status numeric, actper numeric, postyr numeric, taxdst numeric, exmnum text, state_ text, taxabl numeric, nontax numeric, slstax numeric, invamt numeric, invttl numeric, depost numeric, dsctkn numeric, amtpad numeric, ttlpad numeric, invbal numeric, invnet numeric, dscavl numeric, gstrte numeric, pstrte numeric, hstrte numeric, pstcmp numeric, gstsbj numeric, pstsbj numeric, hstsbj numeric, gstamt numeric, pstamt numeric, hstamt numeric);
+create table if not exists srvinv (_idnum text unique, recnum numeric, ordnum text, jobnum numeric);
+alter table srvinv add column invnum text;
+alter table srvinv add column dscrpt text;
+alter table srvinv add column clnnum numeric;
+alter table srvinv add column locnum numeric;
+alter table srvinv add column status numeric;
+alter table srvinv add column actper numeric;
+alter table srvinv add column postyr numeric;
+alter table srvinv add column taxdst numeric;
+alter table srvinv add column exmnum text;
+alter table srvinv add column state_ text;
+alter table srvinv add column taxabl numeric;
+alter table srvinv add column nontax numeric;
+alter table srvinv add column slstax numeric;
+alter table srvinv add column invamt numeric;
+alter table srvinv add column invttl numeric;
+alter table srvinv add column depost numeric;
+alter table srvinv add column dsctkn numeric;
+alter table srvinv add column amtpad numeric;
+alter table srvinv add column ttlpad numeric;
+alter table srvinv add column invbal numeric;
+alter table srvinv add column invnet numeric;
+alter table srvinv add column dscavl numeric;
+alter table srvinv add column gstrte numeric;
+alter table srvinv add column pstrte numeric;
+alter table srvinv add column hstrte numeric;
+alter table srvinv add column pstcmp numeric;
+alter table srvinv add column gstsbj numeric;
+alter table srvinv add column pstsbj numeric;
+alter table srvinv add column hstsbj numeric;
+alter table srvinv add column gstamt numeric;
+alter table srvinv add column pstamt numeric;
+alter table srvinv add column hstamt numeric;
 create table srvlin (_idnum text, _idref text references srvinv (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, clnnum numeric, eqpnum numeric, asmnum numeric, asmchk text, prtqty numeric, prtprc numeric, extqty numeric, extprc numeric, slstax text, gstsbj text, pstsbj text, hstsbj text, gstamt numeric, pstamt numeric, hstamt numeric);
 create table ca_tax (prvabr text, gstrte numeric, pstrte numeric, hstrte numeric, pstcmp numeric, qstpad numeric, ptclac numeric, gtclac numeric);
 alter table reccln add column catxex numeric;
 alter table reccln add column pstexm numeric;
 create table bdgwrn (trntyp text, vndnum numeric, msgtyp numeric, toltyp numeric, tolamt numeric, tolpct numeric, tolmax numeric);
-create table if not exists tkfprt (recnum numeric, serinv numeric, stkitm numeric);
+create table if not exists tkfprt (recnum numeric);
+alter table tkfprt add column serinv numeric;
+alter table tkfprt add column stkitm numeric;
 create table if not exists bdglin (recnum numeric, phsnum numeric, cstcde numeric, matbdg numeric, labbdg numeric, eqpbdg numeric, subbdg numeric, othbdg numeric, usrcs6 numeric, usrcs7 numeric, usrcs8 numeric, usrcs9 numeric);
 create table if not exists jobcst (jobnum numeric, phsnum numeric, cstcde numeric, csttyp numeric, cstamt numeric, status numeric);
 create table if not exists acpinv (recnum numeric, pchord text, invtyp numeric, status numeric);
@@ -333,6 +367,8 @@ insert into objkey values
  ('reqprp', 'recnum', 1, 1), ('rqprln', 'recnum', 1, 0), ('rqprln', 'linnum', 2, 1), ('prmchg', 'recnum', 1, 1), ('pmcgln', 'recnum', 1, 0), ('pmcgln', 'linnum', 2, 1),
  ('sbcgln', 'recnum', 1, 0), ('sbcgln', 'linnum', 2, 1), ('srvinv', 'recnum', 1, 1), ('srvlin', 'recnum', 1, 0), ('srvlin', 'linnum', 2, 1);
 insert into fldprp (tblnme, tbldsc, fldnum, fldnme, fldtyp, fldlen, flddec, relfld, fldreq, lowval, hghval, usredt, xmltag) values
+ ('tkfprt', 'Parts', 11, 'serinv', 'N', 1, 0, '', 0, 0, 1, 0, 'Serialized'),
+ ('tkfprt', 'Parts', 12, 'stkitm', 'N', 1, 0, '', 0, 0, 1, 0, 'StockItem'),
  ('reccln', 'Clients', 35, 'catxex', 'N', 1, 0, '', 0, 0, 1, 0, 'GSTExempt'),
  ('reccln', 'Clients', 36, 'pstexm', 'N', 1, 0, '', 0, 0, 1, 0, 'PSTExempt'),
  ('pchord', 'Purchase Orders', 1, 'recnum', 'N', 10, 0, '', 1, 0, 9999999999, 0, 'RecordNumber'),
