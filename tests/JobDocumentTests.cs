@@ -34,7 +34,7 @@ public class JobDocumentTests
                  ('00000000-0000-0000-0000-000000000607', 7, 'Piece work', 7), ('00000000-0000-0000-0000-000000000608', 8, 'Paid break', 8), ('00000000-0000-0000-0000-000000000609', 601, 'Site pay', 1);
                 insert into eqpmnt (_idnum, recnum, eqpnme, unttyp) values ('00000000-0000-0000-0000-000000000601', 601, 'Loader', 'hour');
                 insert into actpay (_idnum, recnum, vndnme) values ('00000000-0000-0000-0000-000000000601', 601, 'Concrete');
-                insert into srvinv values ('00000000-0000-0000-0000-000000000601', 601, '6001', 601);
+                insert into srvinv (_idnum, recnum, ordnum, jobnum) values ('00000000-0000-0000-0000-000000000601', 601, '6001', 601);
                 insert into msctbl values ('M9M5MNUDEF', '¥¥¥¥¥¥¥¥false¥true¥false');
                 insert into assemb (_idnum, recnum, asmnme) values ('00000000-0000-0000-0000-000000000602', 602, 'Used');
                 insert into ptotkf (_idnum, recnum) values ('00000000-0000-0000-0000-000000000699', 699);

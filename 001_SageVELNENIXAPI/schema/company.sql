@@ -292,8 +292,8 @@ insert into fldprp values
 -- A schedule is keyed by its job: tasks schlin, and per task its predecessors schprd, employees schemp,
 -- subcontractors schsub, equipment scheqp and dates schdte (tied to the task's schlin row once it is stored).
 -- Daily field reports fldrpt with unit lines fdrpun and labor lines fdrpln; daily payroll entries dlypyr, numbered
--- within a pay date. srvinv: the work-order columns daily payroll reads (a work order's job).
-create table tkfprt (_idnum text unique, recnum numeric, prtnme text, alpnum text, prtunt text, prtcst numeric, csttyp numeric, minord numeric, pkgqty numeric, labunt numeric, labnum numeric);
+-- within a pay date.
+create table tkfprt (_idnum text unique, recnum numeric, prtnme text, alpnum text, prtunt text, prtcst numeric, csttyp numeric, minord numeric, pkgqty numeric, labunt numeric, labnum numeric, serinv numeric, stkitm numeric);
 create table assemb (_idnum text unique, recnum numeric, asmnme text, asmfrm text, matcst numeric, labcst numeric, eqpcst numeric, subcst numeric, othcst numeric, tp6cst numeric, tp7cst numeric, tp8cst numeric, tp9cst numeric, ttlcst numeric);
 create table asmprt (_idnum text, _idref text references assemb (_idnum) on delete cascade, recnum numeric, linnum numeric, prtnum numeric, prtnme text, alpnum text, prtunt text, prtqty numeric, prtbil numeric, prttyp numeric, extprc numeric, prtchk text, prtfrm text);
 create table budget (_idnum text unique, recnum numeric, jobnum numeric, dscrpt text);
@@ -316,7 +316,6 @@ create table fldrpt (_idnum text unique, recnum numeric, jobnum numeric, rptdte 
 create table fdrpun (_idnum text, _idref text references fldrpt (_idnum) on delete cascade, recnum numeric, linnum numeric, jobnum numeric, itmnum numeric, dscrpt text, untqty numeric);
 create table fdrpln (_idnum text, _idref text references fldrpt (_idnum) on delete cascade, recnum numeric, linnum numeric, empnum numeric, paytyp numeric, payhrs numeric);
 create table dlypyr (_idnum text unique, paydte date, linnum numeric, lineid text, empnum numeric, jobnum numeric, phsnum numeric, wrkord text, paytyp numeric, payhrs numeric, payrte numeric, pcerte numeric, opreqp numeric, eqpunt text);
-create table srvinv (_idnum text unique, recnum numeric, ordnum text, jobnum numeric);
 
 insert into objlib values
  ('Part', 'tkfprt', '', 'Y', 'Y', 'Y', 'Y', 9, 1, 0),
@@ -545,6 +544,241 @@ v(t, n, f, y, l, c, r, q, lo, hi, e, x) as (values
  ('dlypyr', 11, 'pcerte', 'N', 11, 4, '', 0, 0, 999999.9999, 0, 'PieceRate'),
  ('dlypyr', 12, 'opreqp', 'N', 10, 0, 'eqpmnt.recnum', 0, 0, 9999999999, 0, 'OperatedEquipment'),
  ('dlypyr', 13, 'eqpunt', 'C', 8, 0, '', 0, 0, 0, 1, 'EquipmentUnit'))
+insert into fldprp select v.t, dsc, n, f, y, l, c, r, 0, q, lo, hi, e, x, x, 0, 0, 0 from v join d on d.t = v.t;
+
+-- Commitments and service
+-- PurchaseOrder: pchord with its lines pcorln (rcvdte, currnt and cancel are quantities on a line, amounts on the order).
+-- Subcontract: subcon with its lines sbcnln; a line's change sums the approved change-order lines (sbcgln) tied to it by
+-- linref, billed the A/P invoice lines. RequestForProposal: reqprp with its lines rqprln. ChangeOrder: prmchg with its
+-- prime lines pmcgln and its subcontract lines sbcgln (status 1 approved; chgsts 1 changes the subcontract line vndctc,
+-- ctclin). WorkOrder: srvinv with its lines srvlin (a line with asmnum leads a kit; asmchk L multiplies a line by the
+-- kit's quantity, R by the line before).
+-- Canadian sales tax rates of a province (ca_tax; pstcmp = 1: PST on the amount plus GST, qstpad = 1: the PST is paid
+-- back, so no cost) and a client's exemptions from them (reccln.catxex = 1 GST and HST, pstexm = 1 PST); over-budget
+-- settings (bdgwrn) per transaction type (the JobWarnings.TransactionType name) and vendor (0 = all): msgtyp 0 none,
+-- 1 warning, 2 error; toltyp 1 any overage, 2 amount, 3 percent, 4 the lesser of the percent and tolmax. Job
+-- costs and A/P invoices belong to the ledger postings: each is made here only where it is not made first, with the
+-- fields these read.
+create table pchord (_idnum text unique, recnum numeric, ordnum text, dscrpt text, vndnum numeric, jobnum numeric, phsnum numeric, status numeric, issdat date, issbch numeric, taxdst numeric, rcvdte numeric, currnt numeric, cancel numeric, pchbal numeric, subttl numeric, slstax numeric, pchttl numeric, gstamt numeric, pstamt numeric, hstamt numeric, expcst numeric);
+create table pcorln (_idnum text, _idref text references pchord (_idnum) on delete cascade, recnum numeric, linnum numeric, prtnum numeric, prtdsc text, linqty numeric, linprc numeric, extttl numeric, rcvdte numeric, currnt numeric, cancel numeric, cstcde numeric, csttyp numeric, lgract numeric, invloc numeric, taxabl text, gstsbj text, pstsbj text, hstsbj text);
+create table subcon (_idnum text unique, recnum numeric, ctcnum text, dscrpt text, vndnum numeric, jobnum numeric, phsnum numeric, status numeric, rtnrte numeric, paysts numeric, cntttl numeric, chgttl numeric, ctcttl numeric, invttl numeric, balttl numeric, gstamt numeric, pstamt numeric, hstamt numeric);
+create table sbcnln (_idnum text, _idref text references subcon (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, cstcde numeric, csttyp numeric, amount numeric, change numeric, cntrct numeric, billed numeric, remain numeric, linref text, gstsbj text, pstsbj text, hstsbj text);
+create table reqprp (_idnum text unique, recnum numeric, dscrpt text, jobnum numeric, taxdst numeric, subttl numeric, slstax numeric, reqttl numeric);
+create table rqprln (_idnum text, _idref text references reqprp (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, linqty numeric, linprc numeric, extttl numeric, taxabl text);
+create table prmchg (_idnum text unique, recnum numeric, dscrpt text, jobnum numeric, phsnum numeric, status numeric, aprdte date, actper numeric, postyr numeric, estamt numeric, estovh numeric, reqamt numeric, reqpft numeric, appamt numeric, cstamt numeric, ovhamt numeric, pftamt numeric, mrgamt numeric);
+create table pmcgln (_idnum text, _idref text references prmchg (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, estamt numeric, ovhmrk numeric, pftmrk numeric, reqprc numeric, aprprc numeric);
+create table sbcgln (_idnum text, _idref text references prmchg (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, vndnum numeric, vndctc numeric, ctclin numeric, cstcde numeric, csttyp numeric, bdgprc numeric, ovhmrk numeric, chgsts numeric, linref text);
+create table srvinv (_idnum text unique, recnum numeric, ordnum text, jobnum numeric, invnum text, dscrpt text, clnnum numeric, locnum numeric, status numeric, actper numeric, postyr numeric, taxdst numeric, exmnum text, state_ text, taxabl numeric, nontax numeric, slstax numeric, invamt numeric, invttl numeric, depost numeric, dsctkn numeric, amtpad numeric, ttlpad numeric, invbal numeric, invnet numeric, dscavl numeric, gstrte numeric, pstrte numeric, hstrte numeric, pstcmp numeric, gstsbj numeric, pstsbj numeric, hstsbj numeric, gstamt numeric, pstamt numeric, hstamt numeric);
+create table srvlin (_idnum text, _idref text references srvinv (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, clnnum numeric, eqpnum numeric, asmnum numeric, asmchk text, prtqty numeric, prtprc numeric, extqty numeric, extprc numeric, slstax text, gstsbj text, pstsbj text, hstsbj text, gstamt numeric, pstamt numeric, hstamt numeric);
+create table ca_tax (prvabr text, gstrte numeric, pstrte numeric, hstrte numeric, pstcmp numeric, qstpad numeric, ptclac numeric, gtclac numeric);
+alter table reccln add column catxex numeric;
+alter table reccln add column pstexm numeric;
+create table bdgwrn (trntyp text, vndnum numeric, msgtyp numeric, toltyp numeric, tolamt numeric, tolpct numeric, tolmax numeric);
+create table if not exists jobcst (jobnum numeric, phsnum numeric, cstcde numeric, csttyp numeric, cstamt numeric, status numeric);
+create table if not exists acpinv (recnum numeric, pchord text, invtyp numeric, status numeric);
+create table if not exists apivln (recnum numeric, linref text, extttl numeric);
+insert into objlib values
+ ('PurchaseOrder', 'pchord', '', 'Y', 'Y', 'Y', 'Y', 6, 6, 0),
+ ('PurchaseOrderLine', 'pcorln', 'PurchaseOrder', 'Y', 'Y', 'Y', 'Y', 6, 6, 0),
+ ('Subcontract', 'subcon', '', 'Y', 'Y', 'Y', 'Y', 6, 7, 0),
+ ('SubcontractLine', 'sbcnln', 'Subcontract', 'Y', 'Y', 'Y', 'Y', 6, 7, 0),
+ ('RequestForProposal', 'reqprp', '', 'Y', 'Y', 'Y', 'Y', 6, 8, 0),
+ ('RequestForProposalLine', 'rqprln', 'RequestForProposal', 'Y', 'Y', 'Y', 'Y', 6, 8, 0),
+ ('ChangeOrder', 'prmchg', '', 'Y', 'Y', 'Y', 'Y', 6, 4, 0),
+ ('ChangeOrderLine', 'pmcgln', 'ChangeOrder', 'Y', 'Y', 'Y', 'Y', 6, 4, 0),
+ ('ChangeOrderSubcontractLine', 'sbcgln', 'ChangeOrder', 'Y', 'Y', 'Y', 'Y', 6, 4, 0),
+ ('WorkOrder', 'srvinv', '', 'Y', 'Y', 'Y', 'Y', 11, 2, 0),
+ ('WorkOrderLine', 'srvlin', 'WorkOrder', 'Y', 'Y', 'Y', 'Y', 11, 2, 0);
+insert into objkey values
+ ('pchord', 'recnum', 1, 1), ('pcorln', 'recnum', 1, 0), ('pcorln', 'linnum', 2, 1), ('subcon', 'recnum', 1, 1), ('sbcnln', 'recnum', 1, 0), ('sbcnln', 'linnum', 2, 1),
+ ('reqprp', 'recnum', 1, 1), ('rqprln', 'recnum', 1, 0), ('rqprln', 'linnum', 2, 1), ('prmchg', 'recnum', 1, 1), ('pmcgln', 'recnum', 1, 0), ('pmcgln', 'linnum', 2, 1),
+ ('sbcgln', 'recnum', 1, 0), ('sbcgln', 'linnum', 2, 1), ('srvinv', 'recnum', 1, 1), ('srvlin', 'recnum', 1, 0), ('srvlin', 'linnum', 2, 1);
+-- Field properties, one row a field: table, number, name, type, length, decimals, relation, required, low, high,
+-- editing, xml tag (the same for Canada); the table descriptions come from d.
+with d(t, dsc) as (values ('tkfprt', 'Parts'), ('reccln', 'Clients'), ('pchord', 'Purchase Orders'),
+ ('pcorln', 'Purchase Order Lines'), ('subcon', 'Subcontracts'), ('sbcnln', 'Subcontract Lines'),
+ ('reqprp', 'Requests for Proposal'), ('rqprln', 'Request for Proposal Lines'), ('prmchg', 'Change Orders'),
+ ('pmcgln', 'Change Order Lines'), ('sbcgln', 'Change Order Subcontract Lines'), ('srvinv', 'Work Orders'),
+ ('srvlin', 'Work Order Lines')),
+v(t, n, f, y, l, c, r, q, lo, hi, e, x) as (values
+ ('tkfprt', 11, 'serinv', 'N', 1, 0, '', 0, 0, 1, 0, 'Serialized'),
+ ('tkfprt', 12, 'stkitm', 'N', 1, 0, '', 0, 0, 1, 0, 'StockItem'),
+ ('reccln', 35, 'catxex', 'N', 1, 0, '', 0, 0, 1, 0, 'GSTExempt'),
+ ('reccln', 36, 'pstexm', 'N', 1, 0, '', 0, 0, 1, 0, 'PSTExempt'),
+ ('pchord', 1, 'recnum', 'N', 10, 0, '', 1, 0, 9999999999, 0, 'RecordNumber'),
+ ('pchord', 2, 'ordnum', 'C', 20, 0, '', 0, 0, 0, 0, 'OrderNumber'),
+ ('pchord', 3, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('pchord', 4, 'vndnum', 'N', 10, 0, 'actpay.recnum', 0, 0, 9999999999, 2, 'VendorNumber'),
+ ('pchord', 5, 'jobnum', 'N', 10, 0, 'actrec.recnum', 0, 0, 9999999999, 2, 'JobNumber'),
+ ('pchord', 6, 'phsnum', 'N', 5, 0, 'jobphs.phsnum', 0, 0, 99999, 2, 'PhaseNumber'),
+ ('pchord', 7, 'status', 'N', 1, 0, '', 0, 0, 6, 0, 'Status'),
+ ('pchord', 8, 'issdat', 'D', 10, 0, '', 0, 0, 0, 0, 'IssueDate'),
+ ('pchord', 9, 'issbch', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'IssueBatch'),
+ ('pchord', 10, 'taxdst', 'N', 4, 0, 'taxdst.recnum', 0, 0, 9999, 0, 'TaxDistrict'),
+ ('pchord', 11, 'rcvdte', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'Received'),
+ ('pchord', 12, 'currnt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'Current'),
+ ('pchord', 13, 'cancel', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'Canceled'),
+ ('pchord', 14, 'pchbal', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'Balance'),
+ ('pchord', 15, 'subttl', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'Subtotal'),
+ ('pchord', 16, 'slstax', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'SalesTax'),
+ ('pchord', 17, 'pchttl', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'Total'),
+ ('pchord', 18, 'gstamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'GST'),
+ ('pchord', 19, 'pstamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'PST'),
+ ('pchord', 20, 'hstamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'HST'),
+ ('pchord', 21, 'expcst', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'ExpectedCost'),
+ ('pcorln', 1, 'recnum', 'N', 10, 0, 'pchord.recnum', 0, 0, 9999999999, 0, 'RecordNumber'),
+ ('pcorln', 2, 'linnum', 'N', 5, 0, '', 0, 0, 99999, 0, 'LineNumber'),
+ ('pcorln', 3, 'prtnum', 'N', 10, 0, 'tkfprt.recnum', 0, 0, 9999999999, 0, 'PartNumber'),
+ ('pcorln', 4, 'prtdsc', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('pcorln', 5, 'linqty', 'N', 12, 4, '', 0, -1e9, 1e9, 0, 'Quantity'),
+ ('pcorln', 6, 'linprc', 'N', 14, 4, '', 0, -1e10, 1e10, 0, 'Price'),
+ ('pcorln', 7, 'extttl', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'ExtendedTotal'),
+ ('pcorln', 8, 'rcvdte', 'N', 12, 4, '', 0, -1e9, 1e9, 0, 'Received'),
+ ('pcorln', 9, 'currnt', 'N', 12, 4, '', 0, -1e9, 1e9, 0, 'Current'),
+ ('pcorln', 10, 'cancel', 'N', 12, 4, '', 0, -1e9, 1e9, 0, 'Canceled'),
+ ('pcorln', 11, 'cstcde', 'N', 10, 3, 'cstcde.recnum', 0, 0, 999999.999, 0, 'CostCode'),
+ ('pcorln', 12, 'csttyp', 'N', 1, 0, 'csttyp.recnum', 0, 0, 9, 0, 'CostType'),
+ ('pcorln', 13, 'lgract', 'N', 7, 0, 'lgract.recnum', 0, 0, 9999999, 0, 'LedgerAccount'),
+ ('pcorln', 14, 'invloc', 'N', 4, 0, '', 0, 0, 9999, 0, 'InventoryLocation'),
+ ('pcorln', 15, 'taxabl', 'Y', 1, 0, '', 0, 0, 0, 0, 'Taxable'),
+ ('pcorln', 16, 'gstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'GSTSubject'),
+ ('pcorln', 17, 'pstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'PSTSubject'),
+ ('pcorln', 18, 'hstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'HSTSubject'),
+ ('subcon', 1, 'recnum', 'N', 10, 0, '', 1, 0, 9999999999, 0, 'RecordNumber'),
+ ('subcon', 2, 'ctcnum', 'C', 20, 0, '', 0, 0, 0, 0, 'ContractNumber'),
+ ('subcon', 3, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('subcon', 4, 'vndnum', 'N', 10, 0, 'actpay.recnum', 0, 0, 9999999999, 0, 'VendorNumber'),
+ ('subcon', 5, 'jobnum', 'N', 10, 0, 'actrec.recnum', 0, 0, 9999999999, 0, 'JobNumber'),
+ ('subcon', 6, 'phsnum', 'N', 5, 0, 'jobphs.phsnum', 0, 0, 99999, 0, 'PhaseNumber'),
+ ('subcon', 7, 'status', 'N', 1, 0, '', 0, 0, 6, 0, 'Status'),
+ ('subcon', 8, 'rtnrte', 'N', 6, 2, '', 0, 0, 100, 0, 'RetentionRate'),
+ ('subcon', 9, 'paysts', 'N', 1, 0, '', 0, 0, 9, 0, 'PayStatus'),
+ ('subcon', 10, 'cntttl', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'OriginalTotal'),
+ ('subcon', 11, 'chgttl', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'ChangesTotal'),
+ ('subcon', 12, 'ctcttl', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'ContractTotal'),
+ ('subcon', 13, 'invttl', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'BilledTotal'),
+ ('subcon', 14, 'balttl', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'RemainingTotal'),
+ ('subcon', 15, 'gstamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'GST'),
+ ('subcon', 16, 'pstamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'PST'),
+ ('subcon', 17, 'hstamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'HST'),
+ ('sbcnln', 1, 'recnum', 'N', 10, 0, 'subcon.recnum', 0, 0, 9999999999, 0, 'RecordNumber'),
+ ('sbcnln', 2, 'linnum', 'N', 5, 0, '', 0, 0, 99999, 0, 'LineNumber'),
+ ('sbcnln', 3, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('sbcnln', 4, 'cstcde', 'N', 10, 3, 'cstcde.recnum', 0, 0, 999999.999, 0, 'CostCode'),
+ ('sbcnln', 5, 'csttyp', 'N', 1, 0, 'csttyp.recnum', 0, 0, 9, 0, 'CostType'),
+ ('sbcnln', 6, 'amount', 'N', 14, 2, '', 0, -1e11, 1e11, 0, 'Amount'),
+ ('sbcnln', 7, 'change', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'Change'),
+ ('sbcnln', 8, 'cntrct', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'Contract'),
+ ('sbcnln', 9, 'billed', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'Billed'),
+ ('sbcnln', 10, 'remain', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'Remaining'),
+ ('sbcnln', 11, 'linref', 'C', 32, 0, '', 0, 0, 0, 1, 'LineReference'),
+ ('sbcnln', 12, 'gstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'GSTSubject'),
+ ('sbcnln', 13, 'pstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'PSTSubject'),
+ ('sbcnln', 14, 'hstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'HSTSubject'),
+ ('reqprp', 1, 'recnum', 'N', 10, 0, '', 1, 0, 9999999999, 0, 'RecordNumber'),
+ ('reqprp', 2, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('reqprp', 3, 'jobnum', 'N', 10, 0, 'actrec.recnum', 0, 0, 9999999999, 0, 'JobNumber'),
+ ('reqprp', 4, 'taxdst', 'N', 4, 0, 'taxdst.recnum', 0, 0, 9999, 0, 'TaxDistrict'),
+ ('reqprp', 5, 'subttl', 'N', 14, 2, '', 0, -1e11, 1e11, 0, 'Subtotal'),
+ ('reqprp', 6, 'slstax', 'N', 14, 2, '', 0, -1e11, 1e11, 0, 'SalesTax'),
+ ('reqprp', 7, 'reqttl', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'Total'),
+ ('rqprln', 1, 'recnum', 'N', 10, 0, 'reqprp.recnum', 0, 0, 9999999999, 0, 'RecordNumber'),
+ ('rqprln', 2, 'linnum', 'N', 5, 0, '', 0, 0, 99999, 0, 'LineNumber'),
+ ('rqprln', 3, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('rqprln', 4, 'linqty', 'N', 12, 4, '', 0, -1e9, 1e9, 0, 'Quantity'),
+ ('rqprln', 5, 'linprc', 'N', 14, 4, '', 0, -1e10, 1e10, 0, 'Price'),
+ ('rqprln', 6, 'extttl', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'ExtendedTotal'),
+ ('rqprln', 7, 'taxabl', 'Y', 1, 0, '', 0, 0, 0, 0, 'Taxable'),
+ ('prmchg', 1, 'recnum', 'N', 10, 0, '', 1, 0, 9999999999, 0, 'RecordNumber'),
+ ('prmchg', 2, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('prmchg', 3, 'jobnum', 'N', 10, 0, 'actrec.recnum', 0, 0, 9999999999, 0, 'JobNumber'),
+ ('prmchg', 4, 'phsnum', 'N', 5, 0, 'jobphs.phsnum', 0, 0, 99999, 0, 'PhaseNumber'),
+ ('prmchg', 5, 'status', 'N', 1, 0, '', 0, 0, 6, 0, 'Status'),
+ ('prmchg', 6, 'aprdte', 'D', 10, 0, '', 0, 0, 0, 0, 'ApprovedDate'),
+ ('prmchg', 7, 'actper', 'N', 2, 0, '', 0, 0, 13, 0, 'AccountingPeriod'),
+ ('prmchg', 8, 'postyr', 'N', 4, 0, '', 0, 0, 9999, 1, 'PostingYear'),
+ ('prmchg', 9, 'estamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'EstimatedAmount'),
+ ('prmchg', 10, 'estovh', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'EstimatedOverhead'),
+ ('prmchg', 11, 'reqamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'RequestedAmount'),
+ ('prmchg', 12, 'reqpft', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'RequestedProfit'),
+ ('prmchg', 13, 'appamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'ApprovedAmount'),
+ ('prmchg', 14, 'cstamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'CostAmount'),
+ ('prmchg', 15, 'ovhamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'OverheadAmount'),
+ ('prmchg', 16, 'pftamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'ProfitAmount'),
+ ('prmchg', 17, 'mrgamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'Margin'),
+ ('pmcgln', 1, 'recnum', 'N', 10, 0, 'prmchg.recnum', 0, 0, 9999999999, 0, 'RecordNumber'),
+ ('pmcgln', 2, 'linnum', 'N', 5, 0, '', 0, 0, 99999, 0, 'LineNumber'),
+ ('pmcgln', 3, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('pmcgln', 4, 'estamt', 'N', 14, 2, '', 0, -1e11, 1e11, 0, 'EstimatedAmount'),
+ ('pmcgln', 5, 'ovhmrk', 'N', 6, 2, '', 0, 0, 999.99, 0, 'Overhead'),
+ ('pmcgln', 6, 'pftmrk', 'N', 6, 2, '', 0, 0, 999.99, 0, 'Profit'),
+ ('pmcgln', 7, 'reqprc', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'RequestedPrice'),
+ ('pmcgln', 8, 'aprprc', 'N', 14, 2, '', 0, -1e11, 1e11, 0, 'ApprovedPrice'),
+ ('sbcgln', 1, 'recnum', 'N', 10, 0, 'prmchg.recnum', 0, 0, 9999999999, 0, 'RecordNumber'),
+ ('sbcgln', 2, 'linnum', 'N', 5, 0, '', 0, 0, 99999, 0, 'LineNumber'),
+ ('sbcgln', 3, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('sbcgln', 4, 'vndnum', 'N', 10, 0, 'actpay.recnum', 0, 0, 9999999999, 0, 'VendorNumber'),
+ ('sbcgln', 5, 'vndctc', 'N', 10, 0, 'subcon.recnum', 0, 0, 9999999999, 0, 'Subcontract'),
+ ('sbcgln', 6, 'ctclin', 'N', 5, 0, '', 0, 0, 99999, 0, 'SubcontractLine'),
+ ('sbcgln', 7, 'cstcde', 'N', 10, 3, 'cstcde.recnum', 0, 0, 999999.999, 0, 'CostCode'),
+ ('sbcgln', 8, 'csttyp', 'N', 1, 0, 'csttyp.recnum', 0, 0, 9, 0, 'CostType'),
+ ('sbcgln', 9, 'bdgprc', 'N', 14, 2, '', 0, -1e11, 1e11, 0, 'Amount'),
+ ('sbcgln', 10, 'ovhmrk', 'N', 6, 2, '', 0, 0, 999.99, 0, 'Overhead'),
+ ('sbcgln', 11, 'chgsts', 'N', 1, 0, '', 0, 0, 9, 0, 'ChangeStatus'),
+ ('sbcgln', 12, 'linref', 'C', 32, 0, '', 0, 0, 0, 1, 'LineReference'),
+ ('srvinv', 1, 'recnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'RecordNumber'),
+ ('srvinv', 2, 'ordnum', 'C', 20, 0, '', 0, 0, 0, 0, 'OrderNumber'),
+ ('srvinv', 3, 'invnum', 'C', 20, 0, '', 0, 0, 0, 0, 'InvoiceNumber'),
+ ('srvinv', 4, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('srvinv', 5, 'clnnum', 'N', 10, 0, 'reccln.recnum', 1, 0, 9999999999, 0, 'ClientNumber'),
+ ('srvinv', 6, 'locnum', 'N', 5, 0, 'srvloc.locnum', 0, 0, 99999, 0, 'LocationNumber'),
+ ('srvinv', 7, 'jobnum', 'N', 10, 0, 'actrec.recnum', 0, 0, 9999999999, 0, 'JobNumber'),
+ ('srvinv', 8, 'status', 'N', 2, 0, '', 0, 0, 10, 0, 'Status'),
+ ('srvinv', 9, 'actper', 'N', 2, 0, '', 0, 0, 13, 0, 'AccountingPeriod'),
+ ('srvinv', 10, 'postyr', 'N', 4, 0, '', 0, 0, 9999, 0, 'PostingYear'),
+ ('srvinv', 11, 'taxdst', 'N', 4, 0, 'taxdst.recnum', 0, 0, 9999, 0, 'TaxDistrict'),
+ ('srvinv', 12, 'exmnum', 'C', 20, 0, '', 0, 0, 0, 0, 'TaxExemptNumber'),
+ ('srvinv', 13, 'state_', 'C', 2, 0, '', 0, 0, 0, 0, 'State'),
+ ('srvinv', 14, 'taxabl', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'Taxable'),
+ ('srvinv', 15, 'nontax', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'NonTaxable'),
+ ('srvinv', 16, 'slstax', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'SalesTax'),
+ ('srvinv', 17, 'invamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'Amount'),
+ ('srvinv', 18, 'invttl', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'Total'),
+ ('srvinv', 19, 'depost', 'N', 14, 2, '', 0, -1e11, 1e11, 0, 'Deposit'),
+ ('srvinv', 20, 'dsctkn', 'N', 14, 2, '', 0, -1e11, 1e11, 0, 'DiscountTaken'),
+ ('srvinv', 21, 'amtpad', 'N', 14, 2, '', 0, -1e11, 1e11, 0, 'AmountPaid'),
+ ('srvinv', 22, 'ttlpad', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'TotalPaid'),
+ ('srvinv', 23, 'invbal', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'Balance'),
+ ('srvinv', 24, 'invnet', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'NetDue'),
+ ('srvinv', 25, 'dscavl', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'DiscountAvailable'),
+ ('srvinv', 26, 'gstrte', 'N', 7, 4, '', 0, 0, 100, 0, 'GSTRate'),
+ ('srvinv', 27, 'pstrte', 'N', 7, 4, '', 0, 0, 100, 0, 'PSTRate'),
+ ('srvinv', 28, 'hstrte', 'N', 7, 4, '', 0, 0, 100, 0, 'HSTRate'),
+ ('srvinv', 29, 'pstcmp', 'N', 1, 0, '', 0, 0, 1, 0, 'PSTCompounded'),
+ ('srvinv', 30, 'gstsbj', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'GSTSubject'),
+ ('srvinv', 31, 'pstsbj', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'PSTSubject'),
+ ('srvinv', 32, 'hstsbj', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'HSTSubject'),
+ ('srvinv', 33, 'gstamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'GST'),
+ ('srvinv', 34, 'pstamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'PST'),
+ ('srvinv', 35, 'hstamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'HST'),
+ ('srvlin', 1, 'recnum', 'N', 10, 0, 'srvinv.recnum', 0, 0, 9999999999, 0, 'RecordNumber'),
+ ('srvlin', 2, 'linnum', 'N', 5, 0, '', 0, 0, 99999, 0, 'LineNumber'),
+ ('srvlin', 3, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('srvlin', 4, 'clnnum', 'N', 10, 0, '', 0, 0, 9999999999, 1, 'ClientNumber'),
+ ('srvlin', 5, 'eqpnum', 'N', 5, 0, 'srveqp.eqpnum', 0, 0, 99999, 0, 'EquipmentNumber'),
+ ('srvlin', 6, 'asmnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'AssemblyNumber'),
+ ('srvlin', 7, 'asmchk', 'C', 1, 0, '', 0, 0, 0, 0, 'KitPart'),
+ ('srvlin', 8, 'prtqty', 'N', 12, 4, '', 0, -1e9, 1e9, 0, 'Quantity'),
+ ('srvlin', 9, 'prtprc', 'N', 14, 4, '', 0, -1e10, 1e10, 0, 'Price'),
+ ('srvlin', 10, 'extqty', 'N', 12, 4, '', 0, -1e9, 1e9, 1, 'ExtendedQuantity'),
+ ('srvlin', 11, 'extprc', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'ExtendedPrice'),
+ ('srvlin', 12, 'slstax', 'Y', 1, 0, '', 0, 0, 0, 0, 'Taxable'),
+ ('srvlin', 13, 'gstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'GSTSubject'),
+ ('srvlin', 14, 'pstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'PSTSubject'),
+ ('srvlin', 15, 'hstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'HSTSubject'),
+ ('srvlin', 16, 'gstamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'GST'),
+ ('srvlin', 17, 'pstamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'PST'),
+ ('srvlin', 18, 'hstamt', 'N', 14, 2, '', 0, -1e11, 1e11, 1, 'HST'))
 insert into fldprp select v.t, dsc, n, f, y, l, c, r, 0, q, lo, hi, e, x, x, 0, 0, 0 from v join d on d.t = v.t;
 
 -- Custom fields: an object's custom fields are columns of its table named <first four letters>_u, one row
