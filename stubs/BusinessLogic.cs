@@ -1,11 +1,13 @@
 // Stand-in for the unavailable Sage.VELNENIX.BusinessLogic library (GL posting and checks, ledger setup, periods, job
 // budget warnings, inventory, Canadian sales tax, vendor certificates, purchase order rules and their enums); Date and
 // RegistryIO are in BusinessLogicUtilities.cs. Only what 001_SageVELNENIXAPI calls; posting periods come from the company
-// table lgrprd, the ledger setup from the company tables lgrset and lgrded; the rest of the work that needs the company
-// database is not written yet and throws NotImplementedException.
+// table lgrprd, the ledger setup from the company tables lgrset and lgrded, ledger transactions go to lgrtrn and lgtnln
+// (see the schema); the rest of the work that needs the company database is not written yet and throws
+// NotImplementedException.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using Sage.S100C.SQL;
 using Sage.VELNENIX.DataAccess;
 using Sage.VELNENIX.DateUtilities;
@@ -17,10 +19,11 @@ namespace Sage.VELNENIX.BusinessLogic
   {
   }
 
+  // the numbers of these accounts in the ledger setup (lgrded)
   public enum GLDistribution
   {
-    JobCostInventory,
-    WorkersCompensationAccount
+    JobCostInventory = 3,
+    WorkersCompensationAccount = 9
   }
 
   public enum InvoiceMethod
@@ -73,54 +76,147 @@ namespace Sage.VELNENIX.BusinessLogic
       GST
     }
 
+    // Applies the credit rec to the invoice refRec of the same table: the invoice takes the credit's balance off its
+    // own, the credit is left with none, and each gets a payment row in pmtTable.
     public static bool ApplyInvoice(Transaction transaction, string a, string b, decimal c, decimal d, int e, int f)
     {
-      throw new NotImplementedException();
+      string[] credit = (MiddleMan.GetField(transaction, a, "invbal,invnum,invdte", c.ToString(CultureInfo.InvariantCulture), "recnum") + "\t\t").Split('\t');
+      if (credit[1].Length == 0 || !MiddleMan.RecordExists(transaction, a, d.ToString(CultureInfo.InvariantCulture), "recnum"))
+      {
+        return false;
+      }
+      decimal amount = MiddleMan.Number(credit[0]);
+      string user = DatabaseConnection.singleton.UserName;
+      Pay(transaction, a, b, d, -amount, 0, credit[1], credit[2], e, f, 0, user);
+      Pay(transaction, a, b, c, amount, 0, credit[1], credit[2], e, f, 0, user);
+      return true;
     }
 
+    // Records a payment of an invoice in the payment table and takes it, with the discount, off the invoice's balance;
+    // an invoice left with no balance is paid (status 4).
+    internal static void Pay(Transaction transaction, string invoices, string payments, decimal invoice, decimal amount, decimal discount, string reference, string date, int per, int yr, decimal lgrRec, string user)
+    {
+      string guid;
+      MiddleMan.AddNewParentRecord(transaction, payments, new List<RecordDataInfo> { new RecordDataInfo("invrec", invoice.ToString(CultureInfo.InvariantCulture)), new RecordDataInfo("chknum", reference), new RecordDataInfo("trndte", date), new RecordDataInfo("amount", amount.ToString(CultureInfo.InvariantCulture)), new RecordDataInfo("dsctkn", discount.ToString(CultureInfo.InvariantCulture)), new RecordDataInfo("actper", per.ToString()), new RecordDataInfo("postyr", yr.ToString()), new RecordDataInfo("lgrrec", lgrRec.ToString(CultureInfo.InvariantCulture)), new RecordDataInfo("usrnme", user), new RecordDataInfo("entdte", MBDate.CurDte()) }, out guid);
+      transaction.Connection.Execute("update " + invoices + " set amtpad = ifnull(amtpad, 0) + @p0, dsctkn = ifnull(dsctkn, 0) + @p1, ttlpad = ifnull(ttlpad, 0) + @p0 + @p1, invbal = ifnull(invbal, 0) - @p0 - @p1, invnet = ifnull(invbal, 0) - @p0 - @p1 - ifnull(retain, 0), status = case when ifnull(invbal, 0) - @p0 - @p1 = 0 then 4 else status end where recnum = @p2", amount, discount, invoice);
+    }
+
+    // Adds lines to a ledger transaction, one per "description\taccount\tsubaccount\tdebit\tcredit[\ttax id]" row
+    // ending in \r; rows without an account or an amount are left out.
     public static void Dbs_Lgr_Grd(Transaction transaction, string guid, string drs, decimal lgr, int per, int yr, decimal[] lgrDed)
     {
-      throw new NotImplementedException();
+      int line = (int)MiddleMan.Number(MiddleMan.GetField(transaction, "lgtnln", "count(*)", lgr.ToString(CultureInfo.InvariantCulture), "recnum"));
+      foreach (string row in drs.Split('\r'))
+      {
+        string[] v = (row + "\t\t\t\t\t").Split('\t');
+        if (MiddleMan.Number(v[1]) != 0 || MiddleMan.Number(v[3]) != 0 || MiddleMan.Number(v[4]) != 0)
+        {
+          line++;
+          MiddleMan.AddNewChildRecord(transaction, "lgtnln", new List<RecordDataInfo> { new RecordDataInfo("_idref", guid), new RecordDataInfo("recnum", lgr.ToString(CultureInfo.InvariantCulture)), new RecordDataInfo("linnum", line.ToString()), new RecordDataInfo("dscrpt", v[0]), new RecordDataInfo("lgract", v[1]), new RecordDataInfo("subact", v[2]), new RecordDataInfo("dbtamt", v[3]), new RecordDataInfo("crdamt", v[4]), new RecordDataInfo("usrdf1", v[5]) });
+        }
+      }
     }
 
+    // Writes a ledger transaction header from "field\tvalue\t" pairs; its ledger record number (rec) is its record
+    // number, which it returns.
     public static decimal Dbs_Lgr_Rcd(Transaction transaction, string head, ref decimal rec, out string guid)
     {
-      throw new NotImplementedException();
+      string[] items = head.Split('\t');
+      List<RecordDataInfo> data = new List<RecordDataInfo>();
+      for (int i = 0; i + 1 < items.Length; i += 2)
+      {
+        data.Add(new RecordDataInfo(items[i], items[i + 1]));
+      }
+      rec = MiddleMan.Number(MiddleMan.GetNextField(transaction.Connection, "lgrtrn", "recnum"));
+      data.Add(new RecordDataInfo("recnum", rec.ToString(CultureInfo.InvariantCulture)));
+      data.Add(new RecordDataInfo("lgrrec", rec.ToString(CultureInfo.InvariantCulture)));
+      return MiddleMan.AddNewParentRecord(transaction, "lgrtrn", data, out guid);
     }
 
+    // The company's inventory method (lgrset.invmth, 0 when the ledger keeps no inventory) and the account that takes
+    // the difference when returned parts are valued at their cost (lgrset.invoff).
     public static int Lgr_Inv_Method(Connection connection, ref string offsetAcct)
     {
-      throw new NotImplementedException();
+      string[] setup = (MiddleMan.GetField(connection, "lgrset", "invmth,invoff", "", "") + "\t").Split('\t');
+      offsetAcct = MiddleMan.Number(setup[1]) == 0 ? "" : MiddleMan.Number(setup[1]).ToString(CultureInfo.InvariantCulture);
+      return (int)MiddleMan.Number(setup[0]);
     }
 
+    // 0 when a line may post to the account and subaccount: the account is in the chart of accounts and active, and a
+    // subaccount of it is given (and exists) exactly when the account has subaccounts. Otherwise 1 and the message.
     public static int Lgr_Vfy_Act(Connection connection, decimal[] lgrDed, int src, decimal act, decimal sub, int line, bool b, out string msg)
     {
-      throw new NotImplementedException();
+      string row = MiddleMan.GetField(connection, "lgract", "subact,inactv", act.ToString(CultureInfo.InvariantCulture), "recnum");
+      string[] account = (row + "\t").Split('\t');
+      Dictionary<string, string> subaccount = new Dictionary<string, string> { { "ctract", act.ToString(CultureInfo.InvariantCulture) }, { "recnum", sub.ToString(CultureInfo.InvariantCulture) } };
+      msg = row.Length == 0 ? "is not in the chart of accounts"
+        : account[1].StartsWith("Y") ? "is inactive"
+        : MiddleMan.Number(account[0]) != 0 && sub == 0 ? "needs a subaccount"
+        : MiddleMan.Number(account[0]) == 0 && sub != 0 ? "has no subaccounts"
+        : sub != 0 && !MiddleMan.RecordExists(connection, "lgrsub", subaccount) ? "has no subaccount " + sub.ToString(CultureInfo.InvariantCulture) : "";
+      msg = msg.Length == 0 ? "" : "Ledger account " + act.ToString(CultureInfo.InvariantCulture) + " on line " + line + " " + msg + ".";
+      return msg.Length == 0 ? 0 : 1;
     }
 
+    // A part's serial number may appear once on a document; list keeps the ones seen.
     public static bool Lgr_Vfy_Is_Unique_Serial_Number(bool b, out string err, int line, decimal part, string serial, ref List<string> list)
     {
-      throw new NotImplementedException();
+      string key = part.ToString(CultureInfo.InvariantCulture) + "\t" + serial.Trim().ToUpperInvariant();
+      err = list.Contains(key) ? "Serial number " + serial + " of part " + part.ToString(CultureInfo.InvariantCulture) + " on line " + line + " is already on this document." : "";
+      if (err.Length == 0)
+      {
+        list.Add(key);
+      }
+      return err.Length == 0;
     }
 
+    // Checks a line's part (it must be in tkfprt); with an inventory method, a line on the inventory account (lgrDed[3])
+    // adds "part\tlocation\tquantity\tprice\tserial" to the inventory grid igd and is valued at quantity x price.
     public static int Lgr_Vfy_Prt(Connection connection, bool b, decimal[] lgrDed, int src, int i, decimal part, decimal act, decimal invLoc, decimal retLoc, ref decimal qty, ref string serial, ref string igd, int line, decimal ext, ref decimal jobCost, ref decimal cost, ref decimal amt, bool b2, decimal[] a1, decimal[] a2, decimal[] a3, int i2, ref decimal r1, ref decimal r2, out string msg)
     {
-      throw new NotImplementedException();
+      msg = "";
+      if (part == 0)
+      {
+        return 0;
+      }
+      if (!MiddleMan.RecordExists(connection, "tkfprt", part.ToString(CultureInfo.InvariantCulture), "recnum"))
+      {
+        msg = "Part " + part.ToString(CultureInfo.InvariantCulture) + " on line " + line + " does not exist.";
+        return 1;
+      }
+      if (i2 != 0 && act == lgrDed[3])
+      {
+        igd += part.ToString(CultureInfo.InvariantCulture) + "\t" + (qty < 0 ? invLoc : retLoc).ToString(CultureInfo.InvariantCulture) + "\t" + qty.ToString(CultureInfo.InvariantCulture) + "\t" + ext.ToString(CultureInfo.InvariantCulture) + "\t" + serial + "\r";
+        jobCost = Math.Round(qty * ext, 2);
+        r1 += jobCost;
+      }
+      return 0;
     }
 
+    // Adds an A/P invoice to its vendor's activity of the current fiscal year (actpay.ytdact) or of the year before
+    // (actpay.lstact).
     public static void Upd_Vnd_Act(Transaction transaction, decimal vendor, decimal amt, int yr)
     {
-      throw new NotImplementedException();
+      int year = MBDate.GetYearValue(MiddleMan.GetField(transaction, "lgrset", "fscyrd", "", ""));
+      string column = yr == year ? "ytdact" : yr == year - 1 ? "lstact" : "";
+      if (column.Length > 0)
+      {
+        transaction.Connection.Execute("update actpay set " + column + " = ifnull(" + column + ", 0) + @p0 where recnum = @p1", amt, vendor);
+      }
     }
 
+    // A province's PST or GST account (ca_tax) must be set and in the chart of accounts.
     public static bool VerifyCanadaSalesTaxPostingAccount(Connection connection, string state, decimal acct, CanadaSalesTaxPostingAccountType type, bool a, bool b, out string msg)
     {
-      throw new NotImplementedException();
+      return VerifyPostingAccount(connection, acct, 0, type + " account of " + state, type + " collected", b, out msg);
     }
 
+    // A ledger setup account must be set and in the chart of accounts; a is the account's name, b what it takes.
     public static bool VerifyPostingAccount(Connection connection, decimal acct, int sub, string a, string b, bool c, out string msg)
     {
-      throw new NotImplementedException();
+      msg = acct == 0 ? "The " + a + " posting account for the " + b + " is not set."
+        : !MiddleMan.RecordExists(connection, "lgract", acct.ToString(CultureInfo.InvariantCulture), "recnum") ? "Posting account " + acct.ToString(CultureInfo.InvariantCulture) + " (" + a + ") is not in the chart of accounts." : "";
+      return msg.Length == 0;
     }
   }
 
@@ -147,25 +243,44 @@ namespace Sage.VELNENIX.BusinessLogic
     }
   }
 
+  // The ledger keeps no inventory quantities here: parts are only moved when the company has an inventory method
+  // (lgrset.invmth) and a line posts a part to the inventory account, and that movement is not written.
   public static class InventoryProcessor
   {
     public struct InvPartQtyTotal
     {
+      public decimal Part;
+      public double Quantity;
     }
 
+    // Adds a quantity to the part's total (totals[0] is not used); b tells that there is a total to check.
     public static void Consolidate_Part_Qty(decimal part, double qty, ref bool b, ref InvPartQtyTotal[] totals)
     {
-      throw new NotImplementedException();
+      int i = Array.FindIndex(totals, 1, t => t.Part == part);
+      if (i < 0)
+      {
+        Array.Resize(ref totals, totals.Length + 1);
+        i = totals.Length - 1;
+        totals[i].Part = part;
+      }
+      totals[i].Quantity += qty;
+      b = true;
     }
 
     public static void Inv_Hst(Transaction transaction, string igd, decimal rec, decimal lgr, int src, string inv, string dte, int per, int yr)
     {
-      throw new NotImplementedException();
+      if (igd.Length > 0)
+      {
+        throw new NotImplementedException();
+      }
     }
 
     public static void Mov_Inv(Transaction transaction, bool b, int src, decimal lgr, string igd, string dte, int per)
     {
-      throw new NotImplementedException();
+      if (igd.Length > 0)
+      {
+        throw new NotImplementedException();
+      }
     }
 
     public static bool Vfy_Total_Qty(Connection connection, bool b, InvPartQtyTotal[] totals, bool b2, out string msg)
@@ -268,44 +383,114 @@ namespace Sage.VELNENIX.BusinessLogic
     }
   }
 
+  // Use tax of A/P invoices: payable to lgrded 12 (by district when that account has subaccounts), expense to lgrded
+  // 14, or when it is not set spread over the debit lines of the invoice's ledger transaction. A company that requires
+  // use tax expense accounts (lgrset.requtx) must set 14.
   public static class Ledger
   {
+    // Whether the payment's period and year come before those of the invoice (recnum inv of table); a tells the
+    // invoice's period, b the payment's, as period/year.
     public static bool IsPaymentPeriodBeforeInvoicePeriod(Connection connection, decimal inv, string table, int per, int yr, out string a, out string b)
     {
-      throw new NotImplementedException();
+      string[] posted = (MiddleMan.GetField(connection, table, "actper,postyr", inv.ToString(CultureInfo.InvariantCulture), "recnum") + "\t").Split('\t');
+      int period = (int)MiddleMan.Number(posted[0]);
+      int year = (int)MiddleMan.Number(posted[1]);
+      a = period + "/" + year;
+      b = per + "/" + yr;
+      return yr < year || (yr == year && per < period);
     }
 
+    // Posts the use tax of an A/P invoice (useTax on base, district dst) to its ledger transaction lgrRec.
     public static bool PostedUseTax(Transaction transaction, decimal lgrRec, decimal lgr, string guid, int per, int yr, decimal a, decimal b, int dst, out string err)
     {
-      throw new NotImplementedException();
+      err = "";
+      if (b == 0)
+      {
+        return true;
+      }
+      decimal[] lgrDed = Setup(transaction.Connection);
+      if (lgrDed[12] == 0 || !MiddleMan.RecordExists(transaction, "lgract", lgrDed[12].ToString(CultureInfo.InvariantCulture), "recnum"))
+      {
+        err = "The use tax payable account (" + lgrDed[12].ToString(CultureInfo.InvariantCulture) + ") is not in the chart of accounts.";
+        return false;
+      }
+      string fieldList;
+      List<string> debits = lgrDed[14] != 0 ? new List<string> { lgrDed[14].ToString(CultureInfo.InvariantCulture) + "\t\t" + a.ToString(CultureInfo.InvariantCulture) } : transaction.Connection.Query("select lgract, subact, dbtamt from lgtnln where recnum = @p0 and dbtamt > 0 order by linnum", out fieldList, lgrRec).GetFieldData();
+      string grid = "";
+      decimal left = b;
+      for (int i = 0; i < debits.Count; i++)
+      {
+        string[] v = debits[i].Split('\t');
+        decimal part = i == debits.Count - 1 || a == 0 ? left : Math.Round(b * MiddleMan.Number(v[2]) / a, 2);
+        left -= part;
+        grid += "Use Tax\t" + v[0] + "\t" + v[1] + "\t" + part.ToString(CultureInfo.InvariantCulture) + "\t\r";
+      }
+      bool byDistrict = MiddleMan.Number(MiddleMan.GetField(transaction, "lgract", "subact", lgrDed[12].ToString(CultureInfo.InvariantCulture), "recnum")) != 0;
+      grid += "Use Tax Payable\t" + lgrDed[12].ToString(CultureInfo.InvariantCulture) + "\t" + (byDistrict ? dst.ToString() : "") + "\t\t" + b.ToString(CultureInfo.InvariantCulture) + "\r";
+      GL.Dbs_Lgr_Grd(transaction, guid, grid, lgrRec, per, yr, lgrDed);
+      return true;
     }
 
+    // Spreads the use tax a over the job cost b, subcontract job cost c, other expense d and equipment cost e in
+    // proportion: o1 job cost, o2 other expense, o3 subcontract job cost, o4 equipment cost.
     public static void SpreadUseTaxExpensePosting(decimal a, decimal b, decimal c, decimal d, decimal e, out decimal o1, out decimal o2, out decimal o3, out decimal o4)
     {
-      throw new NotImplementedException();
+      decimal total = Math.Abs(b) + Math.Abs(c) + Math.Abs(d) + Math.Abs(e);
+      o1 = total == 0 ? 0 : Math.Round(a * Math.Abs(b) / total, 2);
+      o3 = total == 0 ? 0 : Math.Round(a * Math.Abs(c) / total, 2);
+      o4 = total == 0 ? 0 : Math.Round(a * Math.Abs(e) / total, 2);
+      o2 = a - o1 - o3 - o4;
     }
 
+    // The use tax payable account, and the expense account when the use tax is spread over kinds of cost (a-d), must be
+    // set (else o) and in the chart of accounts.
     public static bool VerifiedUseTaxPostingAccounts(Transaction transaction, decimal a, decimal b, decimal c, decimal d, out bool o, out string msg)
     {
-      throw new NotImplementedException();
+      decimal[] lgrDed = Setup(transaction.Connection);
+      int[] needed = new[] { 12, a != 0 || b != 0 || c != 0 || d != 0 ? 14 : 12 };
+      int missing = needed.FirstOrDefault(n => lgrDed[n] == 0);
+      int unknown = needed.FirstOrDefault(n => !MiddleMan.RecordExists(transaction, "lgract", lgrDed[n].ToString(CultureInfo.InvariantCulture), "recnum"));
+      o = missing != 0;
+      msg = o ? "Use tax posting account " + missing + " is not set in the ledger setup." : unknown != 0 ? "Use tax posting account " + lgrDed[unknown].ToString(CultureInfo.InvariantCulture) + " is not in the chart of accounts." : "";
+      return msg.Length == 0;
+    }
+
+    internal static decimal[] Setup(Connection connection)
+    {
+      decimal[] lgrDed = new decimal[26];
+      string fscYrd = "";
+      int cmpPer = 0, vfyPrd = 0, avgHrl = 0, req = 0;
+      LedgerSetup.GetLedgerSetUp(connection, ref lgrDed, ref fscYrd, ref cmpPer, ref vfyPrd, ref avgHrl, ref req);
+      return lgrDed;
     }
   }
 
+  // The ledger setup of the company open now.
   public static class LedgerProps
   {
     public static decimal[] LgrDed
     {
-      get { throw new NotImplementedException(); }
+      get { return Read(c => Ledger.Setup(c)); }
     }
 
+    // 1 when a line on a direct expense account must name a cost type (lgrset.reqcst)
     public static int RequireCostTypeOnExpenseAccount
     {
-      get { throw new NotImplementedException(); }
+      get { return Read(c => (int)MiddleMan.Number(MiddleMan.GetField(c, "lgrset", "reqcst", "", ""))); }
     }
 
+    // 1 when a posting period given with a document is checked against the document's date (lgrset.vfyprd)
     public static int VerifyPeriod
     {
-      get { throw new NotImplementedException(); }
+      get { return Read(c => (int)MiddleMan.Number(MiddleMan.GetField(c, "lgrset", "vfyprd", "", ""))); }
+    }
+
+    private static T Read<T>(Func<Connection, T> read)
+    {
+      using (Connection connection = DatabaseConnection.singleton.Database.CreateConnection())
+      {
+        return read(connection);
+      }
     }
   }
 
@@ -341,9 +526,12 @@ namespace Sage.VELNENIX.BusinessLogic
 
   public static class PeriodHelper
   {
+    // The month and year a posting period starts in, as MM/yyyy; "" for a period the company does not have.
     public static string GetCalendarMonthAndYearForPeriod(Connection connection, int yr, int per)
     {
-      throw new NotImplementedException();
+      string fieldList;
+      List<string> rows = connection.Query("select begdte from lgrprd where postyr = @p0 and actper = @p1", out fieldList, yr, per).GetFieldData();
+      return rows.Count == 0 || !MBDate.MbIsDate(rows[0]) ? "" : MBDate.Parse(rows[0]).ToString("MM/yyyy", CultureInfo.InvariantCulture);
     }
 
     // The posting period and fiscal year (table lgrprd) whose dates hold the date; -1 and -1 when none does.
@@ -356,14 +544,18 @@ namespace Sage.VELNENIX.BusinessLogic
       yr = int.Parse(found[1]);
     }
 
+    // A period is locked when it ends on or before the ledger's lock date (lgrset.lckdte).
     public static bool Is_Period_Locked(Connection connection, int per, int yr)
     {
-      throw new NotImplementedException();
+      string fieldList;
+      return connection.Query("select 1 from lgrprd, lgrset where postyr = @p0 and actper = @p1 and enddte <= lckdte", out fieldList, yr, per).Count() > 0;
     }
 
+    // A fiscal year is available when the company has its posting periods.
     public static bool IsFiscalYearAvailable(Connection connection, int yr, bool b = false)
     {
-      throw new NotImplementedException();
+      string fieldList;
+      return connection.Query("select 1 from lgrprd where postyr = @p0", out fieldList, yr).Count() > 0;
     }
   }
 
@@ -397,9 +589,18 @@ namespace Sage.VELNENIX.BusinessLogic
 
   public static class VendorCertificates
   {
+    // One line per certificate of the vendor (table vndcrt, for any job or for this one) that has expired: every such
+    // certificate with all, else those that stop payment with stopPay.
     public static string GetMessageForExpiredVendorCertificates(Connection connection, decimal vendor, decimal job, bool all, bool stopPay)
     {
-      throw new NotImplementedException();
+      string fieldList;
+      string message = "";
+      foreach (string row in connection.Query("select dscrpt, expdte from vndcrt where recnum = @p0 and ifnull(jobnum, 0) in (0, @p1) and expdte < @p2 and (@p3 or (@p4 and stppay = 1)) order by expdte", out fieldList, vendor, job, DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), all, stopPay).GetFieldData())
+      {
+        string[] v = row.Split('\t');
+        message += "This vendor's certificate " + v[0] + " expired on " + v[1] + ".\r\n";
+      }
+      return message;
     }
   }
 }
