@@ -21,7 +21,7 @@ public class MasterRecordRuleTests
             api.Execute(@"insert into reccln (_idnum, recnum, clnnme, inactv) values ('00000000-0000-0000-0000-000000000801', 801, 'Active', 'N'), ('00000000-0000-0000-0000-000000000802', 802, 'Gone', 'Y');
                 insert into actrec (_idnum, recnum, jobnme, usrlst) values ('00000000-0000-0000-0000-000000000801', 801, 'Others', ''), ('00000000-0000-0000-0000-000000000802', 802, 'Clerks', '|CLERK|');
                 insert into srvloc values ('00000000-0000-0000-0000-000000000825', '00000000-0000-0000-0000-000000000802', 802, 5, 'Yard', '', '');
-                insert into jobphs values ('00000000-0000-0000-0000-000000000811', '00000000-0000-0000-0000-000000000801', 801, 1, 'Sitework');
+                insert into jobphs (_idnum, _idref, recnum, phsnum, phsnme) values ('00000000-0000-0000-0000-000000000811', '00000000-0000-0000-0000-000000000801', 801, 1, 'Sitework');
                 insert or ignore into jobsts values ('00000000-0000-0000-0000-000000000017', 17, 'Punch list', 4);
                 insert into reserv values ('eqpmnt.recnum', '877');
                 insert into lgract (_idnum, recnum, lngnme, lckedt) values ('00000000-0000-0000-0000-000000008010', 8010, 'Closed', 1);

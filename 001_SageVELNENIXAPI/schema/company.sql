@@ -289,7 +289,7 @@ insert into fldprp values
 -- posted them. Attachments: atchmt names the table and record, attdtl the file. A/R invoices acrinv with lines arivln
 -- and sales tax detail artxdt; A/R receipts and applied credits acrpmt (the CashReceipt object). A/P invoices acpinv
 -- with lines apivln and secondary payees scdpay; A/P payments and applied credits acppmt; payments apipay with the
--- invoices they pay apipyl. ca_tax: each province's PST and GST accounts. vndcrt: vendor certificates (stppay = 1
+-- invoices they pay apipyl. vndcrt: vendor certificates (stppay = 1
 -- stops payment once expired). Posting periods ending on or before lgrset.lckdte are locked. lgrded numbers the ledger setup accounts:
 -- 1 A/R, 3 inventory, 6 A/P, 8 sales tax, 9 workers compensation deduction, 11 discounts taken, 12 use tax payable,
 -- 13-16 use tax expense for job cost, other expense, subcontract job cost and equipment cost.
@@ -309,7 +309,6 @@ create table scdpay (_idnum text, _idref text references acpinv (_idnum) on dele
 create table acppmt (_idnum text unique, recnum numeric, invrec numeric, chknum text, trndte date, dscrpt text, amount numeric, dsctkn numeric, actper numeric, postyr numeric, lgrrec numeric, usrnme text, entdte date);
 create table apipay (_idnum text unique, recnum numeric, vndnum numeric, trnnum text, trndte date, dscrpt text, paymth numeric, actnum numeric, subact numeric, depdte date, actper numeric, postyr numeric, payee1 text, addrs1 text, addrs2 text, ctynme text, state_ text, zipcde text, lgrrec numeric, wrnnte text, usrnme text, entdte date);
 create table apipyl (_idnum text, _idref text references apipay (_idnum) on delete cascade, recnum numeric, linnum numeric, invrec numeric, amount numeric, dsctkn numeric);
-create table ca_tax (prvabr text, ptclac numeric, gtclac numeric);
 create table vndcrt (recnum numeric, dscrpt text, jobnum numeric, expdte date, stppay numeric);
 alter table lgrset add column lckdte date;
 alter table lgrset add column reqcst numeric;
@@ -613,6 +612,227 @@ insert into fldprp values
  ('apipyl', 'A/P Payment Lines', 3, 'invrec', 'N', 10, 0, 'acpinv.recnum', 0, 1, 0, 9999999999, 0, 'InvoiceRecordNumber', 'InvoiceRecordNumber', 0, 0, 0),
  ('apipyl', 'A/P Payment Lines', 4, 'amount', 'N', 14, 2, '', 0, 0, -99999999999.99, 99999999999.99, 0, 'Amount', 'Amount', 0, 0, 0),
  ('apipyl', 'A/P Payment Lines', 5, 'dsctkn', 'N', 14, 2, '', 0, 0, -99999999999.99, 99999999999.99, 0, 'DiscountTaken', 'DiscountTaken', 0, 0, 0);
+
+-- Commitments and service
+-- PurchaseOrder: pchord with its lines pcorln (rcvdte, currnt and cancel are quantities on a line, amounts on the order).
+-- Subcontract: subcon with its lines sbcnln; a line's change sums the approved change-order lines (sbcgln) tied to it by
+-- linref, billed the A/P invoice lines. RequestForProposal: reqprp with its lines rqprln. ChangeOrder: prmchg with its
+-- prime lines pmcgln and its subcontract lines sbcgln (status 1 approved; chgsts 1 changes the subcontract line vndctc,
+-- ctclin). WorkOrder: srvinv with its lines srvlin (a line with asmnum leads a kit; asmchk L multiplies a line by the
+-- kit's quantity, R by the line before).
+-- Canadian sales tax rates of a province (ca_tax; pstcmp = 1: PST on the amount plus GST, qstpad = 1: the PST is paid
+-- back, so no cost); over-budget settings (bdgwrn) per transaction type (the JobWarnings.TransactionType name) and
+-- vendor (0 = all): msgtyp 0 none, 1 warning, 2 error; toltyp 1 any overage, 2 amount, 3 percent, 4 the lesser of the
+-- percent and tolmax. Parts, budgets, job costs and A/P invoices belong to other objects: here only with the fields
+-- these read, where their own tables are not made first.
+create table pchord (_idnum text unique, recnum numeric, ordnum text, dscrpt text, vndnum numeric, jobnum numeric, phsnum numeric, status numeric, issdat date, issbch numeric, taxdst numeric, rcvdte numeric, currnt numeric, cancel numeric, pchbal numeric, subttl numeric, slstax numeric, pchttl numeric, gstamt numeric, pstamt numeric, hstamt numeric, expcst numeric);
+create table pcorln (_idnum text, _idref text references pchord (_idnum) on delete cascade, recnum numeric, linnum numeric, prtnum numeric, prtdsc text, linqty numeric, linprc numeric, extttl numeric, rcvdte numeric, currnt numeric, cancel numeric, cstcde numeric, csttyp numeric, lgract numeric, invloc numeric, taxabl text, gstsbj text, pstsbj text, hstsbj text);
+create table subcon (_idnum text unique, recnum numeric, ctcnum text, dscrpt text, vndnum numeric, jobnum numeric, phsnum numeric, status numeric, cntttl numeric, chgttl numeric, ctcttl numeric, invttl numeric, balttl numeric, gstamt numeric, pstamt numeric, hstamt numeric);
+create table sbcnln (_idnum text, _idref text references subcon (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, cstcde numeric, csttyp numeric, amount numeric, change numeric, cntrct numeric, billed numeric, remain numeric, linref text, gstsbj text, pstsbj text, hstsbj text);
+create table reqprp (_idnum text unique, recnum numeric, dscrpt text, jobnum numeric, taxdst numeric, subttl numeric, slstax numeric, reqttl numeric);
+create table rqprln (_idnum text, _idref text references reqprp (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, linqty numeric, linprc numeric, extttl numeric, taxabl text);
+create table prmchg (_idnum text unique, recnum numeric, dscrpt text, jobnum numeric, phsnum numeric, status numeric, aprdte date, actper numeric, postyr numeric, estamt numeric, estovh numeric, reqamt numeric, reqpft numeric, appamt numeric, cstamt numeric, ovhamt numeric, pftamt numeric, mrgamt numeric);
+create table pmcgln (_idnum text, _idref text references prmchg (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, estamt numeric, ovhmrk numeric, pftmrk numeric, reqprc numeric, aprprc numeric);
+create table sbcgln (_idnum text, _idref text references prmchg (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, vndnum numeric, vndctc numeric, ctclin numeric, cstcde numeric, csttyp numeric, bdgprc numeric, ovhmrk numeric, chgsts numeric, linref text);
+create table srvinv (_idnum text unique, recnum numeric, ordnum text, invnum text, dscrpt text, clnnum numeric, locnum numeric, jobnum numeric, status numeric, actper numeric, postyr numeric, taxdst numeric, exmnum text, state_ text, taxabl numeric, nontax numeric, slstax numeric, invamt numeric, invttl numeric, depost numeric, dsctkn numeric, amtpad numeric, ttlpad numeric, invbal numeric, invnet numeric, dscavl numeric, gstrte numeric, pstrte numeric, hstrte numeric, pstcmp numeric, gstsbj numeric, pstsbj numeric, hstsbj numeric, gstamt numeric, pstamt numeric, hstamt numeric);
+create table srvlin (_idnum text, _idref text references srvinv (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, clnnum numeric, eqpnum numeric, asmnum numeric, asmchk text, prtqty numeric, prtprc numeric, extqty numeric, extprc numeric, slstax text, gstsbj text, pstsbj text, hstsbj text, gstamt numeric, pstamt numeric, hstamt numeric);
+create table ca_tax (prvabr text, gstrte numeric, pstrte numeric, hstrte numeric, pstcmp numeric, qstpad numeric, ptclac numeric, gtclac numeric);
+create table bdgwrn (trntyp text, vndnum numeric, msgtyp numeric, toltyp numeric, tolamt numeric, tolpct numeric, tolmax numeric);
+create table if not exists tkfprt (recnum numeric, serinv numeric, stkitm numeric);
+create table if not exists bdglin (recnum numeric, phsnum numeric, cstcde numeric, matbdg numeric, labbdg numeric, eqpbdg numeric, subbdg numeric, othbdg numeric, usrcs6 numeric, usrcs7 numeric, usrcs8 numeric, usrcs9 numeric);
+create table if not exists jobcst (jobnum numeric, phsnum numeric, cstcde numeric, csttyp numeric, cstamt numeric, status numeric);
+create table if not exists acpinv (recnum numeric, pchord text, invtyp numeric, status numeric);
+create table if not exists apivln (recnum numeric, linref text, extttl numeric);
+insert into objlib values
+ ('PurchaseOrder', 'pchord', '', 'Y', 'Y', 'Y', 'Y', 6, 6, 0),
+ ('PurchaseOrderLine', 'pcorln', 'PurchaseOrder', 'Y', 'Y', 'Y', 'Y', 6, 6, 0),
+ ('Subcontract', 'subcon', '', 'Y', 'Y', 'Y', 'Y', 6, 7, 0),
+ ('SubcontractLine', 'sbcnln', 'Subcontract', 'Y', 'Y', 'Y', 'Y', 6, 7, 0),
+ ('RequestForProposal', 'reqprp', '', 'Y', 'Y', 'Y', 'Y', 6, 8, 0),
+ ('RequestForProposalLine', 'rqprln', 'RequestForProposal', 'Y', 'Y', 'Y', 'Y', 6, 8, 0),
+ ('ChangeOrder', 'prmchg', '', 'Y', 'Y', 'Y', 'Y', 6, 4, 0),
+ ('ChangeOrderLine', 'pmcgln', 'ChangeOrder', 'Y', 'Y', 'Y', 'Y', 6, 4, 0),
+ ('ChangeOrderSubcontractLine', 'sbcgln', 'ChangeOrder', 'Y', 'Y', 'Y', 'Y', 6, 4, 0),
+ ('WorkOrder', 'srvinv', '', 'Y', 'Y', 'Y', 'Y', 11, 2, 0),
+ ('WorkOrderLine', 'srvlin', 'WorkOrder', 'Y', 'Y', 'Y', 'Y', 11, 2, 0);
+insert into objkey values
+ ('pchord', 'recnum', 1, 1), ('pcorln', 'recnum', 1, 0), ('pcorln', 'linnum', 2, 1), ('subcon', 'recnum', 1, 1), ('sbcnln', 'recnum', 1, 0), ('sbcnln', 'linnum', 2, 1),
+ ('reqprp', 'recnum', 1, 1), ('rqprln', 'recnum', 1, 0), ('rqprln', 'linnum', 2, 1), ('prmchg', 'recnum', 1, 1), ('pmcgln', 'recnum', 1, 0), ('pmcgln', 'linnum', 2, 1),
+ ('sbcgln', 'recnum', 1, 0), ('sbcgln', 'linnum', 2, 1), ('srvinv', 'recnum', 1, 1), ('srvlin', 'recnum', 1, 0), ('srvlin', 'linnum', 2, 1);
+insert into fldprp (tblnme, tbldsc, fldnum, fldnme, fldtyp, fldlen, flddec, relfld, fldreq, lowval, hghval, usredt, xmltag) values
+ ('pchord', 'Purchase Orders', 1, 'recnum', 'N', 10, 0, '', 1, 0, 9999999999, 0, 'RecordNumber'),
+ ('pchord', 'Purchase Orders', 2, 'ordnum', 'C', 20, 0, '', 0, 0, 0, 0, 'OrderNumber'),
+ ('pchord', 'Purchase Orders', 3, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('pchord', 'Purchase Orders', 4, 'vndnum', 'N', 10, 0, 'actpay.recnum', 0, 0, 9999999999, 2, 'VendorNumber'),
+ ('pchord', 'Purchase Orders', 5, 'jobnum', 'N', 10, 0, 'actrec.recnum', 0, 0, 9999999999, 2, 'JobNumber'),
+ ('pchord', 'Purchase Orders', 6, 'phsnum', 'N', 5, 0, 'jobphs.phsnum', 0, 0, 99999, 2, 'PhaseNumber'),
+ ('pchord', 'Purchase Orders', 7, 'status', 'N', 1, 0, '', 0, 0, 6, 0, 'Status'),
+ ('pchord', 'Purchase Orders', 8, 'issdat', 'D', 10, 0, '', 0, 0, 0, 0, 'IssueDate'),
+ ('pchord', 'Purchase Orders', 9, 'issbch', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'IssueBatch'),
+ ('pchord', 'Purchase Orders', 10, 'taxdst', 'N', 4, 0, 'taxdst.recnum', 0, 0, 9999, 0, 'TaxDistrict'),
+ ('pchord', 'Purchase Orders', 11, 'rcvdte', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'Received'),
+ ('pchord', 'Purchase Orders', 12, 'currnt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'Current'),
+ ('pchord', 'Purchase Orders', 13, 'cancel', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'Canceled'),
+ ('pchord', 'Purchase Orders', 14, 'pchbal', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'Balance'),
+ ('pchord', 'Purchase Orders', 15, 'subttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'Subtotal'),
+ ('pchord', 'Purchase Orders', 16, 'slstax', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'SalesTax'),
+ ('pchord', 'Purchase Orders', 17, 'pchttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'Total'),
+ ('pchord', 'Purchase Orders', 18, 'gstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'GST'),
+ ('pchord', 'Purchase Orders', 19, 'pstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'PST'),
+ ('pchord', 'Purchase Orders', 20, 'hstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'HST'),
+ ('pchord', 'Purchase Orders', 21, 'expcst', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'ExpectedCost'),
+ ('pcorln', 'Purchase Order Lines', 1, 'recnum', 'N', 10, 0, 'pchord.recnum', 0, 0, 9999999999, 0, 'RecordNumber'),
+ ('pcorln', 'Purchase Order Lines', 2, 'linnum', 'N', 5, 0, '', 0, 0, 99999, 0, 'LineNumber'),
+ ('pcorln', 'Purchase Order Lines', 3, 'prtnum', 'N', 10, 0, 'tkfprt.recnum', 0, 0, 9999999999, 0, 'PartNumber'),
+ ('pcorln', 'Purchase Order Lines', 4, 'prtdsc', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('pcorln', 'Purchase Order Lines', 5, 'linqty', 'N', 12, 4, '', 0, -9999999.9999, 9999999.9999, 0, 'Quantity'),
+ ('pcorln', 'Purchase Order Lines', 6, 'linprc', 'N', 14, 4, '', 0, -9999999999.9999, 9999999999.9999, 0, 'Price'),
+ ('pcorln', 'Purchase Order Lines', 7, 'extttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'ExtendedTotal'),
+ ('pcorln', 'Purchase Order Lines', 8, 'rcvdte', 'N', 12, 4, '', 0, -9999999.9999, 9999999.9999, 0, 'Received'),
+ ('pcorln', 'Purchase Order Lines', 9, 'currnt', 'N', 12, 4, '', 0, -9999999.9999, 9999999.9999, 0, 'Current'),
+ ('pcorln', 'Purchase Order Lines', 10, 'cancel', 'N', 12, 4, '', 0, -9999999.9999, 9999999.9999, 0, 'Canceled'),
+ ('pcorln', 'Purchase Order Lines', 11, 'cstcde', 'N', 10, 3, 'cstcde.recnum', 0, 0, 999999.999, 0, 'CostCode'),
+ ('pcorln', 'Purchase Order Lines', 12, 'csttyp', 'N', 1, 0, 'csttyp.recnum', 0, 0, 9, 0, 'CostType'),
+ ('pcorln', 'Purchase Order Lines', 13, 'lgract', 'N', 7, 0, 'lgract.recnum', 0, 0, 9999999, 0, 'LedgerAccount'),
+ ('pcorln', 'Purchase Order Lines', 14, 'invloc', 'N', 4, 0, '', 0, 0, 9999, 0, 'InventoryLocation'),
+ ('pcorln', 'Purchase Order Lines', 15, 'taxabl', 'Y', 1, 0, '', 0, 0, 0, 0, 'Taxable'),
+ ('pcorln', 'Purchase Order Lines', 16, 'gstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'GSTSubject'),
+ ('pcorln', 'Purchase Order Lines', 17, 'pstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'PSTSubject'),
+ ('pcorln', 'Purchase Order Lines', 18, 'hstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'HSTSubject'),
+ ('subcon', 'Subcontracts', 1, 'recnum', 'N', 10, 0, '', 1, 0, 9999999999, 0, 'RecordNumber'),
+ ('subcon', 'Subcontracts', 2, 'ctcnum', 'C', 20, 0, '', 0, 0, 0, 0, 'ContractNumber'),
+ ('subcon', 'Subcontracts', 3, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('subcon', 'Subcontracts', 4, 'vndnum', 'N', 10, 0, 'actpay.recnum', 0, 0, 9999999999, 0, 'VendorNumber'),
+ ('subcon', 'Subcontracts', 5, 'jobnum', 'N', 10, 0, 'actrec.recnum', 0, 0, 9999999999, 0, 'JobNumber'),
+ ('subcon', 'Subcontracts', 6, 'phsnum', 'N', 5, 0, 'jobphs.phsnum', 0, 0, 99999, 0, 'PhaseNumber'),
+ ('subcon', 'Subcontracts', 7, 'status', 'N', 1, 0, '', 0, 0, 6, 0, 'Status'),
+ ('subcon', 'Subcontracts', 8, 'cntttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'OriginalTotal'),
+ ('subcon', 'Subcontracts', 9, 'chgttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'ChangesTotal'),
+ ('subcon', 'Subcontracts', 10, 'ctcttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'ContractTotal'),
+ ('subcon', 'Subcontracts', 11, 'invttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'BilledTotal'),
+ ('subcon', 'Subcontracts', 12, 'balttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'RemainingTotal'),
+ ('subcon', 'Subcontracts', 13, 'gstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'GST'),
+ ('subcon', 'Subcontracts', 14, 'pstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'PST'),
+ ('subcon', 'Subcontracts', 15, 'hstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'HST'),
+ ('sbcnln', 'Subcontract Lines', 1, 'recnum', 'N', 10, 0, 'subcon.recnum', 0, 0, 9999999999, 0, 'RecordNumber'),
+ ('sbcnln', 'Subcontract Lines', 2, 'linnum', 'N', 5, 0, '', 0, 0, 99999, 0, 'LineNumber'),
+ ('sbcnln', 'Subcontract Lines', 3, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('sbcnln', 'Subcontract Lines', 4, 'cstcde', 'N', 10, 3, 'cstcde.recnum', 0, 0, 999999.999, 0, 'CostCode'),
+ ('sbcnln', 'Subcontract Lines', 5, 'csttyp', 'N', 1, 0, 'csttyp.recnum', 0, 0, 9, 0, 'CostType'),
+ ('sbcnln', 'Subcontract Lines', 6, 'amount', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'Amount'),
+ ('sbcnln', 'Subcontract Lines', 7, 'change', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'Change'),
+ ('sbcnln', 'Subcontract Lines', 8, 'cntrct', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'Contract'),
+ ('sbcnln', 'Subcontract Lines', 9, 'billed', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'Billed'),
+ ('sbcnln', 'Subcontract Lines', 10, 'remain', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'Remaining'),
+ ('sbcnln', 'Subcontract Lines', 11, 'linref', 'C', 32, 0, '', 0, 0, 0, 1, 'LineReference'),
+ ('sbcnln', 'Subcontract Lines', 12, 'gstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'GSTSubject'),
+ ('sbcnln', 'Subcontract Lines', 13, 'pstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'PSTSubject'),
+ ('sbcnln', 'Subcontract Lines', 14, 'hstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'HSTSubject'),
+ ('reqprp', 'Requests for Proposal', 1, 'recnum', 'N', 10, 0, '', 1, 0, 9999999999, 0, 'RecordNumber'),
+ ('reqprp', 'Requests for Proposal', 2, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('reqprp', 'Requests for Proposal', 3, 'jobnum', 'N', 10, 0, 'actrec.recnum', 0, 0, 9999999999, 0, 'JobNumber'),
+ ('reqprp', 'Requests for Proposal', 4, 'taxdst', 'N', 4, 0, 'taxdst.recnum', 0, 0, 9999, 0, 'TaxDistrict'),
+ ('reqprp', 'Requests for Proposal', 5, 'subttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'Subtotal'),
+ ('reqprp', 'Requests for Proposal', 6, 'slstax', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'SalesTax'),
+ ('reqprp', 'Requests for Proposal', 7, 'reqttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'Total'),
+ ('rqprln', 'Request for Proposal Lines', 1, 'recnum', 'N', 10, 0, 'reqprp.recnum', 0, 0, 9999999999, 0, 'RecordNumber'),
+ ('rqprln', 'Request for Proposal Lines', 2, 'linnum', 'N', 5, 0, '', 0, 0, 99999, 0, 'LineNumber'),
+ ('rqprln', 'Request for Proposal Lines', 3, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('rqprln', 'Request for Proposal Lines', 4, 'linqty', 'N', 12, 4, '', 0, -9999999.9999, 9999999.9999, 0, 'Quantity'),
+ ('rqprln', 'Request for Proposal Lines', 5, 'linprc', 'N', 14, 4, '', 0, -9999999999.9999, 9999999999.9999, 0, 'Price'),
+ ('rqprln', 'Request for Proposal Lines', 6, 'extttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'ExtendedTotal'),
+ ('rqprln', 'Request for Proposal Lines', 7, 'taxabl', 'Y', 1, 0, '', 0, 0, 0, 0, 'Taxable'),
+ ('prmchg', 'Change Orders', 1, 'recnum', 'N', 10, 0, '', 1, 0, 9999999999, 0, 'RecordNumber'),
+ ('prmchg', 'Change Orders', 2, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('prmchg', 'Change Orders', 3, 'jobnum', 'N', 10, 0, 'actrec.recnum', 0, 0, 9999999999, 0, 'JobNumber'),
+ ('prmchg', 'Change Orders', 4, 'phsnum', 'N', 5, 0, 'jobphs.phsnum', 0, 0, 99999, 0, 'PhaseNumber'),
+ ('prmchg', 'Change Orders', 5, 'status', 'N', 1, 0, '', 0, 0, 6, 0, 'Status'),
+ ('prmchg', 'Change Orders', 6, 'aprdte', 'D', 10, 0, '', 0, 0, 0, 0, 'ApprovedDate'),
+ ('prmchg', 'Change Orders', 7, 'actper', 'N', 2, 0, '', 0, 0, 13, 0, 'AccountingPeriod'),
+ ('prmchg', 'Change Orders', 8, 'postyr', 'N', 4, 0, '', 0, 0, 9999, 1, 'PostingYear'),
+ ('prmchg', 'Change Orders', 9, 'estamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'EstimatedAmount'),
+ ('prmchg', 'Change Orders', 10, 'estovh', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'EstimatedOverhead'),
+ ('prmchg', 'Change Orders', 11, 'reqamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'RequestedAmount'),
+ ('prmchg', 'Change Orders', 12, 'reqpft', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'RequestedProfit'),
+ ('prmchg', 'Change Orders', 13, 'appamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'ApprovedAmount'),
+ ('prmchg', 'Change Orders', 14, 'cstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'CostAmount'),
+ ('prmchg', 'Change Orders', 15, 'ovhamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'OverheadAmount'),
+ ('prmchg', 'Change Orders', 16, 'pftamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'ProfitAmount'),
+ ('prmchg', 'Change Orders', 17, 'mrgamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'Margin'),
+ ('pmcgln', 'Change Order Lines', 1, 'recnum', 'N', 10, 0, 'prmchg.recnum', 0, 0, 9999999999, 0, 'RecordNumber'),
+ ('pmcgln', 'Change Order Lines', 2, 'linnum', 'N', 5, 0, '', 0, 0, 99999, 0, 'LineNumber'),
+ ('pmcgln', 'Change Order Lines', 3, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('pmcgln', 'Change Order Lines', 4, 'estamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'EstimatedAmount'),
+ ('pmcgln', 'Change Order Lines', 5, 'ovhmrk', 'N', 6, 2, '', 0, 0, 999.99, 0, 'Overhead'),
+ ('pmcgln', 'Change Order Lines', 6, 'pftmrk', 'N', 6, 2, '', 0, 0, 999.99, 0, 'Profit'),
+ ('pmcgln', 'Change Order Lines', 7, 'reqprc', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'RequestedPrice'),
+ ('pmcgln', 'Change Order Lines', 8, 'aprprc', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'ApprovedPrice'),
+ ('sbcgln', 'Change Order Subcontract Lines', 1, 'recnum', 'N', 10, 0, 'prmchg.recnum', 0, 0, 9999999999, 0, 'RecordNumber'),
+ ('sbcgln', 'Change Order Subcontract Lines', 2, 'linnum', 'N', 5, 0, '', 0, 0, 99999, 0, 'LineNumber'),
+ ('sbcgln', 'Change Order Subcontract Lines', 3, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('sbcgln', 'Change Order Subcontract Lines', 4, 'vndnum', 'N', 10, 0, 'actpay.recnum', 0, 0, 9999999999, 0, 'VendorNumber'),
+ ('sbcgln', 'Change Order Subcontract Lines', 5, 'vndctc', 'N', 10, 0, 'subcon.recnum', 0, 0, 9999999999, 0, 'Subcontract'),
+ ('sbcgln', 'Change Order Subcontract Lines', 6, 'ctclin', 'N', 5, 0, '', 0, 0, 99999, 0, 'SubcontractLine'),
+ ('sbcgln', 'Change Order Subcontract Lines', 7, 'cstcde', 'N', 10, 3, 'cstcde.recnum', 0, 0, 999999.999, 0, 'CostCode'),
+ ('sbcgln', 'Change Order Subcontract Lines', 8, 'csttyp', 'N', 1, 0, 'csttyp.recnum', 0, 0, 9, 0, 'CostType'),
+ ('sbcgln', 'Change Order Subcontract Lines', 9, 'bdgprc', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'Amount'),
+ ('sbcgln', 'Change Order Subcontract Lines', 10, 'ovhmrk', 'N', 6, 2, '', 0, 0, 999.99, 0, 'Overhead'),
+ ('sbcgln', 'Change Order Subcontract Lines', 11, 'chgsts', 'N', 1, 0, '', 0, 0, 9, 0, 'ChangeStatus'),
+ ('sbcgln', 'Change Order Subcontract Lines', 12, 'linref', 'C', 32, 0, '', 0, 0, 0, 1, 'LineReference'),
+ ('srvinv', 'Work Orders', 1, 'recnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'RecordNumber'),
+ ('srvinv', 'Work Orders', 2, 'ordnum', 'C', 20, 0, '', 0, 0, 0, 0, 'OrderNumber'),
+ ('srvinv', 'Work Orders', 3, 'invnum', 'C', 20, 0, '', 0, 0, 0, 0, 'InvoiceNumber'),
+ ('srvinv', 'Work Orders', 4, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('srvinv', 'Work Orders', 5, 'clnnum', 'N', 10, 0, 'reccln.recnum', 1, 0, 9999999999, 0, 'ClientNumber'),
+ ('srvinv', 'Work Orders', 6, 'locnum', 'N', 5, 0, 'srvloc.locnum', 0, 0, 99999, 0, 'LocationNumber'),
+ ('srvinv', 'Work Orders', 7, 'jobnum', 'N', 10, 0, 'actrec.recnum', 0, 0, 9999999999, 0, 'JobNumber'),
+ ('srvinv', 'Work Orders', 8, 'status', 'N', 2, 0, '', 0, 0, 10, 0, 'Status'),
+ ('srvinv', 'Work Orders', 9, 'actper', 'N', 2, 0, '', 0, 0, 13, 0, 'AccountingPeriod'),
+ ('srvinv', 'Work Orders', 10, 'postyr', 'N', 4, 0, '', 0, 0, 9999, 0, 'PostingYear'),
+ ('srvinv', 'Work Orders', 11, 'taxdst', 'N', 4, 0, 'taxdst.recnum', 0, 0, 9999, 0, 'TaxDistrict'),
+ ('srvinv', 'Work Orders', 12, 'exmnum', 'C', 20, 0, '', 0, 0, 0, 0, 'TaxExemptNumber'),
+ ('srvinv', 'Work Orders', 13, 'state_', 'C', 2, 0, '', 0, 0, 0, 0, 'State'),
+ ('srvinv', 'Work Orders', 14, 'taxabl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'Taxable'),
+ ('srvinv', 'Work Orders', 15, 'nontax', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'NonTaxable'),
+ ('srvinv', 'Work Orders', 16, 'slstax', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'SalesTax'),
+ ('srvinv', 'Work Orders', 17, 'invamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'Amount'),
+ ('srvinv', 'Work Orders', 18, 'invttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'Total'),
+ ('srvinv', 'Work Orders', 19, 'depost', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'Deposit'),
+ ('srvinv', 'Work Orders', 20, 'dsctkn', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'DiscountTaken'),
+ ('srvinv', 'Work Orders', 21, 'amtpad', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'AmountPaid'),
+ ('srvinv', 'Work Orders', 22, 'ttlpad', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'TotalPaid'),
+ ('srvinv', 'Work Orders', 23, 'invbal', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'Balance'),
+ ('srvinv', 'Work Orders', 24, 'invnet', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'NetDue'),
+ ('srvinv', 'Work Orders', 25, 'dscavl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'DiscountAvailable'),
+ ('srvinv', 'Work Orders', 26, 'gstrte', 'N', 7, 4, '', 0, 0, 100, 0, 'GSTRate'),
+ ('srvinv', 'Work Orders', 27, 'pstrte', 'N', 7, 4, '', 0, 0, 100, 0, 'PSTRate'),
+ ('srvinv', 'Work Orders', 28, 'hstrte', 'N', 7, 4, '', 0, 0, 100, 0, 'HSTRate'),
+ ('srvinv', 'Work Orders', 29, 'pstcmp', 'N', 1, 0, '', 0, 0, 1, 0, 'PSTCompounded'),
+ ('srvinv', 'Work Orders', 30, 'gstsbj', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'GSTSubject'),
+ ('srvinv', 'Work Orders', 31, 'pstsbj', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'PSTSubject'),
+ ('srvinv', 'Work Orders', 32, 'hstsbj', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'HSTSubject'),
+ ('srvinv', 'Work Orders', 33, 'gstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'GST'),
+ ('srvinv', 'Work Orders', 34, 'pstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'PST'),
+ ('srvinv', 'Work Orders', 35, 'hstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'HST'),
+ ('srvlin', 'Work Order Lines', 1, 'recnum', 'N', 10, 0, 'srvinv.recnum', 0, 0, 9999999999, 0, 'RecordNumber'),
+ ('srvlin', 'Work Order Lines', 2, 'linnum', 'N', 5, 0, '', 0, 0, 99999, 0, 'LineNumber'),
+ ('srvlin', 'Work Order Lines', 3, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description'),
+ ('srvlin', 'Work Order Lines', 4, 'clnnum', 'N', 10, 0, '', 0, 0, 9999999999, 1, 'ClientNumber'),
+ ('srvlin', 'Work Order Lines', 5, 'eqpnum', 'N', 5, 0, 'srveqp.eqpnum', 0, 0, 99999, 0, 'EquipmentNumber'),
+ ('srvlin', 'Work Order Lines', 6, 'asmnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'AssemblyNumber'),
+ ('srvlin', 'Work Order Lines', 7, 'asmchk', 'C', 1, 0, '', 0, 0, 0, 0, 'KitPart'),
+ ('srvlin', 'Work Order Lines', 8, 'prtqty', 'N', 12, 4, '', 0, -9999999.9999, 9999999.9999, 0, 'Quantity'),
+ ('srvlin', 'Work Order Lines', 9, 'prtprc', 'N', 14, 4, '', 0, -9999999999.9999, 9999999999.9999, 0, 'Price'),
+ ('srvlin', 'Work Order Lines', 10, 'extqty', 'N', 12, 4, '', 0, -9999999.9999, 9999999.9999, 1, 'ExtendedQuantity'),
+ ('srvlin', 'Work Order Lines', 11, 'extprc', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'ExtendedPrice'),
+ ('srvlin', 'Work Order Lines', 12, 'slstax', 'Y', 1, 0, '', 0, 0, 0, 0, 'Taxable'),
+ ('srvlin', 'Work Order Lines', 13, 'gstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'GSTSubject'),
+ ('srvlin', 'Work Order Lines', 14, 'pstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'PSTSubject'),
+ ('srvlin', 'Work Order Lines', 15, 'hstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'HSTSubject'),
+ ('srvlin', 'Work Order Lines', 16, 'gstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'GST'),
+ ('srvlin', 'Work Order Lines', 17, 'pstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'PST'),
+ ('srvlin', 'Work Order Lines', 18, 'hstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'HST');
+update fldprp set canxml = xmltag, scnrel = 0, rptmn1 = 0, rptmn2 = 0, rptmn3 = 0 where canxml is null;
 
 -- Custom fields: an object's custom fields are columns of its table named <first four letters>_u, one row
 -- per record keyed by the record's _idnum; udfdef describes them (a field-property row each) and usrfld their prompts.
