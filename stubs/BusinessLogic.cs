@@ -27,9 +27,10 @@ namespace Sage.VELNENIX.BusinessLogic
     WorkersCompensationAccount = 9
   }
 
+  // actpay.wrndft; 0: the vendor's invoices need neither
   public enum InvoiceMethod
   {
-    PORequired,
+    PORequired = 1,
     PORequiredAllowValidated,
     SubcontractRequired,
     SubcontractRequiredAllowValidated,
@@ -45,9 +46,10 @@ namespace Sage.VELNENIX.BusinessLogic
     Void
   }
 
+  // acpinv.invtyp of an invoice that bills a subcontract (SubContractHandler.cs sums those with invtyp 1)
   public enum InvoiceType
   {
-    Subcontract
+    Subcontract = 1
   }
 
   // the A/P invoice ledger header is written with srcnum 11 (APInvoiceHandler.cs)
@@ -62,10 +64,11 @@ namespace Sage.VELNENIX.BusinessLogic
     Complete = 4
   }
 
+  // subcon.status, numbered as the system statuses of jobs
   public enum SubcontractStatus
   {
-    Bid,
-    Complete,
+    Bid = 1,
+    Complete = 5,
     Closed
   }
 

@@ -76,7 +76,7 @@ namespace Sage.VELNENIX.API
 			int returnValue = 0;
 			mbXMLDataRequestHelper xh = new mbXMLDataRequestHelper();
 
-			if (mStrVerb == "Qry" && !mbAPIGlobal.isCashReceiptObj(this.mStrObj))
+			if (mStrVerb == "Qry")
 			{
 				// get the query data from the document and add it to the response
 				xh.getXMLFromDatahandler(mDh, (System.Xml.XmlElement)node, mStrVerb);
