@@ -681,7 +681,7 @@ namespace Sage.VELNENIX.BusinessLogic
     {
       string fieldList;
       string message = "";
-      foreach (string row in connection.Query("select dscrpt, expdte from vndcrt where recnum = @p0 and ifnull(jobnum, 0) in (0, @p1) and expdte < @p2 and (@p3 or (@p4 and stppay = 1)) order by expdte", out fieldList, vendor, job, DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), all, stopPay).GetFieldData())
+      foreach (string row in connection.Query("select dscrpt, expdte from vndcrt where recnum = @p0 and (ifnull(jobnum, 0) = 0 or jobnum = @p1) and expdte < @p2" + (all ? "" : stopPay ? " and stppay = 1" : " and 0") + " order by expdte", out fieldList, vendor, job, DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)).GetFieldData())
       {
         string[] v = row.Split('\t');
         message += "This vendor's certificate " + v[0] + " expired on " + v[1] + ".\r\n";

@@ -289,10 +289,10 @@ insert into fldprp values
 -- posted them. Attachments: atchmt names the table and record, attdtl the file. A/R invoices acrinv with lines arivln
 -- and sales tax detail artxdt; A/R receipts and applied credits acrpmt (the CashReceipt object). A/P invoices acpinv
 -- with lines apivln and secondary payees scdpay; A/P payments and applied credits acppmt; payments apipay with the
--- invoices they pay apipyl. vndcrt: vendor certificates (stppay = 1
--- stops payment once expired). Posting periods ending on or before lgrset.lckdte are locked. lgrded numbers the ledger setup accounts:
--- 1 A/R, 3 inventory, 6 A/P, 8 sales tax, 9 workers compensation deduction, 11 discounts taken, 12 use tax payable,
--- 13-16 use tax expense for job cost, other expense, subcontract job cost and equipment cost.
+-- invoices they pay apipyl. vndcrt: vendor certificates (stppay = 1 stops payment once expired). Posting periods that
+-- end on or before lgrset.lckdte are locked. A subcontract's retention rate (subcon.rtnrte) is the default retention of
+-- its invoices; paysts = 1 holds their payment. lgrded numbers the ledger setup accounts: 1 A/R, 3 inventory, 6 A/P,
+-- 8 sales tax, 9 workers compensation deduction, 11 discounts taken, 12 use tax payable, 14 use tax expense.
 create table lgrtrn (_idnum text unique, recnum numeric, lgrrec numeric, trnnum text, trndte date, dscrpt text, status numeric, srcnum numeric, actprd numeric, postyr numeric, entdte date, usrnme text, ntetxt text, usrdf1 text, usrdf2 text, pchord text, payee1 text, payee2 text, addrs1 text, addrs2 text, ctynme text, state_ text, zipcde text, vndnum numeric, bnkcat numeric, apinte text);
 create table lgtnln (_idnum text, _idref text references lgrtrn (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, lgract numeric, subact numeric, dbtamt numeric, crdamt numeric, usrdf1 text);
 create table jobcst (_idnum text unique, recnum numeric, lgrrec numeric, jobnum numeric, phsnum numeric, cstcde numeric, csttyp numeric, dscrpt text, trnnum text, trndte date, entdte date, actprd numeric, postyr numeric, srcnum numeric, status numeric, bllsts numeric, vndnum numeric, cstamt numeric, blgamt numeric, empnum numeric, paytyp numeric, csthrs numeric, pieces numeric, grswge numeric, wrkord text, usrnme text, ntetxt text);
@@ -374,6 +374,8 @@ insert into fldprp values
  ('lgract', 'Ledger Accounts', 8, 'csttyp', 'N', 1, 0, 'csttyp.recnum', 0, 0, 0, 9, 0, 'CostType', 'CostType', 0, 0, 0),
  ('lgract', 'Ledger Accounts', 9, 'iscrcd', 'N', 1, 0, '', 0, 0, 0, 1, 0, 'CreditCard', 'CreditCard', 0, 0, 0),
  ('eqpmnt', 'Equipment', 6, 'status', 'N', 1, 0, '', 0, 0, 0, 4, 0, 'Status', 'Status', 0, 0, 0),
+ ('subcon', 'Subcontracts', 16, 'rtnrte', 'N', 6, 2, '', 0, 0, 0, 100, 0, 'RetentionRate', 'RetentionRate', 0, 0, 0),
+ ('subcon', 'Subcontracts', 17, 'paysts', 'N', 1, 0, '', 0, 0, 0, 1, 0, 'PaymentHold', 'PaymentHold', 0, 0, 0),
  ('lgrtrn', 'Ledger Transactions', 1, 'recnum', 'N', 10, 0, '', 0, 0, 0, 9999999999, 1, 'RecordNumber', 'RecordNumber', 0, 0, 0),
  ('lgrtrn', 'Ledger Transactions', 2, 'lgrrec', 'N', 10, 0, '', 0, 0, 0, 9999999999, 1, 'LedgerRecordNumber', 'LedgerRecordNumber', 0, 0, 0),
  ('lgrtrn', 'Ledger Transactions', 3, 'trnnum', 'C', 20, 0, '', 0, 0, 0, 0, 0, 'TransactionNumber', 'TransactionNumber', 0, 0, 0),
@@ -627,7 +629,7 @@ insert into fldprp values
 -- these read, where their own tables are not made first.
 create table pchord (_idnum text unique, recnum numeric, ordnum text, dscrpt text, vndnum numeric, jobnum numeric, phsnum numeric, status numeric, issdat date, issbch numeric, taxdst numeric, rcvdte numeric, currnt numeric, cancel numeric, pchbal numeric, subttl numeric, slstax numeric, pchttl numeric, gstamt numeric, pstamt numeric, hstamt numeric, expcst numeric);
 create table pcorln (_idnum text, _idref text references pchord (_idnum) on delete cascade, recnum numeric, linnum numeric, prtnum numeric, prtdsc text, linqty numeric, linprc numeric, extttl numeric, rcvdte numeric, currnt numeric, cancel numeric, cstcde numeric, csttyp numeric, lgract numeric, invloc numeric, taxabl text, gstsbj text, pstsbj text, hstsbj text);
-create table subcon (_idnum text unique, recnum numeric, ctcnum text, dscrpt text, vndnum numeric, jobnum numeric, phsnum numeric, status numeric, cntttl numeric, chgttl numeric, ctcttl numeric, invttl numeric, balttl numeric, gstamt numeric, pstamt numeric, hstamt numeric);
+create table subcon (_idnum text unique, recnum numeric, ctcnum text, dscrpt text, vndnum numeric, jobnum numeric, phsnum numeric, status numeric, cntttl numeric, chgttl numeric, ctcttl numeric, invttl numeric, balttl numeric, gstamt numeric, pstamt numeric, hstamt numeric, rtnrte numeric, paysts numeric);
 create table sbcnln (_idnum text, _idref text references subcon (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, cstcde numeric, csttyp numeric, amount numeric, change numeric, cntrct numeric, billed numeric, remain numeric, linref text, gstsbj text, pstsbj text, hstsbj text);
 create table reqprp (_idnum text unique, recnum numeric, dscrpt text, jobnum numeric, taxdst numeric, subttl numeric, slstax numeric, reqttl numeric);
 create table rqprln (_idnum text, _idref text references reqprp (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, linqty numeric, linprc numeric, extttl numeric, taxabl text);
