@@ -23,7 +23,7 @@ public class CommitmentTests
         {
             api.Execute(@"insert into actpay (_idnum, recnum, vndnme, state_) values ('c7-v701', 701, 'Framers', 'ON'), ('c7-v702', 702, 'Lumber yard', '');
                 insert into actrec (_idnum, recnum, jobnme) values ('c7-j701', 701, 'Budgeted'), ('c7-j702', 702, 'Open');
-                insert into jobphs values ('c7-p701', 'c7-j701', 701, 1, 'Framing'), ('c7-p702', 'c7-j702', 702, 1, 'Framing');
+                insert into jobphs (_idnum, _idref, recnum, phsnum, phsnme) values ('c7-p701', 'c7-j701', 701, 1, 'Framing'), ('c7-p702', 'c7-j702', 702, 1, 'Framing');
                 insert into cstcde (_idnum, recnum, cdenme) values ('c7-c700', 700, 'Framing');
                 insert into csttyp (_idnum, recnum, typnme) values ('c7-t1', 1, 'Material'), ('c7-t4', 4, 'Subcontract');
                 insert into taxent (_idnum, recnum, entnme, taxrt1) values ('c7-e701', 701, 'State', 6), ('c7-e702', 702, 'City', 1.5);
