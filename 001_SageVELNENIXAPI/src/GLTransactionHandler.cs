@@ -595,7 +595,7 @@ namespace Sage.VELNENIX.API
                 i++;
                 if (baseDH.RowHasData(idx, r - 1))
                 {
-                    baseDH.CurrentLine = i - 1;
+                    baseDH.CurrentLine = i;
 
                     var parentFields = new List<RecordDataInfo>();
                     parentFields.Add(new RecordDataInfo("tblnme", "lgrtrn"));

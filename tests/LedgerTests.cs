@@ -1,0 +1,154 @@
+using System.IO;
+using System.Linq;
+using System.Xml;
+using Xunit;
+
+// Ledger postings through submitXML: a general ledger entry, A/R and A/P invoices, an A/P payment and a cash receipt,
+// each read back with a Qry; then the rules that refuse a posting. Fiscal year 2025, current period 3 (March);
+// periods up to February are locked.
+[Collection("api")]
+public class LedgerTests
+{
+    private static bool prepared;
+    private readonly ApiFixture api;
+
+    public LedgerTests(ApiFixture api)
+    {
+        this.api = api;
+        if (!prepared)
+        {
+            api.Execute(@"insert into lgrset (fscyrd, cmpper, vfyprd, lckdte) select '2025', 3, 0, '2025-02-28' where not exists (select 1 from lgrset);
+                insert into lgrprd values (2025, 2, '2025-02-01', '2025-02-28'), (2025, 3, '2025-03-01', '2025-03-31');
+                insert into lgract (_idnum, recnum, lngnme, acttyp, subact) values ('l8-a901', 901, 'Cash', 1, 0), ('l8-a902', 902, 'Receivables', 2, 1), ('l8-a903', 903, 'Payables', 6, 1), ('l8-a904', 904, 'Contract income', 10, 0), ('l8-a905', 905, 'Job materials', 3, 0), ('l8-a906', 906, 'Discounts taken', 11, 0);
+                insert into lgrded values (1, 902), (6, 903), (11, 906);
+                insert or ignore into jobsts values ('00000000-0000-0000-0000-000000000004', 4, 'Current', 4);
+                insert into reccln (_idnum, recnum, clnnme) values ('l8-c901', 901, 'Owner');
+                insert into actrec (_idnum, recnum, jobnme, clnnum, status) values ('l8-j901', 901, 'Warehouse', 901, 4);
+                insert into jobphs (_idnum, _idref, recnum, phsnum, phsnme, retain) values ('l8-p901', 'l8-j901', 901, 1, 'Shell', 10);
+                insert into cstcde (_idnum, recnum, cdenme) values ('l8-k901', 901, 'Concrete');
+                insert into actpay (_idnum, recnum, vndnme) values ('l8-v901', 901, 'Supply house'), ('l8-v902', 902, 'Rebar mill');
+                insert into pchord (_idnum, recnum, ordnum, vndnum, jobnum, phsnum, status, pchbal) values ('l8-o901', 901, 'PO-901', 902, 901, 1, 1, 200);
+                insert into bdgwrn values ('AccountsPayableInvoice', 902, 2, 1, 0, 0, 0);
+                insert into acrinv (_idnum, recnum, jobnum, invnum, status, invttl, invbal) values ('l8-r990', 990, 901, 'AR-990', 1, 1000, 1000);
+                insert into acpinv (_idnum, recnum, vndnum, invnum, status, actper, postyr, invttl, retain, invbal) values ('l8-i990', 990, 901, 'R-990', 1, 3, 2025, 400, 40, 400);");
+            prepared = true;
+        }
+    }
+
+    private XmlElement Response(string request)
+    {
+        return (XmlElement)api.Submit(request).SelectSingleNode("/MBXML/MBXMLMsgsRs/*");
+    }
+
+    // The record number of what a request that must succeed added.
+    private string Ok(string request)
+    {
+        XmlElement response = Response(request);
+        Assert.Equal("0", response.GetAttribute("statusCode"));
+        return response.SelectSingleNode("ObjectRef/RecordNumber").InnerText;
+    }
+
+    private XmlElement Qry(string obj, string record)
+    {
+        return Response("<" + obj + "QryRq requestID=\"1\"><ObjectRef><RecordNumber>" + record + "</RecordNumber></ObjectRef></" + obj + "QryRq>");
+    }
+
+    private static string Text(XmlNode node, string tags)
+    {
+        return string.Join(" ", tags.Split(' ').Select(t => node.SelectSingleNode(t) == null ? "-" : node.SelectSingleNode(t).InnerText));
+    }
+
+    // account, subaccount, debit, credit of each line of a ledger transaction
+    private string[] LedgerLines(string record)
+    {
+        return Qry("GeneralLedger", record).SelectNodes("GeneralLedgerLine").Cast<XmlNode>().Select(l => Text(l, "AccountNumber SubaccountNumber DebitAmount CreditAmount")).ToArray();
+    }
+
+    private static string Entry(string date, decimal credit, string more = "")
+    {
+        return "<GeneralLedgerAddRq requestID=\"1\"><TransactionNumber>JE-901</TransactionNumber><TransactionDate>" + date + "</TransactionDate><Description>Concrete paid in cash</Description>"
+            + "<GeneralLedgerLineAdd><AccountNumber>905</AccountNumber><DebitAmount>500</DebitAmount></GeneralLedgerLineAdd><GeneralLedgerLineAdd><AccountNumber>901</AccountNumber><CreditAmount>" + credit + "</CreditAmount></GeneralLedgerLineAdd>"
+            + "<GeneralLedgerJobCostAdd><JobNumber>901</JobNumber><PhaseNumber>1</PhaseNumber><CostCode>901</CostCode><CostAmount>500</CostAmount></GeneralLedgerJobCostAdd>" + more + "</GeneralLedgerAddRq>";
+    }
+
+    // 10 x 25 of job materials on job 901, with as much job cost
+    private static string Invoice(string number, int vendor, string more = "")
+    {
+        return "<APInvoiceAddRq requestID=\"1\"><VendorNumber>" + vendor + "</VendorNumber><InvoiceNumber>" + number + "</InvoiceNumber><InvoiceDate>2025-03-10</InvoiceDate><Status>1</Status><JobNumber>901</JobNumber><PhaseNumber>1</PhaseNumber>" + more
+            + "<APInvoiceLineAdd><Description>Rebar</Description><Quantity>10</Quantity><Price>25</Price><AccountNumber>905</AccountNumber></APInvoiceLineAdd>"
+            + "<APInvoiceJobCostAdd><JobNumber>901</JobNumber><PhaseNumber>1</PhaseNumber><CostCode>901</CostCode><CostAmount>250</CostAmount></APInvoiceJobCostAdd></APInvoiceAddRq>";
+    }
+
+    private static string Payment(string invoice, decimal amount, decimal discount)
+    {
+        return "<APInvoicePayAddRq requestID=\"1\"><VendorNumber>901</VendorNumber><CheckNumber>1901</CheckNumber><PaymentDate>2025-03-25</PaymentDate><PaymentMethod>1</PaymentMethod><AccountNumber>901</AccountNumber>"
+            + "<APInvoicePayLineAdd><InvoiceRecordNumber>" + invoice + "</InvoiceRecordNumber><Amount>" + amount + "</Amount><DiscountTaken>" + discount + "</DiscountTaken></APInvoicePayLineAdd></APInvoicePayAddRq>";
+    }
+
+    [Fact]
+    public void GeneralLedgerEntryPostsItsLinesJobCostAndAttachments()
+    {
+        string quote = Path.Combine(api.Folder, "quote.txt"), receipt = Path.Combine(api.Folder, "receipt.txt");
+        File.WriteAllText(quote, "quote");
+        File.WriteAllText(receipt, "receipt");
+        string record = Ok(Entry("2025-03-14", 500, "<GeneralLedgerAttachmentAdd><Description>Quote</Description><Target>" + quote + "</Target></GeneralLedgerAttachmentAdd><GeneralLedgerAttachmentAdd><Description>Receipt</Description><Target>" + receipt + "</Target></GeneralLedgerAttachmentAdd>"));
+
+        XmlElement entry = Qry("GeneralLedger", record);
+        Assert.Equal("JE-901 3 2025 3", Text(entry, "TransactionNumber Source PostingYear PostingPeriod"));
+        Assert.Equal(new[] { "905 0 500 0", "901 0 0 500" }, LedgerLines(record));
+        Assert.Equal("901 1 500 3 " + record, Text(entry, "GeneralLedgerJobCost/JobNumber GeneralLedgerJobCost/PhaseNumber GeneralLedgerJobCost/CostAmount GeneralLedgerJobCost/Source GeneralLedgerJobCost/LedgerRecordNumber"));
+        Assert.Equal(new[] { "Quote", "Receipt" }, entry.SelectNodes("GeneralLedgerAttachment/Description").Cast<XmlNode>().Select(n => n.InnerText));
+    }
+
+    [Fact]
+    public void ARInvoiceKeepsTheRetentionAndPostsToReceivables()
+    {
+        string record = Ok("<ARInvoiceAddRq requestID=\"1\"><JobNumber>901</JobNumber><PhaseNumber>1</PhaseNumber><InvoiceNumber>AR-901</InvoiceNumber><InvoiceDate>2025-03-20</InvoiceDate><Status>1</Status><ARInvoiceLineAdd><Description>Progress billing</Description><Quantity>2</Quantity><Price>600</Price><AccountNumber>904</AccountNumber></ARInvoiceLineAdd></ARInvoiceAddRq>");
+
+        XmlElement invoice = Qry("ARInvoice", record);
+        Assert.Equal("1200 120 1200 1080 3 2025", Text(invoice, "InvoiceTotal Retention InvoiceBalance InvoiceNet PostingPeriod PostingYear"));
+        Assert.Equal(new[] { "902 901 1200 0", "904 0 0 1200" }, LedgerLines(invoice.SelectSingleNode("LedgerRecordNumber").InnerText));
+    }
+
+    [Fact]
+    public void APInvoicePostsToPayablesAndJobCost()
+    {
+        XmlElement invoice = Qry("APInvoice", Ok(Invoice("INV-901", 901, "<DiscountAvailable>5</DiscountAvailable>")));
+        Assert.Equal("250 250 5 3 2025", Text(invoice, "InvoiceTotal InvoiceBalance DiscountAvailable PostingPeriod PostingYear"));
+        Assert.Equal("901 250 11 INV-901", Text(invoice, "APInvoiceJobCost/JobNumber APInvoiceJobCost/CostAmount APInvoiceJobCost/Source APInvoiceJobCost/TransactionNumber"));
+        Assert.Equal(new[] { "905 0 250 0", "903 901 0 250" }, LedgerLines(invoice.SelectSingleNode("LedgerRecordNumber").InnerText));
+    }
+
+    [Fact]
+    public void APPaymentWithDiscountPaysThePostedInvoice()
+    {
+        string invoice = Ok(Invoice("INV-902", 901, "<DiscountAvailable>5</DiscountAvailable>"));
+        XmlElement payment = Qry("APInvoicePay", Ok(Payment(invoice, 245, 5)));
+
+        Assert.Equal("4 0 245 5", Text(Qry("APInvoice", invoice), "Status InvoiceBalance AmountPaid DiscountTaken"));
+        Assert.Equal(new[] { "903 901 250 0", "901 0 0 245", "906 0 0 5" }, LedgerLines(payment.SelectSingleNode("LedgerRecordNumber").InnerText));
+    }
+
+    [Fact]
+    public void CashReceiptIsSavedAndReadBack()
+    {
+        string record = Ok("<CashReceiptAddRq requestID=\"1\"><InvoiceRecordNumber>990</InvoiceRecordNumber><CheckNumber>5521</CheckNumber><ReceiptDate>2025-03-28</ReceiptDate><Amount>900</Amount></CashReceiptAddRq>");
+        Assert.Equal("990 5521 2025-03-28 900", Text(Qry("CashReceipt", record), "InvoiceRecordNumber CheckNumber ReceiptDate Amount"));
+    }
+
+    [Theory]
+    [InlineData("unbalanced", "14400", "Total debits do not equal total credits")]
+    [InlineData("locked", "14308", "The accounting period is locked")]
+    [InlineData("over PO", "14335", "Purchase Order Balance:  200.00")]
+    [InlineData("over balance", "14365", "The payment exceeds the invoice balance less discount and retention")]
+    public void APostingThatBreaksARuleIsRefused(string rule, string code, string text)
+    {
+        string request = rule == "unbalanced" ? Entry("2025-03-14", 400)
+            : rule == "locked" ? Entry("2025-02-14", 500)
+            : rule == "over PO" ? Invoice("INV-903", 902, "<PurchaseOrderNumber>PO-901</PurchaseOrderNumber>")
+            : Payment("990", 400, 0);
+        XmlElement response = Response(request);
+        Assert.Equal(code, response.GetAttribute("statusCode"));
+        Assert.Contains(text, response.GetAttribute("statusMessage"));
+    }
+}
