@@ -19,8 +19,11 @@ public class LedgerTests
         {
             api.Execute(@"insert into lgrset (fscyrd, cmpper, vfyprd, lckdte) select '2025', 3, 0, '2025-02-28' where not exists (select 1 from lgrset);
                 insert into lgrprd values (2025, 2, '2025-02-01', '2025-02-28'), (2025, 3, '2025-03-01', '2025-03-31');
-                insert into lgract (_idnum, recnum, lngnme, acttyp, subact) values ('l8-a901', 901, 'Cash', 1, 0), ('l8-a902', 902, 'Receivables', 2, 1), ('l8-a903', 903, 'Payables', 6, 1), ('l8-a904', 904, 'Contract income', 10, 0), ('l8-a905', 905, 'Job materials', 3, 0), ('l8-a906', 906, 'Discounts taken', 11, 0);
-                insert into lgrded values (1, 902), (6, 903), (11, 906);
+                insert into lgract (_idnum, recnum, lngnme, acttyp, subact) values ('l8-a901', 901, 'Cash', 1, 0), ('l8-a902', 902, 'Receivables', 2, 1), ('l8-a903', 903, 'Payables', 6, 1), ('l8-a904', 904, 'Contract income', 10, 0), ('l8-a905', 905, 'Job materials', 3, 0), ('l8-a906', 906, 'Discounts taken', 11, 0), ('l8-a907', 907, 'Sales tax', 6, 1);
+                insert into lgrded values (1, 902), (6, 903), (8, 907), (11, 906);
+                insert into lgrsub (_idnum, ctract, recnum, subnme) values ('l8-s907', 907, 901, 'County');
+                insert into taxent (_idnum, recnum, entnme, taxrt1) values ('l8-e901', 901, 'County', 5);
+                insert into taxdst (_idnum, recnum, dstnme, entty1) values ('l8-d901', 901, 'County', 901);
                 insert or ignore into jobsts values ('00000000-0000-0000-0000-000000000004', 4, 'Current', 4);
                 insert into reccln (_idnum, recnum, clnnme) values ('l8-c901', 901, 'Owner');
                 insert into actrec (_idnum, recnum, jobnme, clnnum, status) values ('l8-j901', 901, 'Warehouse', 901, 4);
@@ -101,13 +104,14 @@ public class LedgerTests
     }
 
     [Fact]
-    public void ARInvoiceKeepsTheRetentionAndPostsToReceivables()
+    public void ARInvoiceWithSalesTaxKeepsTheRetentionAndPostsToReceivables()
     {
-        string record = Ok("<ARInvoiceAddRq requestID=\"1\"><JobNumber>901</JobNumber><PhaseNumber>1</PhaseNumber><InvoiceNumber>AR-901</InvoiceNumber><InvoiceDate>2025-03-20</InvoiceDate><Status>1</Status><ARInvoiceLineAdd><Description>Progress billing</Description><Quantity>2</Quantity><Price>600</Price><AccountNumber>904</AccountNumber></ARInvoiceLineAdd></ARInvoiceAddRq>");
+        string record = Ok("<ARInvoiceAddRq requestID=\"1\"><JobNumber>901</JobNumber><PhaseNumber>1</PhaseNumber><InvoiceNumber>AR-901</InvoiceNumber><InvoiceDate>2025-03-20</InvoiceDate><Status>1</Status><TaxDistrict>901</TaxDistrict><ARInvoiceLineAdd><Description>Progress billing</Description><Quantity>2</Quantity><Price>600</Price><AccountNumber>904</AccountNumber><Taxable>Y</Taxable></ARInvoiceLineAdd></ARInvoiceAddRq>");
 
         XmlElement invoice = Qry("ARInvoice", record);
-        Assert.Equal("1200 120 1200 1080 3 2025", Text(invoice, "InvoiceTotal Retention InvoiceBalance InvoiceNet PostingPeriod PostingYear"));
-        Assert.Equal(new[] { "902 901 1200 0", "904 0 0 1200" }, LedgerLines(invoice.SelectSingleNode("LedgerRecordNumber").InnerText));
+        Assert.Equal("1200 60 1260 120 1260 1140 3 2025", Text(invoice, "Taxable SalesTax InvoiceTotal Retention InvoiceBalance InvoiceNet PostingPeriod PostingYear"));
+        Assert.Equal("901 1200 5 60", Text(invoice, "ARInvoiceTaxDetail/ObjectRef/TaxEntity ARInvoiceTaxDetail/SubjectToTax ARInvoiceTaxDetail/TaxRate ARInvoiceTaxDetail/TaxAmount"));
+        Assert.Equal(new[] { "902 901 1260 0", "904 0 0 1200", "907 901 0 60" }, LedgerLines(invoice.SelectSingleNode("LedgerRecordNumber").InnerText));
     }
 
     [Fact]

@@ -608,7 +608,7 @@ namespace Sage.VELNENIX.API
 					{
 						_stx = baseDH.GetValue("acrinv.taxdst");
 						_stxdst = MBString.Str_Nxt_Str(1, ref _stx, " ");
-						_DetKy = _stx.Substring(2);
+						_DetKy = _stx.Length > 2 ? _stx.Substring(2) : "";
 						_Detail = MBString.Str_Pad_Str(mbGlobals.LgrDed(8).ToString(), " ", 10) + MBString.Str_Pad_Str(_stxdst, " ", 10);
 						_ldcs = _ldcs + "Sales Tax" + "\t" + mbGlobals.LgrDed(8).ToString() + "\t" + _stxdst + "\t" + "" + "\t" + baseDH.GetValue("acrinv.slstax") + "\r";
 					}
