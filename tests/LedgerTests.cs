@@ -67,11 +67,11 @@ public class LedgerTests
         return Qry("GeneralLedger", record).SelectNodes("GeneralLedgerLine").Cast<XmlNode>().Select(l => Text(l, "AccountNumber SubaccountNumber DebitAmount CreditAmount")).ToArray();
     }
 
-    private static string Entry(string date, decimal credit, string more = "")
+    private static string Entry(string date, decimal credit, decimal cost = 500, string more = "")
     {
         return "<GeneralLedgerAddRq requestID=\"1\"><TransactionNumber>JE-901</TransactionNumber><TransactionDate>" + date + "</TransactionDate><Description>Concrete paid in cash</Description>"
             + "<GeneralLedgerLineAdd><AccountNumber>905</AccountNumber><DebitAmount>500</DebitAmount></GeneralLedgerLineAdd><GeneralLedgerLineAdd><AccountNumber>901</AccountNumber><CreditAmount>" + credit + "</CreditAmount></GeneralLedgerLineAdd>"
-            + "<GeneralLedgerJobCostAdd><JobNumber>901</JobNumber><PhaseNumber>1</PhaseNumber><CostCode>901</CostCode><CostAmount>500</CostAmount></GeneralLedgerJobCostAdd>" + more + "</GeneralLedgerAddRq>";
+            + "<GeneralLedgerJobCostAdd><JobNumber>901</JobNumber><PhaseNumber>1</PhaseNumber><CostCode>901</CostCode><CostAmount>" + cost + "</CostAmount></GeneralLedgerJobCostAdd>" + more + "</GeneralLedgerAddRq>";
     }
 
     // 10 x 25 of job materials on job 901, with as much job cost
@@ -94,7 +94,7 @@ public class LedgerTests
         string quote = Path.Combine(api.Folder, "quote.txt"), receipt = Path.Combine(api.Folder, "receipt.txt");
         File.WriteAllText(quote, "quote");
         File.WriteAllText(receipt, "receipt");
-        string record = Ok(Entry("2025-03-14", 500, "<GeneralLedgerAttachmentAdd><Description>Quote</Description><Target>" + quote + "</Target></GeneralLedgerAttachmentAdd><GeneralLedgerAttachmentAdd><Description>Receipt</Description><Target>" + receipt + "</Target></GeneralLedgerAttachmentAdd>"));
+        string record = Ok(Entry("2025-03-14", 500, 500, "<GeneralLedgerAttachmentAdd><Description>Quote</Description><Target>" + quote + "</Target></GeneralLedgerAttachmentAdd><GeneralLedgerAttachmentAdd><Description>Receipt</Description><Target>" + receipt + "</Target></GeneralLedgerAttachmentAdd>"));
 
         XmlElement entry = Qry("GeneralLedger", record);
         Assert.Equal("JE-901 3 2025 3", Text(entry, "TransactionNumber Source PostingYear PostingPeriod"));
@@ -142,12 +142,14 @@ public class LedgerTests
 
     [Theory]
     [InlineData("unbalanced", "14400", "Total debits do not equal total credits")]
+    [InlineData("job cost short", "14322", "The job cost does not equal the ledger amount")]
     [InlineData("locked", "14308", "The accounting period is locked")]
     [InlineData("over PO", "14335", "Purchase Order Balance:  200.00")]
     [InlineData("over balance", "14365", "The payment exceeds the invoice balance less discount and retention")]
     public void APostingThatBreaksARuleIsRefused(string rule, string code, string text)
     {
         string request = rule == "unbalanced" ? Entry("2025-03-14", 400)
+            : rule == "job cost short" ? Entry("2025-03-14", 500, 400)
             : rule == "locked" ? Entry("2025-02-14", 500)
             : rule == "over PO" ? Invoice("INV-903", 902, "<PurchaseOrderNumber>PO-901</PurchaseOrderNumber>")
             : Payment("990", 400, 0);
