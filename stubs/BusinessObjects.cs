@@ -97,7 +97,7 @@ namespace Sage.VELNENIX.BusinessObjects.AP
       decimal rec = 0;
       string guid;
       decimal ledger = GL.Dbs_Lgr_Rcd(transaction, head, ref rec, out guid);
-      GL.Dbs_Lgr_Grd(transaction, guid, "A/P Payment\t" + lgrDed[6] + "\t" + vendor + "\t" + (paid + discount) + "\t\t\rPayment\t" + account + "\t" + subaccount + "\t\t" + paid + "\t\rDiscounts Taken\t" + lgrDed[11] + "\t\t\t" + discount + "\t\r", ledger, per, yr, lgrDed);
+      GL.Dbs_Lgr_Grd(transaction, guid, "A/P Payment\t" + lgrDed[6] + "\t" + vendor + "\t" + (paid + discount) + "\t\t\rPayment\t" + account + "\t" + subaccount + "\t\t" + paid + "\t\r" + (discount == 0 ? "" : "Discounts Taken\t" + lgrDed[11] + "\t\t\t" + discount + "\t\r"), ledger, per, yr, lgrDed);
       foreach (APInvoiceToPay invoice in invoices)
       {
         GL.Pay(transaction, "acpinv", "acppmt", invoice.InvoiceRecordNumber, invoice.Amount, invoice.DiscountTaken, reference, date, per, yr, rec, user);

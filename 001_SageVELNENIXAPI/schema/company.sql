@@ -308,7 +308,7 @@ create table scdpay (_idnum text, _idref text references acpinv (_idnum) on dele
 create table acppmt (_idnum text unique, recnum numeric, invrec numeric, chknum text, trndte date, dscrpt text, amount numeric, dsctkn numeric, actper numeric, postyr numeric, lgrrec numeric, usrnme text, entdte date);
 create table apipay (_idnum text unique, recnum numeric, vndnum numeric, trnnum text, trndte date, dscrpt text, paymth numeric, actnum numeric, subact numeric, depdte date, actper numeric, postyr numeric, payee1 text, addrs1 text, addrs2 text, ctynme text, state_ text, zipcde text, lgrrec numeric, wrnnte text, usrnme text, entdte date);
 create table apipyl (_idnum text, _idref text references apipay (_idnum) on delete cascade, recnum numeric, linnum numeric, invrec numeric, amount numeric, dsctkn numeric);
-create table vndcrt (recnum numeric, dscrpt text, jobnum numeric, expdte date, stppay numeric);
+create table vndcrt (_idnum text, _idref text references actpay (_idnum) on delete cascade, recnum numeric, dscrpt text, jobnum numeric, expdte date, stppay numeric);
 alter table lgrset add column lckdte date;
 alter table lgrset add column reqcst numeric;
 alter table lgrset add column invmth numeric;
