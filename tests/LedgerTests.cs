@@ -19,14 +19,16 @@ public class LedgerTests
         {
             api.Execute(@"insert into lgrset (fscyrd, cmpper, vfyprd, lckdte) select '2025', 3, 0, '2025-02-28' where not exists (select 1 from lgrset);
                 insert into lgrprd values (2025, 2, '2025-02-01', '2025-02-28'), (2025, 3, '2025-03-01', '2025-03-31');
-                insert into lgract (_idnum, recnum, lngnme, acttyp, subact) values ('l8-a901', 901, 'Cash', 1, 0), ('l8-a902', 902, 'Receivables', 2, 1), ('l8-a903', 903, 'Payables', 6, 1), ('l8-a904', 904, 'Contract income', 10, 0), ('l8-a905', 905, 'Job materials', 3, 0), ('l8-a906', 906, 'Discounts taken', 11, 0), ('l8-a907', 907, 'Sales tax', 6, 1);
+                insert into lgract (_idnum, recnum, lngnme, acttyp, subact) values ('l8-a901', 901, 'Cash', 1, 0), ('l8-a902', 902, 'Receivables', 2, 1), ('l8-a903', 903, 'Payables', 6, 1), ('l8-a904', 904, 'Contract income', 10, 0), ('l8-a905', 905, 'Job materials', 3, 0), ('l8-a906', 906, 'Discounts taken', 11, 0), ('l8-a907', 907, 'Sales tax', 6, 1), ('l8-a908', 908, 'PST payable', 6, 0), ('l8-a909', 909, 'GST payable', 6, 0), ('l8-a910', 910, 'Holdback receivable', 2, 0);
                 insert into lgrded values (1, 902), (6, 903), (8, 907), (11, 906);
                 insert into lgrsub (_idnum, ctract, recnum, subnme) values ('l8-s907', 907, 901, 'County');
                 insert into taxent (_idnum, recnum, entnme, taxrt1) values ('l8-e901', 901, 'County', 5);
                 insert into taxdst (_idnum, recnum, dstnme, entty1) values ('l8-d901', 901, 'County', 901);
                 insert or ignore into jobsts values ('00000000-0000-0000-0000-000000000004', 4, 'Current', 4);
                 insert into reccln (_idnum, recnum, clnnme) values ('l8-c901', 901, 'Owner');
-                insert into actrec (_idnum, recnum, jobnme, clnnum, status) values ('l8-j901', 901, 'Warehouse', 901, 4);
+                insert into actrec (_idnum, recnum, jobnme, clnnum, status, state_) values ('l8-j901', 901, 'Warehouse', 901, 4, ''), ('l8-j902', 902, 'Winnipeg depot', 901, 4, 'MB');
+                insert into ca_tax (prvabr, gstrte, pstrte, hstrte, ptclac, gtclac) values ('MB', 5, 7, 0, 908, 909);
+                update lgrset set ar_hld = 910;
                 insert into jobphs (_idnum, _idref, recnum, phsnum, phsnme, retain) values ('l8-p901', 'l8-j901', 901, 1, 'Shell', 10);
                 insert into cstcde (_idnum, recnum, cdenme) values ('l8-k901', 901, 'Concrete');
                 insert into actpay (_idnum, recnum, vndnme) values ('l8-v901', 901, 'Supply house'), ('l8-v902', 902, 'Rebar mill');
@@ -138,6 +140,27 @@ public class LedgerTests
     {
         string record = Ok("<CashReceiptAddRq requestID=\"1\"><InvoiceRecordNumber>990</InvoiceRecordNumber><CheckNumber>5521</CheckNumber><ReceiptDate>2025-03-28</ReceiptDate><Amount>900</Amount></CashReceiptAddRq>");
         Assert.Equal("990 5521 2025-03-28 900", Text(Qry("CashReceipt", record), "InvoiceRecordNumber CheckNumber ReceiptDate Amount"));
+    }
+
+    // The Canadian edition (switched for this test only) keeps a holdback and charges GST and PST on the rest.
+    [Fact]
+    public void CanadianARInvoicePostsItsHoldbackAndSalesTaxes()
+    {
+        api.Submit("");
+        System.Environment.SetEnvironmentVariable("VELNENIX_EDITION", "Canada");
+        try
+        {
+            Assert.Equal(0, api.Api.IntializeAPI());
+            string record = Ok("<ARInvoiceAddRq requestID=\"1\"><JobNumber>902</JobNumber><InvoiceNumber>AR-902</InvoiceNumber><InvoiceDate>2025-03-20</InvoiceDate><Status>1</Status><ARInvoiceLineAdd><Description>Slab</Description><Quantity>1</Quantity><Price>1000</Price><AccountNumber>904</AccountNumber><HoldbackRate>10</HoldbackRate><GSTSubject>Y</GSTSubject><PSTSubject>Y</PSTSubject></ARInvoiceLineAdd></ARInvoiceAddRq>");
+            XmlElement invoice = Qry("ARInvoice", record);
+            Assert.Equal("1000 100 45 63 1008", Text(invoice, "Subtotal HoldbackAmount GSTAmount PSTAmount InvoiceTotal"));
+            Assert.Equal(new[] { "902 902 1008 0", "910 0 100 0", "904 0 0 1000", "908 0 0 63", "909 0 0 45" }, LedgerLines(invoice.SelectSingleNode("LedgerRecordNumber").InnerText));
+        }
+        finally
+        {
+            System.Environment.SetEnvironmentVariable("VELNENIX_EDITION", null);
+            api.Api.IntializeAPI();
+        }
     }
 
     [Theory]
