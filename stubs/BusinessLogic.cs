@@ -84,11 +84,12 @@ namespace Sage.VELNENIX.BusinessLogic
     // own, the credit is left with none, and each gets a payment row in pmtTable.
     public static bool ApplyInvoice(Transaction transaction, string a, string b, decimal c, decimal d, int e, int f)
     {
-      string[] credit = (MiddleMan.GetField(transaction, a, "invbal,invnum,invdte", c.ToString(CultureInfo.InvariantCulture), "recnum") + "\t\t").Split('\t');
-      if (credit[1].Length == 0 || !MiddleMan.RecordExists(transaction, a, d.ToString(CultureInfo.InvariantCulture), "recnum"))
+      string row = MiddleMan.GetField(transaction, a, "invbal,invnum,invdte", c.ToString(CultureInfo.InvariantCulture), "recnum");
+      if (row.Length == 0 || !MiddleMan.RecordExists(transaction, a, d.ToString(CultureInfo.InvariantCulture), "recnum"))
       {
         return false;
       }
+      string[] credit = row.Split('\t');
       decimal amount = MiddleMan.Number(credit[0]);
       string user = DatabaseConnection.singleton.UserName;
       Pay(transaction, a, b, d, -amount, 0, credit[1], credit[2], e, f, 0, user);
