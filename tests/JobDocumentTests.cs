@@ -21,7 +21,7 @@ public class JobDocumentTests
         if (!prepared)
         {
             api.Execute(@"insert into actrec (_idnum, recnum, jobnme) values ('00000000-0000-0000-0000-000000000601', 601, 'Docs');
-                insert into jobphs values ('00000000-0000-0000-0000-000000000611', '00000000-0000-0000-0000-000000000601', 601, 1, 'Sitework');
+                insert into jobphs (_idnum, _idref, recnum, phsnum, phsnme) values ('00000000-0000-0000-0000-000000000611', '00000000-0000-0000-0000-000000000601', 601, 1, 'Sitework');
                 insert into biditm values ('00000000-0000-0000-0000-000000000612', '00000000-0000-0000-0000-000000000601', 601, 1, 'Base');
                 insert into tkfprt (_idnum, recnum, prtnme, prtunt, prtcst, csttyp, pkgqty) values ('00000000-0000-0000-0000-000000000601', 601, 'Stud', 'ea', 2.5, 1, 0),
                  ('00000000-0000-0000-0000-000000000602', 602, 'Carpenter', 'hr', 40, 2, 0), ('00000000-0000-0000-0000-000000000603', 603, 'Lift', 'day', 100, 3, 0),

@@ -7,7 +7,7 @@ create table objlib (objnam text, tblnam text, hdrnam text, addrq_ text, modrq_ 
 create table objkey (objnam text, fldnam text, fldord integer, usradd integer);
 create table fldprp (tblnme text, tbldsc text, fldnum integer, fldnme text, fldtyp text, fldlen integer, flddec integer, relfld text, scnrel integer, fldreq integer, lowval numeric, hghval numeric, usredt integer, xmltag text, canxml text, rptmn1 integer, rptmn2 integer, rptmn3 integer);
 -- Company settings a user has set for fields (usrfld), options (msctbl, dbprps) and the rules engine.
-create table usrfld (tblnam text, fldnme text, qwkmtc integer, lckedt integer, usrreq integer, fldcse integer, usrprm text);
+create table usrfld (tblnam text, fldnme text, qwkmtc integer, lckedt integer, usrreq integer, fldcse integer, usrprm text, usrdsc text);
 create table msctbl (dtanme text, dtalin text);
 create table dbprps (ctcrec numeric);
 create table objrul (cnstid integer, mbtabl text);
@@ -25,7 +25,7 @@ create table glssec (usrnme text, srcnum integer);
 create table reserv (rsvkey text, rsvval text);
 
 -- Vendor: actpay with its contact lines vndcnt.
-create table actpay (_idnum text unique, recnum numeric, vndnme text, addrs1 text, addrs2 text, ctynme text, state_ text, zipcde text, fedidn text, ownnme text, prt199 numeric, contct text, phnnum text, faxnum text, pagnum text, cllphn text, homphn text, e_mail text, bal199 numeric, ytdact numeric, lstact numeric, utxrte numeric, usrnme text, entdte date);
+create table actpay (_idnum text unique, recnum numeric, vndnme text, addrs1 text, addrs2 text, ctynme text, state_ text, zipcde text, fedidn text, ownnme text, prt199 numeric, contct text, phnnum text, faxnum text, pagnum text, cllphn text, homphn text, e_mail text, bal199 numeric, ytdact numeric, lstact numeric, utxrte numeric, usrnme text, entdte date, vndtyp numeric, paymth numeric, wrndft numeric, utwarn numeric, dupchk numeric, intrnl numeric);
 create table vndcnt (_idnum text, _idref text references actpay (_idnum) on delete cascade, recnum numeric, linnum numeric, cntnme text, phnnum text, e_mail text, linref text);
 
 insert into objlib values ('Vendor', 'actpay', '', 'Y', 'Y', 'Y', 'Y', 2, 1, 0);
@@ -67,7 +67,7 @@ insert into fldprp values
 -- Master records
 -- Client: reccln with its contact lines clncnt, service locations srvloc and equipment srveqp at a location. The
 -- contact fields of reccln itself are kept only so that a request still naming them can be answered.
-create table reccln (_idnum text unique, recnum numeric, clnnme text, shtnme text, addrs1 text, addrs2 text, ctynme text, state_ text, zipcde text, dscrte numeric, inactv text, contct text, cntds1 text, phnnum text, phnext text, faxnum text, cllphn text, pagnum text, e_mail text, contc2 text, cntds2 text, phn002 text, phext2 text, fax002 text, cell02 text, pagr02 text, email2 text, contc3 text, cntds3 text, phn003 text, phext3 text, fax003 text, cell03 text, pagr03 text, email3 text);
+create table reccln (_idnum text unique, recnum numeric, clnnme text, shtnme text, addrs1 text, addrs2 text, ctynme text, state_ text, zipcde text, dscrte numeric, inactv text, contct text, cntds1 text, phnnum text, phnext text, faxnum text, cllphn text, pagnum text, e_mail text, contc2 text, cntds2 text, phn002 text, phext2 text, fax002 text, cell02 text, pagr02 text, email2 text, contc3 text, cntds3 text, phn003 text, phext3 text, fax003 text, cell03 text, pagr03 text, email3 text, catxex numeric, pstexm numeric);
 create table clncnt (_idnum text, _idref text references reccln (_idnum) on delete cascade, recnum numeric, linnum numeric, cntnme text, phnnum text, e_mail text, linref text);
 create table srvloc (_idnum text, _idref text references reccln (_idnum) on delete cascade, recnum numeric, locnum numeric, locnme text, addrs1 text, ctynme text);
 create table srveqp (_idnum text, _idref text references reccln (_idnum) on delete cascade, recnum numeric, eqpnum numeric, eqpnme text, locnum numeric);
@@ -75,7 +75,6 @@ create table srveqp (_idnum text, _idref text references reccln (_idnum) on dele
 create table srvgeo (_idnum text unique, recnum numeric, geonme text, geoclr text);
 -- Vendor remit-to address lines (payments read the first), and vendor types.
 create table vndrmt (_idnum text, _idref text references actpay (_idnum) on delete cascade, recnum numeric, linnum numeric, rmtnme text, rmtad1 text, rmtad2 text, rmtcty text, rmtste text, rmtzip text);
-alter table actpay add column vndtyp numeric;
 create table vndtyp (_idnum text unique, recnum numeric, typnme text);
 -- Employee: employ with its payroll calculation lines empqtd; payroll calculations payded and pay types paytyp.
 create table employ (_idnum text unique, recnum numeric, lstnme text, fstnme text, midini text, fullst text, fulfst text, admacs text, w4_1_c numeric, w4_2_c text, w4_3__ numeric, w4_4_a numeric, w4_4_b numeric, w4_4_c numeric, w4_dte date, w4_exm numeric);
@@ -84,23 +83,23 @@ create table payded (_idnum text unique, recnum numeric, clcnme text, taxtyp num
 create table paytyp (_idnum text unique, recnum numeric, typnme text, systyp numeric, lgract numeric, subact numeric);
 -- Job: actrec with its phases jobphs, bid items biditm and contact lines jobcnt; job statuses jobsts (sysjob is the
 -- system status a status stands for).
-create table actrec (_idnum text unique, recnum numeric, jobnme text, shtnme text, clnnum numeric, status numeric, lgract numeric, taxdst numeric, retain numeric, contct text, phnnum text, faxnum text, usrlst text);
-create table jobphs (_idnum text, _idref text references actrec (_idnum) on delete cascade, recnum numeric, phsnum numeric, phsnme text);
+create table actrec (_idnum text unique, recnum numeric, jobnme text, shtnme text, clnnum numeric, status numeric, lgract numeric, taxdst numeric, retain numeric, contct text, phnnum text, faxnum text, usrlst text, dsccnt numeric, state_ text, catxex numeric, pstexm numeric, pstwip numeric);
+create table jobphs (_idnum text, _idref text references actrec (_idnum) on delete cascade, recnum numeric, phsnum numeric, phsnme text, retain numeric);
 create table biditm (_idnum text, _idref text references actrec (_idnum) on delete cascade, recnum numeric, itmnum numeric, dscrpt text);
 create table jobcnt (_idnum text, _idref text references actrec (_idnum) on delete cascade, recnum numeric, linnum numeric, cntnme text, phnnum text, linref text);
 create table jobsts (_idnum text unique, recnum numeric, stsnme text, sysjob numeric);
 -- Lookups: ledger accounts lgract (lckedt = 1 locks one) and subaccounts lgrsub, cost codes and types, tax entities
 -- and districts (sumrte = the sum of the entities' rates), equipment. lgrset holds the ledger setup and lgrded the
 -- posting accounts it names by number (dednum 1-25).
-create table lgract (_idnum text unique, recnum numeric, lngnme text, acttyp numeric, subact numeric, inactv text, lckedt numeric);
+create table lgract (_idnum text unique, recnum numeric, lngnme text, acttyp numeric, subact numeric, inactv text, lckedt numeric, shtnme text, csttyp numeric, iscrcd numeric);
 create table lgrsub (_idnum text unique, ctract numeric, recnum numeric, subnme text);
-create table lgrset (ar_hld numeric, fscyrd text, cmpper numeric, vfyprd numeric, avghrl numeric, requtx numeric);
+create table lgrset (ar_hld numeric, fscyrd text, cmpper numeric, vfyprd numeric, avghrl numeric, requtx numeric, lckdte date, reqcst numeric, invmth numeric, invoff numeric);
 create table lgrded (dednum integer, lgract numeric);
 create table cstcde (_idnum text unique, recnum numeric, cdenme text, untdsc text);
 create table csttyp (_idnum text unique, recnum numeric, typnme text);
 create table taxent (_idnum text unique, recnum numeric, entnme text, taxrt1 numeric, limit1 numeric, lmtyp1 numeric);
 create table taxdst (_idnum text unique, recnum numeric, dstnme text, entty1 numeric, entty2 numeric, entty3 numeric, entty4 numeric, entty5 numeric, sumrte numeric);
-create table eqpmnt (_idnum text unique, recnum numeric, eqpnme text, unttyp text, jobnum numeric, phsnum numeric);
+create table eqpmnt (_idnum text unique, recnum numeric, eqpnme text, unttyp text, jobnum numeric, phsnum numeric, status numeric);
 
 insert into objlib values
  ('Client', 'reccln', '', 'Y', 'Y', 'Y', 'Y', 3, 1, 0),
@@ -546,6 +545,326 @@ v(t, n, f, y, l, c, r, q, lo, hi, e, x) as (values
  ('dlypyr', 13, 'eqpunt', 'C', 8, 0, '', 0, 0, 0, 1, 'EquipmentUnit'))
 insert into fldprp select v.t, dsc, n, f, y, l, c, r, 0, q, lo, hi, e, x, x, 0, 0, 0 from v join d on d.t = v.t;
 
+-- Ledger postings
+-- Ledger transactions lgrtrn (srcnum: 3 general ledger, 5 A/R invoice, 11 A/P invoice, 12 A/P payment) with their
+-- lines lgtnln; job and equipment costs jobcst and eqpcst carry the ledger record (lgrrec) of the transaction that
+-- posted them. Attachments: atchmt names the table and record, attdtl the file. A/R invoices acrinv with lines arivln
+-- and sales tax detail artxdt; A/R receipts and applied credits acrpmt (the CashReceipt object). A/P invoices acpinv
+-- with lines apivln and secondary payees scdpay; A/P payments and applied credits acppmt; payments apipay with the
+-- invoices they pay apipyl. vndcrt: vendor certificates (stppay = 1 stops payment once expired). Posting periods that
+-- end on or before lgrset.lckdte are locked. lgrded numbers the ledger setup accounts: 1 A/R, 3 inventory, 6 A/P,
+-- 8 sales tax, 9 workers compensation deduction, 11 discounts taken, 12 use tax payable, 14 use tax expense.
+create table lgrtrn (_idnum text unique, recnum numeric, lgrrec numeric, trnnum text, trndte date, dscrpt text, status numeric, srcnum numeric, actprd numeric, postyr numeric, entdte date, usrnme text, ntetxt text, usrdf1 text, usrdf2 text, pchord text, payee1 text, payee2 text, addrs1 text, addrs2 text, ctynme text, state_ text, zipcde text, vndnum numeric, bnkcat numeric, apinte text);
+create table lgtnln (_idnum text, _idref text references lgrtrn (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, lgract numeric, subact numeric, dbtamt numeric, crdamt numeric, usrdf1 text);
+create table jobcst (_idnum text unique, recnum numeric, lgrrec numeric, jobnum numeric, phsnum numeric, cstcde numeric, csttyp numeric, dscrpt text, trnnum text, trndte date, entdte date, actprd numeric, postyr numeric, srcnum numeric, status numeric, bllsts numeric, vndnum numeric, cstamt numeric, blgamt numeric, empnum numeric, paytyp numeric, csthrs numeric, pieces numeric, grswge numeric, wrkord text, usrnme text, ntetxt text);
+create table eqpcst (_idnum text unique, recnum numeric, lgrrec numeric, eqpnum numeric, cstcde numeric, csttyp numeric, dscrpt text, trnnum text, trndte date, entdte date, actprd numeric, postyr numeric, srcnum numeric, status numeric, vndnum numeric, cstamt numeric, usrnme text, ntetxt text);
+create table atchmt (_idnum text unique, recnum numeric, tblnme text, tblrec numeric, prntbl text, prnrec numeric);
+create table attdtl (_idnum text, _idref text references atchmt (_idnum) on delete cascade, recnum numeric, dscrpt text, target text, attusr text, attdte date);
+create table acrinv (_idnum text unique, recnum numeric, jobnum numeric, phsnum numeric, invnum text, invdte date, dscrpt text, status numeric, taxdst numeric, refnum text, actper numeric, postyr numeric, lgrrec numeric, subttl numeric, hldamt numeric, hldbll numeric, hldrem numeric, gstsbj numeric, gstamt numeric, pstsbj numeric, pstamt numeric, hstsbj numeric, hstamt numeric, invamt numeric, nontax numeric, taxabl numeric, slstax numeric, invttl numeric, retain numeric, dscavl numeric, dsctkn numeric, amtpad numeric, ttlpad numeric, invbal numeric, invnet numeric, ntetxt text, usrnme text, entdte date);
+create table arivln (_idnum text, _idref text references acrinv (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, prtnum numeric, linqty numeric, linprc numeric, extprc numeric, lgract numeric, subact numeric, taxabl text, hldrte numeric, hldamt numeric, bllamt numeric, gstsbj text, gstamt numeric, pstsbj text, pstamt numeric, hstsbj text, hstamt numeric, usrdf1 text);
+create table artxdt (_idnum text, _idref text references acrinv (_idnum) on delete cascade, recnum numeric, taxent numeric, sbjtax numeric, taxrte numeric, taxamt numeric);
+create table acrpmt (_idnum text unique, recnum numeric, invrec numeric, chknum text, trndte date, dscrpt text, amount numeric, dsctkn numeric, actper numeric, postyr numeric, lgrrec numeric, usrnme text, entdte date);
+create table acpinv (_idnum text unique, recnum numeric, vndnum numeric, invnum text, invdte date, dscrpt text, status numeric, invtyp numeric, jobnum numeric, phsnum numeric, pchord text, ctcnum text, refnum text, actper numeric, postyr numeric, lgrrec numeric, cmpamt numeric, usetax numeric, usettl numeric, usedst numeric, invttl numeric, retain numeric, dscavl numeric, dscdte date, dsctkn numeric, setpay numeric, amtpad numeric, ttlpad numeric, invbal numeric, invnet numeric, ntetxt text, apinte text, usrnme text, entdte date);
+create table apivln (_idnum text, _idref text references acpinv (_idnum) on delete cascade, recnum numeric, linnum numeric, prtnum numeric, prtdsc text, linqty numeric, linprc numeric, extttl numeric, actnum numeric, subact numeric, invloc numeric, sernum text, linref text);
+create table scdpay (_idnum text, _idref text references acpinv (_idnum) on delete cascade, recnum numeric, linnum numeric, payee text, amount numeric, amtpad numeric, balnce numeric, setpay numeric);
+create table acppmt (_idnum text unique, recnum numeric, invrec numeric, chknum text, trndte date, dscrpt text, amount numeric, dsctkn numeric, actper numeric, postyr numeric, lgrrec numeric, usrnme text, entdte date);
+create table apipay (_idnum text unique, recnum numeric, vndnum numeric, trnnum text, trndte date, dscrpt text, paymth numeric, actnum numeric, subact numeric, depdte date, actper numeric, postyr numeric, payee1 text, addrs1 text, addrs2 text, ctynme text, state_ text, zipcde text, lgrrec numeric, wrnnte text, usrnme text, entdte date);
+create table apipyl (_idnum text, _idref text references apipay (_idnum) on delete cascade, recnum numeric, linnum numeric, invrec numeric, amount numeric, dsctkn numeric);
+create table vndcrt (_idnum text, _idref text references actpay (_idnum) on delete cascade, recnum numeric, dscrpt text, jobnum numeric, expdte date, stppay numeric);
+
+insert into objlib values
+ ('GeneralLedger', 'lgrtrn', '', 'Y', 'N', 'N', 'Y', 1, 5, 0),
+ ('GeneralLedgerLine', 'lgtnln', 'GeneralLedger', 'Y', 'N', 'N', 'Y', 1, 5, 0),
+ ('GeneralLedgerJobCost', 'jobcst', 'GeneralLedger', 'Y', 'N', 'N', 'Y', 1, 5, 0),
+ ('GeneralLedgerEquipmentCost', 'eqpcst', 'GeneralLedger', 'Y', 'N', 'N', 'Y', 1, 5, 0),
+ ('GeneralLedgerAttachmentFile', 'atchmt', 'GeneralLedger', 'Y', 'N', 'N', 'Y', 1, 5, 0),
+ ('GeneralLedgerAttachment', 'attdtl', 'GeneralLedger', 'Y', 'N', 'N', 'Y', 1, 5, 0),
+ ('GeneralLedgerPayroll', 'lgrtrn', '', 'Y', 'N', 'N', 'Y', 1, 6, 0),
+ ('GeneralLedgerPayrollLine', 'lgtnln', 'GeneralLedgerPayroll', 'Y', 'N', 'N', 'Y', 1, 6, 0),
+ ('GeneralLedgerPayrollJobCost', 'jobcst', 'GeneralLedgerPayroll', 'Y', 'N', 'N', 'Y', 1, 6, 0),
+ ('GeneralLedgerPayrollEquipmentCost', 'eqpcst', 'GeneralLedgerPayroll', 'Y', 'N', 'N', 'Y', 1, 6, 0),
+ ('ARInvoice', 'acrinv', '', 'Y', 'N', 'N', 'Y', 3, 3, 0),
+ ('ARInvoiceLine', 'arivln', 'ARInvoice', 'Y', 'N', 'N', 'Y', 3, 3, 0),
+ ('ARInvoiceTaxDetail', 'artxdt', 'ARInvoice', 'N', 'N', 'N', 'Y', 3, 3, 0),
+ ('CashReceipt', 'acrpmt', '', 'Y', 'N', 'N', 'Y', 3, 4, 0),
+ ('APInvoice', 'acpinv', '', 'Y', 'N', 'N', 'Y', 2, 3, 0),
+ ('APInvoiceLine', 'apivln', 'APInvoice', 'Y', 'N', 'N', 'Y', 2, 3, 0),
+ ('APInvoiceJobCost', 'jobcst', 'APInvoice', 'Y', 'N', 'N', 'Y', 2, 3, 0),
+ ('APInvoiceEquipmentCost', 'eqpcst', 'APInvoice', 'Y', 'N', 'N', 'Y', 2, 3, 0),
+ ('APInvoiceSecondaryPayee', 'scdpay', 'APInvoice', 'Y', 'N', 'N', 'Y', 2, 3, 0),
+ ('APInvoicePay', 'apipay', '', 'Y', 'N', 'N', 'Y', 2, 4, 0),
+ ('APInvoicePayLine', 'apipyl', 'APInvoicePay', 'Y', 'N', 'N', 'Y', 2, 4, 0);
+insert into objkey values
+ ('lgrtrn', 'recnum', 1, 1), ('lgtnln', 'recnum', 1, 0), ('lgtnln', 'linnum', 2, 1), ('jobcst', 'recnum', 1, 0), ('eqpcst', 'recnum', 1, 0),
+ ('atchmt', 'recnum', 1, 0), ('atchmt', 'tblnme', 2, 0), ('atchmt', 'tblrec', 3, 0), ('attdtl', 'recnum', 1, 0),
+ ('acrinv', 'recnum', 1, 1), ('arivln', 'recnum', 1, 0), ('arivln', 'linnum', 2, 1), ('artxdt', 'recnum', 1, 0), ('artxdt', 'taxent', 2, 0),
+ ('acrpmt', 'recnum', 1, 1), ('acpinv', 'recnum', 1, 1), ('apivln', 'recnum', 1, 0), ('apivln', 'linnum', 2, 1), ('scdpay', 'recnum', 1, 0),
+ ('scdpay', 'linnum', 2, 1), ('apipay', 'recnum', 1, 1), ('apipyl', 'recnum', 1, 0), ('apipyl', 'linnum', 2, 1);
+-- Field properties, one row a field: table, number, name, type, length, decimals, relation, required, low, high,
+-- editing, xml tag, Canadian xml tag when another; the table descriptions come from d.
+with d(t, dsc) as (values ('actpay', 'Vendors'), ('actrec', 'Jobs'), ('jobphs', 'Job Phases'),
+ ('lgract', 'Ledger Accounts'), ('eqpmnt', 'Equipment'), ('lgrtrn', 'Ledger Transactions'),
+ ('lgtnln', 'Ledger Transaction Lines'), ('jobcst', 'Job Costs'), ('eqpcst', 'Equipment Costs'),
+ ('atchmt', 'Attachments'), ('attdtl', 'Attachment Files'), ('acrinv', 'A/R Invoices'),
+ ('arivln', 'A/R Invoice Lines'), ('artxdt', 'A/R Invoice Tax Detail'), ('acrpmt', 'A/R Payments'),
+ ('acpinv', 'A/P Invoices'), ('apivln', 'A/P Invoice Lines'), ('scdpay', 'Secondary Payees'),
+ ('apipay', 'A/P Payments'), ('apipyl', 'A/P Payment Lines')),
+v(t, n, f, y, l, c, r, q, lo, hi, e, x, k) as (values
+ ('actpay', 25, 'paymth', 'N', 1, 0, '', 0, 0, 3, 0, 'PaymentMethod', ''),
+ ('actpay', 26, 'wrndft', 'N', 1, 0, '', 0, 0, 6, 0, 'InvoiceMethod', ''),
+ ('actpay', 27, 'utwarn', 'N', 1, 0, '', 0, 0, 2, 0, 'UseTaxWarning', ''),
+ ('actpay', 28, 'dupchk', 'N', 1, 0, '', 0, 0, 1, 0, 'SkipDuplicateInvoiceCheck', ''),
+ ('actpay', 29, 'intrnl', 'N', 1, 0, '', 0, 0, 1, 0, 'Internal', ''),
+ ('actrec', 13, 'dsccnt', 'N', 6, 2, '', 0, 0, 100, 0, 'DiscountRate', ''),
+ ('actrec', 14, 'state_', 'C', 2, 0, '', 0, 0, 0, 0, 'State', 'Province'),
+ ('actrec', 15, 'catxex', 'N', 1, 0, '', 0, 0, 1, 0, 'GSTExempt', ''),
+ ('actrec', 16, 'pstexm', 'N', 1, 0, '', 0, 0, 1, 0, 'PSTExempt', ''),
+ ('actrec', 17, 'pstwip', 'N', 1, 0, '', 0, 0, 1, 0, 'PostToWIP', ''),
+ ('jobphs', 4, 'retain', 'N', 6, 2, '', 0, 0, 100, 0, 'RetentionRate', ''),
+ ('lgract', 7, 'shtnme', 'C', 15, 0, '', 0, 0, 0, 0, 'ShortName', ''),
+ ('lgract', 8, 'csttyp', 'N', 1, 0, 'csttyp.recnum', 0, 0, 9, 0, 'CostType', ''),
+ ('lgract', 9, 'iscrcd', 'N', 1, 0, '', 0, 0, 1, 0, 'CreditCard', ''),
+ ('eqpmnt', 6, 'status', 'N', 1, 0, '', 0, 0, 4, 0, 'Status', ''),
+ ('lgrtrn', 1, 'recnum', 'N', 10, 0, '', 0, 0, 9999999999, 1, 'RecordNumber', ''),
+ ('lgrtrn', 2, 'lgrrec', 'N', 10, 0, '', 0, 0, 9999999999, 1, 'LedgerRecordNumber', ''),
+ ('lgrtrn', 3, 'trnnum', 'C', 20, 0, '', 0, 0, 0, 0, 'TransactionNumber', ''),
+ ('lgrtrn', 4, 'trndte', 'D', 10, 0, '', 1, 0, 0, 0, 'TransactionDate', ''),
+ ('lgrtrn', 5, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description', ''),
+ ('lgrtrn', 6, 'status', 'N', 1, 0, '', 0, 0, 9, 1, 'Status', ''),
+ ('lgrtrn', 7, 'srcnum', 'N', 2, 0, '', 0, 0, 99, 1, 'Source', ''),
+ ('lgrtrn', 8, 'actprd', 'N', 2, 0, '', 0, 0, 13, 1, 'PostingPeriod', ''),
+ ('lgrtrn', 9, 'postyr', 'N', 4, 0, '', 0, 0, 9999, 1, 'PostingYear', ''),
+ ('lgrtrn', 10, 'entdte', 'D', 10, 0, '', 0, 0, 0, 1, 'EnteredDate', ''),
+ ('lgrtrn', 11, 'usrnme', 'C', 50, 0, '', 0, 0, 0, 1, 'EnteredBy', ''),
+ ('lgrtrn', 12, 'ntetxt', 'M', 0, 0, '', 0, 0, 0, 0, 'Notes', ''),
+ ('lgrtrn', 13, 'usrdf1', 'C', 50, 0, '', 0, 0, 0, 0, 'UserDefined1', ''),
+ ('lgrtrn', 14, 'usrdf2', 'C', 50, 0, '', 0, 0, 0, 0, 'UserDefined2', ''),
+ ('lgrtrn', 15, 'pchord', 'C', 20, 0, '', 0, 0, 0, 0, 'PurchaseOrderNumber', ''),
+ ('lgrtrn', 16, 'payee1', 'C', 50, 0, '', 0, 0, 0, 0, 'Payee', ''),
+ ('lgrtrn', 17, 'payee2', 'C', 50, 0, '', 0, 0, 0, 0, 'Payee2', ''),
+ ('lgrtrn', 18, 'addrs1', 'C', 50, 0, '', 0, 0, 0, 0, 'Address1', ''),
+ ('lgrtrn', 19, 'addrs2', 'C', 50, 0, '', 0, 0, 0, 0, 'Address2', ''),
+ ('lgrtrn', 20, 'ctynme', 'C', 50, 0, '', 0, 0, 0, 0, 'City', ''),
+ ('lgrtrn', 21, 'state_', 'C', 2, 0, '', 0, 0, 0, 0, 'State', 'Province'),
+ ('lgrtrn', 22, 'zipcde', 'C', 10, 0, '', 0, 0, 0, 0, 'ZipCode', 'PostalCode'),
+ ('lgrtrn', 23, 'vndnum', 'N', 10, 0, 'actpay.recnum', 0, 0, 9999999999, 0, 'VendorNumber', ''),
+ ('lgrtrn', 24, 'bnkcat', 'N', 2, 0, '', 0, 0, 99, 0, 'BankCategory', ''),
+ ('lgrtrn', 25, 'apinte', 'M', 0, 0, '', 0, 0, 0, 0, 'Warnings', ''),
+ ('lgtnln', 1, 'recnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'RecordNumber', ''),
+ ('lgtnln', 2, 'linnum', 'N', 5, 0, '', 0, 0, 99999, 0, 'LineNumber', ''),
+ ('lgtnln', 3, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description', ''),
+ ('lgtnln', 4, 'lgract', 'N', 7, 0, 'lgract.recnum', 1, 0, 9999999, 0, 'AccountNumber', ''),
+ ('lgtnln', 5, 'subact', 'N', 10, 0, 'lgrsub.recnum', 0, 0, 9999999999, 0, 'SubaccountNumber', ''),
+ ('lgtnln', 6, 'dbtamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'DebitAmount', ''),
+ ('lgtnln', 7, 'crdamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'CreditAmount', ''),
+ ('lgtnln', 8, 'usrdf1', 'C', 50, 0, '', 0, 0, 0, 0, 'UserDefined1', ''),
+ ('jobcst', 1, 'recnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'RecordNumber', ''),
+ ('jobcst', 2, 'lgrrec', 'N', 10, 0, '', 0, 0, 9999999999, 1, 'LedgerRecordNumber', ''),
+ ('jobcst', 3, 'jobnum', 'N', 10, 0, 'actrec.recnum', 1, 0, 9999999999, 0, 'JobNumber', ''),
+ ('jobcst', 4, 'phsnum', 'N', 5, 0, 'jobphs.phsnum', 0, 0, 99999, 0, 'PhaseNumber', ''),
+ ('jobcst', 5, 'cstcde', 'N', 10, 3, 'cstcde.recnum', 0, 0, 999999.999, 0, 'CostCode', ''),
+ ('jobcst', 6, 'csttyp', 'N', 1, 0, 'csttyp.recnum', 0, 0, 9, 0, 'CostType', ''),
+ ('jobcst', 7, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description', ''),
+ ('jobcst', 8, 'trnnum', 'C', 20, 0, '', 0, 0, 0, 0, 'TransactionNumber', ''),
+ ('jobcst', 9, 'trndte', 'D', 10, 0, '', 0, 0, 0, 0, 'TransactionDate', ''),
+ ('jobcst', 10, 'entdte', 'D', 10, 0, '', 0, 0, 0, 1, 'EnteredDate', ''),
+ ('jobcst', 11, 'actprd', 'N', 2, 0, '', 0, 0, 13, 1, 'PostingPeriod', ''),
+ ('jobcst', 12, 'postyr', 'N', 4, 0, '', 0, 0, 9999, 1, 'PostingYear', ''),
+ ('jobcst', 13, 'srcnum', 'N', 2, 0, '', 0, 0, 99, 1, 'Source', ''),
+ ('jobcst', 14, 'status', 'N', 1, 0, '', 0, 0, 9, 1, 'Status', ''),
+ ('jobcst', 15, 'bllsts', 'N', 1, 0, '', 0, 0, 9, 1, 'BillingStatus', ''),
+ ('jobcst', 16, 'vndnum', 'N', 10, 0, '', 0, 0, 9999999999, 1, 'VendorNumber', ''),
+ ('jobcst', 17, 'cstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'CostAmount', ''),
+ ('jobcst', 18, 'blgamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'BillingAmount', ''),
+ ('jobcst', 19, 'empnum', 'N', 10, 0, 'employ.recnum', 0, 0, 9999999999, 0, 'EmployeeNumber', ''),
+ ('jobcst', 20, 'paytyp', 'N', 4, 0, 'paytyp.recnum', 0, 0, 9999, 0, 'PayType', ''),
+ ('jobcst', 21, 'csthrs', 'N', 9, 2, '', 0, -999999.99, 999999.99, 0, 'Hours', ''),
+ ('jobcst', 22, 'pieces', 'N', 9, 2, '', 0, -999999.99, 999999.99, 0, 'Pieces', ''),
+ ('jobcst', 23, 'grswge', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'GrossWage', ''),
+ ('jobcst', 24, 'wrkord', 'C', 20, 0, '', 0, 0, 0, 0, 'WorkOrderNumber', ''),
+ ('jobcst', 25, 'usrnme', 'C', 50, 0, '', 0, 0, 0, 1, 'EnteredBy', ''),
+ ('jobcst', 26, 'ntetxt', 'M', 0, 0, '', 0, 0, 0, 0, 'Notes', ''),
+ ('eqpcst', 1, 'recnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'RecordNumber', ''),
+ ('eqpcst', 2, 'lgrrec', 'N', 10, 0, '', 0, 0, 9999999999, 1, 'LedgerRecordNumber', ''),
+ ('eqpcst', 3, 'eqpnum', 'N', 10, 0, 'eqpmnt.recnum', 1, 0, 9999999999, 0, 'EquipmentNumber', ''),
+ ('eqpcst', 4, 'cstcde', 'N', 10, 3, 'cstcde.recnum', 0, 0, 999999.999, 0, 'CostCode', ''),
+ ('eqpcst', 5, 'csttyp', 'N', 1, 0, 'csttyp.recnum', 0, 0, 9, 0, 'CostType', ''),
+ ('eqpcst', 6, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description', ''),
+ ('eqpcst', 7, 'trnnum', 'C', 20, 0, '', 0, 0, 0, 0, 'TransactionNumber', ''),
+ ('eqpcst', 8, 'trndte', 'D', 10, 0, '', 0, 0, 0, 0, 'TransactionDate', ''),
+ ('eqpcst', 9, 'entdte', 'D', 10, 0, '', 0, 0, 0, 1, 'EnteredDate', ''),
+ ('eqpcst', 10, 'actprd', 'N', 2, 0, '', 0, 0, 13, 1, 'PostingPeriod', ''),
+ ('eqpcst', 11, 'postyr', 'N', 4, 0, '', 0, 0, 9999, 1, 'PostingYear', ''),
+ ('eqpcst', 12, 'srcnum', 'N', 2, 0, '', 0, 0, 99, 1, 'Source', ''),
+ ('eqpcst', 13, 'status', 'N', 1, 0, '', 0, 0, 9, 1, 'Status', ''),
+ ('eqpcst', 14, 'vndnum', 'N', 10, 0, '', 0, 0, 9999999999, 1, 'VendorNumber', ''),
+ ('eqpcst', 15, 'cstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'CostAmount', ''),
+ ('eqpcst', 16, 'usrnme', 'C', 50, 0, '', 0, 0, 0, 1, 'EnteredBy', ''),
+ ('eqpcst', 17, 'ntetxt', 'M', 0, 0, '', 0, 0, 0, 0, 'Notes', ''),
+ ('atchmt', 1, 'recnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'AttachmentNumber', ''),
+ ('atchmt', 2, 'tblnme', 'C', 8, 0, '', 0, 0, 0, 0, 'TableName', ''),
+ ('atchmt', 3, 'tblrec', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'TableRecordNumber', ''),
+ ('atchmt', 4, 'prntbl', 'C', 8, 0, '', 0, 0, 0, 0, 'ParentTableName', ''),
+ ('atchmt', 5, 'prnrec', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'ParentRecordNumber', ''),
+ ('attdtl', 1, 'recnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'AttachmentNumber', ''),
+ ('attdtl', 2, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description', ''),
+ ('attdtl', 3, 'target', 'C', 255, 0, '', 1, 0, 0, 0, 'Target', ''),
+ ('attdtl', 4, 'attusr', 'C', 50, 0, '', 0, 0, 0, 1, 'AttachedBy', ''),
+ ('attdtl', 5, 'attdte', 'D', 10, 0, '', 0, 0, 0, 1, 'AttachedDate', ''),
+ ('acrinv', 1, 'recnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'RecordNumber', ''),
+ ('acrinv', 2, 'jobnum', 'N', 10, 0, 'actrec.recnum', 1, 0, 9999999999, 0, 'JobNumber', ''),
+ ('acrinv', 3, 'phsnum', 'N', 5, 0, 'jobphs.phsnum', 0, 0, 99999, 0, 'PhaseNumber', ''),
+ ('acrinv', 4, 'invnum', 'C', 20, 0, '', 1, 0, 0, 0, 'InvoiceNumber', ''),
+ ('acrinv', 5, 'invdte', 'D', 10, 0, '', 1, 0, 0, 0, 'InvoiceDate', ''),
+ ('acrinv', 6, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description', ''),
+ ('acrinv', 7, 'status', 'N', 1, 0, '', 1, 0, 5, 0, 'Status', ''),
+ ('acrinv', 8, 'taxdst', 'N', 4, 0, 'taxdst.recnum', 0, 0, 9999, 0, 'TaxDistrict', ''),
+ ('acrinv', 9, 'refnum', 'C', 20, 0, '', 0, 0, 0, 0, 'ReferenceInvoiceNumber', ''),
+ ('acrinv', 10, 'actper', 'N', 2, 0, '', 0, 0, 13, 1, 'PostingPeriod', ''),
+ ('acrinv', 11, 'postyr', 'N', 4, 0, '', 0, 0, 9999, 1, 'PostingYear', ''),
+ ('acrinv', 12, 'lgrrec', 'N', 10, 0, '', 0, 0, 9999999999, 1, 'LedgerRecordNumber', ''),
+ ('acrinv', 13, 'subttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'Subtotal', ''),
+ ('acrinv', 14, 'hldamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'HoldbackAmount', ''),
+ ('acrinv', 15, 'hldbll', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'HoldbackBilled', ''),
+ ('acrinv', 16, 'hldrem', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'HoldbackRemaining', ''),
+ ('acrinv', 17, 'gstsbj', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'GSTSubject', ''),
+ ('acrinv', 18, 'gstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'GSTAmount', ''),
+ ('acrinv', 19, 'pstsbj', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'PSTSubject', ''),
+ ('acrinv', 20, 'pstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'PSTAmount', ''),
+ ('acrinv', 21, 'hstsbj', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'HSTSubject', ''),
+ ('acrinv', 22, 'hstamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'HSTAmount', ''),
+ ('acrinv', 23, 'invamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'InvoiceAmount', ''),
+ ('acrinv', 24, 'nontax', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'NonTaxable', ''),
+ ('acrinv', 25, 'taxabl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'Taxable', ''),
+ ('acrinv', 26, 'slstax', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'SalesTax', ''),
+ ('acrinv', 27, 'invttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'InvoiceTotal', ''),
+ ('acrinv', 28, 'retain', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'Retention', ''),
+ ('acrinv', 29, 'dscavl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'DiscountAvailable', ''),
+ ('acrinv', 30, 'dsctkn', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'DiscountTaken', ''),
+ ('acrinv', 31, 'amtpad', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'AmountPaid', ''),
+ ('acrinv', 32, 'ttlpad', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'TotalPaid', ''),
+ ('acrinv', 33, 'invbal', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'InvoiceBalance', ''),
+ ('acrinv', 34, 'invnet', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'InvoiceNet', ''),
+ ('acrinv', 35, 'ntetxt', 'M', 0, 0, '', 0, 0, 0, 0, 'Notes', ''),
+ ('acrinv', 36, 'usrnme', 'C', 50, 0, '', 0, 0, 0, 1, 'EnteredBy', ''),
+ ('acrinv', 37, 'entdte', 'D', 10, 0, '', 0, 0, 0, 1, 'EnteredDate', ''),
+ ('arivln', 1, 'recnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'RecordNumber', ''),
+ ('arivln', 2, 'linnum', 'N', 5, 0, '', 0, 0, 99999, 0, 'LineNumber', ''),
+ ('arivln', 3, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description', ''),
+ ('arivln', 4, 'prtnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'PartNumber', ''),
+ ('arivln', 5, 'linqty', 'N', 12, 4, '', 0, -9999999.9999, 9999999.9999, 0, 'Quantity', ''),
+ ('arivln', 6, 'linprc', 'N', 14, 4, '', 0, -999999999.9999, 999999999.9999, 0, 'Price', ''),
+ ('arivln', 7, 'extprc', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'ExtendedPrice', ''),
+ ('arivln', 8, 'lgract', 'N', 7, 0, 'lgract.recnum', 1, 0, 9999999, 0, 'AccountNumber', ''),
+ ('arivln', 9, 'subact', 'N', 10, 0, 'lgrsub.recnum', 0, 0, 9999999999, 0, 'SubaccountNumber', ''),
+ ('arivln', 10, 'taxabl', 'Y', 1, 0, '', 0, 0, 0, 0, 'Taxable', ''),
+ ('arivln', 11, 'hldrte', 'N', 6, 2, '', 0, 0, 100, 0, 'HoldbackRate', ''),
+ ('arivln', 12, 'hldamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'HoldbackAmount', ''),
+ ('arivln', 13, 'bllamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'BilledAmount', ''),
+ ('arivln', 14, 'gstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'GSTSubject', ''),
+ ('arivln', 15, 'gstamt', 'N', 14, 4, '', 0, -999999999.9999, 999999999.9999, 0, 'GSTAmount', ''),
+ ('arivln', 16, 'pstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'PSTSubject', ''),
+ ('arivln', 17, 'pstamt', 'N', 14, 4, '', 0, -999999999.9999, 999999999.9999, 0, 'PSTAmount', ''),
+ ('arivln', 18, 'hstsbj', 'Y', 1, 0, '', 0, 0, 0, 0, 'HSTSubject', ''),
+ ('arivln', 19, 'hstamt', 'N', 14, 4, '', 0, -999999999.9999, 999999999.9999, 0, 'HSTAmount', ''),
+ ('arivln', 20, 'usrdf1', 'C', 50, 0, '', 0, 0, 0, 0, 'UserDefined1', ''),
+ ('artxdt', 1, 'recnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'RecordNumber', ''),
+ ('artxdt', 2, 'taxent', 'N', 4, 0, '', 0, 0, 9999, 1, 'TaxEntity', ''),
+ ('artxdt', 3, 'sbjtax', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'SubjectToTax', ''),
+ ('artxdt', 4, 'taxrte', 'N', 7, 4, '', 0, 0, 100, 1, 'TaxRate', ''),
+ ('artxdt', 5, 'taxamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'TaxAmount', ''),
+ ('acrpmt', 1, 'recnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'RecordNumber', ''),
+ ('acrpmt', 2, 'invrec', 'N', 10, 0, 'acrinv.recnum', 1, 0, 9999999999, 0, 'InvoiceRecordNumber', ''),
+ ('acrpmt', 3, 'chknum', 'C', 20, 0, '', 0, 0, 0, 0, 'CheckNumber', 'ChequeNumber'),
+ ('acrpmt', 4, 'trndte', 'D', 10, 0, '', 1, 0, 0, 0, 'ReceiptDate', ''),
+ ('acrpmt', 5, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description', ''),
+ ('acrpmt', 6, 'amount', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'Amount', ''),
+ ('acrpmt', 7, 'dsctkn', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'DiscountTaken', ''),
+ ('acrpmt', 8, 'actper', 'N', 2, 0, '', 0, 0, 13, 0, 'PostingPeriod', ''),
+ ('acrpmt', 9, 'postyr', 'N', 4, 0, '', 0, 0, 9999, 0, 'PostingYear', ''),
+ ('acrpmt', 10, 'lgrrec', 'N', 10, 0, '', 0, 0, 9999999999, 1, 'LedgerRecordNumber', ''),
+ ('acrpmt', 11, 'usrnme', 'C', 50, 0, '', 0, 0, 0, 1, 'EnteredBy', ''),
+ ('acrpmt', 12, 'entdte', 'D', 10, 0, '', 0, 0, 0, 1, 'EnteredDate', ''),
+ ('acpinv', 1, 'recnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'RecordNumber', ''),
+ ('acpinv', 2, 'vndnum', 'N', 10, 0, 'actpay.recnum', 1, 0, 9999999999, 0, 'VendorNumber', ''),
+ ('acpinv', 3, 'invnum', 'C', 20, 0, '', 1, 0, 0, 0, 'InvoiceNumber', ''),
+ ('acpinv', 4, 'invdte', 'D', 10, 0, '', 1, 0, 0, 0, 'InvoiceDate', ''),
+ ('acpinv', 5, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description', ''),
+ ('acpinv', 6, 'status', 'N', 1, 0, '', 1, 0, 6, 0, 'Status', ''),
+ ('acpinv', 7, 'invtyp', 'N', 1, 0, '', 0, 0, 9, 0, 'InvoiceType', ''),
+ ('acpinv', 8, 'jobnum', 'N', 10, 0, 'actrec.recnum', 0, 0, 9999999999, 0, 'JobNumber', ''),
+ ('acpinv', 9, 'phsnum', 'N', 5, 0, 'jobphs.phsnum', 0, 0, 99999, 0, 'PhaseNumber', ''),
+ ('acpinv', 10, 'pchord', 'C', 20, 0, '', 0, 0, 0, 0, 'PurchaseOrderNumber', ''),
+ ('acpinv', 11, 'ctcnum', 'C', 20, 0, '', 0, 0, 0, 0, 'SubcontractNumber', ''),
+ ('acpinv', 12, 'refnum', 'C', 20, 0, '', 0, 0, 0, 0, 'ReferenceInvoiceNumber', ''),
+ ('acpinv', 13, 'actper', 'N', 2, 0, '', 0, 0, 13, 1, 'PostingPeriod', ''),
+ ('acpinv', 14, 'postyr', 'N', 4, 0, '', 0, 0, 9999, 1, 'PostingYear', ''),
+ ('acpinv', 15, 'lgrrec', 'N', 10, 0, '', 0, 0, 9999999999, 1, 'LedgerRecordNumber', ''),
+ ('acpinv', 16, 'cmpamt', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'WorkersCompDeduction', ''),
+ ('acpinv', 17, 'usetax', 'N', 7, 4, '', 0, 0, 100, 1, 'UseTaxRate', ''),
+ ('acpinv', 18, 'usettl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'UseTaxAmount', ''),
+ ('acpinv', 19, 'usedst', 'N', 4, 0, 'taxdst.recnum', 0, 0, 9999, 0, 'UseTaxDistrict', ''),
+ ('acpinv', 20, 'invttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'InvoiceTotal', ''),
+ ('acpinv', 21, 'retain', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'Retention', ''),
+ ('acpinv', 22, 'dscavl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'DiscountAvailable', ''),
+ ('acpinv', 23, 'dscdte', 'D', 10, 0, '', 0, 0, 0, 0, 'DiscountDate', ''),
+ ('acpinv', 24, 'dsctkn', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'DiscountTaken', ''),
+ ('acpinv', 25, 'setpay', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'AmountToPay', ''),
+ ('acpinv', 26, 'amtpad', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'AmountPaid', ''),
+ ('acpinv', 27, 'ttlpad', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'TotalPaid', ''),
+ ('acpinv', 28, 'invbal', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'InvoiceBalance', ''),
+ ('acpinv', 29, 'invnet', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'InvoiceNet', ''),
+ ('acpinv', 30, 'ntetxt', 'M', 0, 0, '', 0, 0, 0, 0, 'Notes', ''),
+ ('acpinv', 31, 'apinte', 'M', 0, 0, '', 0, 0, 0, 0, 'Warnings', ''),
+ ('acpinv', 32, 'usrnme', 'C', 50, 0, '', 0, 0, 0, 1, 'EnteredBy', ''),
+ ('acpinv', 33, 'entdte', 'D', 10, 0, '', 0, 0, 0, 1, 'EnteredDate', ''),
+ ('apivln', 1, 'recnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'RecordNumber', ''),
+ ('apivln', 2, 'linnum', 'N', 5, 0, '', 0, 0, 99999, 0, 'LineNumber', ''),
+ ('apivln', 3, 'prtnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'PartNumber', ''),
+ ('apivln', 4, 'prtdsc', 'C', 50, 0, '', 0, 0, 0, 0, 'Description', ''),
+ ('apivln', 5, 'linqty', 'N', 12, 4, '', 0, -9999999.9999, 9999999.9999, 0, 'Quantity', ''),
+ ('apivln', 6, 'linprc', 'N', 14, 4, '', 0, -999999999.9999, 999999999.9999, 0, 'Price', ''),
+ ('apivln', 7, 'extttl', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'ExtendedTotal', ''),
+ ('apivln', 8, 'actnum', 'N', 7, 0, 'lgract.recnum', 1, 0, 9999999, 0, 'AccountNumber', ''),
+ ('apivln', 9, 'subact', 'N', 10, 0, 'lgrsub.recnum', 0, 0, 9999999999, 0, 'SubaccountNumber', ''),
+ ('apivln', 10, 'invloc', 'N', 4, 0, '', 0, 0, 9999, 0, 'InventoryLocation', ''),
+ ('apivln', 11, 'sernum', 'C', 30, 0, '', 0, 0, 0, 0, 'SerialNumber', ''),
+ ('apivln', 12, 'linref', 'C', 36, 0, '', 0, 0, 0, 1, 'SubcontractLineReference', ''),
+ ('scdpay', 1, 'recnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'RecordNumber', ''),
+ ('scdpay', 2, 'linnum', 'N', 5, 0, '', 0, 0, 99999, 0, 'LineNumber', ''),
+ ('scdpay', 3, 'payee', 'C', 50, 0, '', 0, 0, 0, 0, 'Payee', ''),
+ ('scdpay', 4, 'amount', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'Amount', ''),
+ ('scdpay', 5, 'amtpad', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 1, 'AmountPaid', ''),
+ ('scdpay', 6, 'balnce', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'Balance', ''),
+ ('scdpay', 7, 'setpay', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'AmountToPay', ''),
+ ('apipay', 1, 'recnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'RecordNumber', ''),
+ ('apipay', 2, 'vndnum', 'N', 10, 0, 'actpay.recnum', 1, 0, 9999999999, 0, 'VendorNumber', ''),
+ ('apipay', 3, 'trnnum', 'C', 20, 0, '', 0, 0, 0, 0, 'CheckNumber', 'ChequeNumber'),
+ ('apipay', 4, 'trndte', 'D', 10, 0, '', 1, 0, 0, 0, 'PaymentDate', ''),
+ ('apipay', 5, 'dscrpt', 'C', 50, 0, '', 0, 0, 0, 0, 'Description', ''),
+ ('apipay', 6, 'paymth', 'N', 1, 0, '', 0, 0, 3, 0, 'PaymentMethod', ''),
+ ('apipay', 7, 'actnum', 'N', 7, 0, 'lgract.recnum', 1, 0, 9999999, 0, 'AccountNumber', ''),
+ ('apipay', 8, 'subact', 'N', 10, 0, 'lgrsub.recnum', 0, 0, 9999999999, 0, 'SubaccountNumber', ''),
+ ('apipay', 9, 'depdte', 'D', 10, 0, '', 0, 0, 0, 0, 'DepositDate', ''),
+ ('apipay', 10, 'actper', 'N', 2, 0, '', 0, 0, 13, 0, 'PostingPeriod', ''),
+ ('apipay', 11, 'postyr', 'N', 4, 0, '', 0, 0, 9999, 0, 'PostingYear', ''),
+ ('apipay', 12, 'payee1', 'C', 50, 0, '', 0, 0, 0, 0, 'Payee', ''),
+ ('apipay', 13, 'addrs1', 'C', 50, 0, '', 0, 0, 0, 0, 'Address1', ''),
+ ('apipay', 14, 'addrs2', 'C', 50, 0, '', 0, 0, 0, 0, 'Address2', ''),
+ ('apipay', 15, 'ctynme', 'C', 50, 0, '', 0, 0, 0, 0, 'City', ''),
+ ('apipay', 16, 'state_', 'C', 2, 0, '', 0, 0, 0, 0, 'State', 'Province'),
+ ('apipay', 17, 'zipcde', 'C', 10, 0, '', 0, 0, 0, 0, 'ZipCode', 'PostalCode'),
+ ('apipay', 18, 'lgrrec', 'N', 10, 0, '', 0, 0, 9999999999, 1, 'LedgerRecordNumber', ''),
+ ('apipay', 19, 'wrnnte', 'M', 0, 0, '', 0, 0, 0, 0, 'Warnings', ''),
+ ('apipay', 20, 'usrnme', 'C', 50, 0, '', 0, 0, 0, 1, 'EnteredBy', ''),
+ ('apipay', 21, 'entdte', 'D', 10, 0, '', 0, 0, 0, 1, 'EnteredDate', ''),
+ ('apipyl', 1, 'recnum', 'N', 10, 0, '', 0, 0, 9999999999, 0, 'RecordNumber', ''),
+ ('apipyl', 2, 'linnum', 'N', 5, 0, '', 0, 0, 99999, 0, 'LineNumber', ''),
+ ('apipyl', 3, 'invrec', 'N', 10, 0, 'acpinv.recnum', 1, 0, 9999999999, 0, 'InvoiceRecordNumber', ''),
+ ('apipyl', 4, 'amount', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'Amount', ''),
+ ('apipyl', 5, 'dsctkn', 'N', 14, 2, '', 0, -99999999999.99, 99999999999.99, 0, 'DiscountTaken', ''))
+insert into fldprp select v.t, dsc, n, f, y, l, c, r, 0, q, lo, hi, e, x, case k when '' then x else k end, 0, 0, 0 from v join d on d.t = v.t;
+
 -- Commitments and service
 -- PurchaseOrder: pchord with its lines pcorln (rcvdte, currnt and cancel are quantities on a line, amounts on the order).
 -- Subcontract: subcon with its lines sbcnln; a line's change sums the approved change-order lines (sbcgln) tied to it by
@@ -557,8 +876,7 @@ insert into fldprp select v.t, dsc, n, f, y, l, c, r, 0, q, lo, hi, e, x, x, 0, 
 -- back, so no cost) and a client's exemptions from them (reccln.catxex = 1 GST and HST, pstexm = 1 PST); over-budget
 -- settings (bdgwrn) per transaction type (the JobWarnings.TransactionType name) and vendor (0 = all): msgtyp 0 none,
 -- 1 warning, 2 error; toltyp 1 any overage, 2 amount, 3 percent, 4 the lesser of the percent and tolmax. Job
--- costs and A/P invoices belong to the ledger postings: each is made here only where it is not made first, with the
--- fields these read.
+-- costs and A/P invoices are the ledger postings' tables.
 create table pchord (_idnum text unique, recnum numeric, ordnum text, dscrpt text, vndnum numeric, jobnum numeric, phsnum numeric, status numeric, issdat date, issbch numeric, taxdst numeric, rcvdte numeric, currnt numeric, cancel numeric, pchbal numeric, subttl numeric, slstax numeric, pchttl numeric, gstamt numeric, pstamt numeric, hstamt numeric, expcst numeric);
 create table pcorln (_idnum text, _idref text references pchord (_idnum) on delete cascade, recnum numeric, linnum numeric, prtnum numeric, prtdsc text, linqty numeric, linprc numeric, extttl numeric, rcvdte numeric, currnt numeric, cancel numeric, cstcde numeric, csttyp numeric, lgract numeric, invloc numeric, taxabl text, gstsbj text, pstsbj text, hstsbj text);
 create table subcon (_idnum text unique, recnum numeric, ctcnum text, dscrpt text, vndnum numeric, jobnum numeric, phsnum numeric, status numeric, rtnrte numeric, paysts numeric, cntttl numeric, chgttl numeric, ctcttl numeric, invttl numeric, balttl numeric, gstamt numeric, pstamt numeric, hstamt numeric);
@@ -571,12 +889,7 @@ create table sbcgln (_idnum text, _idref text references prmchg (_idnum) on dele
 create table srvinv (_idnum text unique, recnum numeric, ordnum text, jobnum numeric, invnum text, dscrpt text, clnnum numeric, locnum numeric, status numeric, actper numeric, postyr numeric, taxdst numeric, exmnum text, state_ text, taxabl numeric, nontax numeric, slstax numeric, invamt numeric, invttl numeric, depost numeric, dsctkn numeric, amtpad numeric, ttlpad numeric, invbal numeric, invnet numeric, dscavl numeric, gstrte numeric, pstrte numeric, hstrte numeric, pstcmp numeric, gstsbj numeric, pstsbj numeric, hstsbj numeric, gstamt numeric, pstamt numeric, hstamt numeric);
 create table srvlin (_idnum text, _idref text references srvinv (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, clnnum numeric, eqpnum numeric, asmnum numeric, asmchk text, prtqty numeric, prtprc numeric, extqty numeric, extprc numeric, slstax text, gstsbj text, pstsbj text, hstsbj text, gstamt numeric, pstamt numeric, hstamt numeric);
 create table ca_tax (prvabr text, gstrte numeric, pstrte numeric, hstrte numeric, pstcmp numeric, qstpad numeric, ptclac numeric, gtclac numeric);
-alter table reccln add column catxex numeric;
-alter table reccln add column pstexm numeric;
 create table bdgwrn (trntyp text, vndnum numeric, msgtyp numeric, toltyp numeric, tolamt numeric, tolpct numeric, tolmax numeric);
-create table if not exists jobcst (jobnum numeric, phsnum numeric, cstcde numeric, csttyp numeric, cstamt numeric, status numeric);
-create table if not exists acpinv (recnum numeric, pchord text, invtyp numeric, status numeric);
-create table if not exists apivln (recnum numeric, linref text, extttl numeric);
 insert into objlib values
  ('PurchaseOrder', 'pchord', '', 'Y', 'Y', 'Y', 'Y', 6, 6, 0),
  ('PurchaseOrderLine', 'pcorln', 'PurchaseOrder', 'Y', 'Y', 'Y', 'Y', 6, 6, 0),
@@ -785,7 +1098,6 @@ insert into fldprp select v.t, dsc, n, f, y, l, c, r, 0, q, lo, hi, e, x, x, 0, 
 -- per record keyed by the record's _idnum; udfdef describes them (a field-property row each) and usrfld their prompts.
 -- Posting periods: lgrprd gives each period of a fiscal year its first and last date.
 create table udfdef (tblnam text, fldnme text, fldnum integer, xmltag text, fldtyp text, fldlen integer, flddec integer, lowval numeric, hghval numeric, relfld text, tbldsc text, author text, rptmn1 integer, rptmn2 integer, rptmn3 integer);
-alter table usrfld add column usrdsc text;
 create table actp_u (_idnum text unique references actpay (_idnum) on delete cascade);
 insert into objlib values ('VendorCustomField', 'actp_u', 'Vendor', 'Y', 'Y', 'Y', 'Y', 2, 1, 0);
 insert into objkey values ('actp_u', '_idnum', 1, 0);
