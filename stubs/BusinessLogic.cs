@@ -3,8 +3,7 @@
 // RegistryIO are in BusinessLogicUtilities.cs. Only what 001_SageVELNENIXAPI calls; posting periods come from the company
 // table lgrprd, the ledger setup from the company tables lgrset and lgrded, ledger transactions go to lgrtrn and lgtnln,
 // Canadian sales tax rates come from ca_tax, over-budget settings from bdgwrn and the job totals they are checked against
-// from the budgets, change orders, job costs, purchase orders and subcontracts; the rest of the work that needs the
-// company database is not written yet and throws NotImplementedException.
+// from the budgets, change orders, job costs, purchase orders and subcontracts, inventory quantities from invqty.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -265,8 +264,8 @@ namespace Sage.VELNENIX.BusinessLogic
     }
   }
 
-  // The ledger keeps no inventory quantities here: parts are only moved when the company has an inventory method
-  // (lgrset.invmth) and a line posts a part to the inventory account, and that movement is not written.
+  // Parts are moved when the company has an inventory method (lgrset.invmth) and a line posts a part to the inventory
+  // account: quantities on hand per part and location are kept in invqty, their moves in invhst.
   public static class InventoryProcessor
   {
     public struct InvPartQtyTotal
@@ -289,25 +288,49 @@ namespace Sage.VELNENIX.BusinessLogic
       b = true;
     }
 
+    // Writes a history row (invhst) for each part of the inventory grid igd ("part\tlocation\tquantity\tprice\tserial"
+    // lines, as Lgr_Vfy_Prt makes them).
     public static void Inv_Hst(Transaction transaction, string igd, decimal rec, decimal lgr, int src, string inv, string dte, int per, int yr)
     {
-      if (igd.Length > 0)
+      foreach (string[] line in Grid(igd))
       {
-        throw new NotImplementedException();
+        transaction.Connection.Execute("insert into invhst (_idnum, prtnum, locnum, qtychg, untprc, sernum, srcnum, recnum, lgrrec, invnum, trndte, actprd, postyr) values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12)", Guid.NewGuid().ToString(), line[0], line[1], line[2], line[3], line[4], src, rec, lgr, inv, transaction.Connection.Value("invhst", "trndte", dte), per, yr);
       }
     }
 
+    // Moves the grid's quantities into the quantities on hand (invqty) of each part at its location.
     public static void Mov_Inv(Transaction transaction, bool b, int src, decimal lgr, string igd, string dte, int per)
     {
-      if (igd.Length > 0)
+      foreach (string[] line in Grid(igd))
       {
-        throw new NotImplementedException();
+        if (transaction.Connection.Execute("update invqty set qtyonh = qtyonh + @p2 where prtnum = @p0 and locnum = @p1", line[0], line[1], line[2]) == 0)
+        {
+          transaction.Connection.Execute("insert into invqty (prtnum, locnum, qtyonh) values (@p0, @p1, @p2)", line[0], line[1], line[2]);
+        }
       }
     }
 
+    // True, with a message, when taking a part's total out (the callers total what leaves the stock; a purchase counts
+    // negative) would leave less than zero on hand.
     public static bool Vfy_Total_Qty(Connection connection, bool b, InvPartQtyTotal[] totals, bool b2, out string msg)
     {
-      throw new NotImplementedException();
+      msg = "";
+      for (int i = 1; i < totals.Length; i++)
+      {
+        string fieldList;
+        double onHand = (double)MiddleMan.Number(connection.Query("select sum(qtyonh) from invqty where prtnum = @p0", out fieldList, (double)totals[i].Part).GetFieldData()[0]);
+        if (onHand - totals[i].Quantity < 0)
+        {
+          msg = "Part " + totals[i].Part.ToString(CultureInfo.InvariantCulture) + " has only " + onHand.ToString(CultureInfo.InvariantCulture) + " on hand.";
+          return true;
+        }
+      }
+      return false;
+    }
+
+    private static IEnumerable<string[]> Grid(string igd)
+    {
+      return igd.Split(new[] { '\r' }, StringSplitOptions.RemoveEmptyEntries).Select(l => l.Split('\t'));
     }
   }
 

@@ -163,6 +163,32 @@ public class LedgerTests
         }
     }
 
+    // With an inventory method, a stocked part posted to the inventory account (lgrded 3) moves its quantity on hand:
+    // 10 bought, then a return of 20 refused (only 10 on hand), then a return of 4 leaves 6, so one of 7 is refused.
+    [Fact]
+    public void APInvoiceMovesStockedPartsInAndOutOfInventory()
+    {
+        api.Execute(@"insert into lgract (_idnum, recnum, lngnme, acttyp, subact) values ('l8-a950', 950, 'Inventory', 1, 0);
+            insert into lgrded values (3, 950); update lgrset set invmth = 1;
+            insert into tkfprt (_idnum, recnum, prtnme, stkitm) values ('l8-t950', 950, 'Anchor bolt', 1);");
+        try
+        {
+            System.Func<string, decimal, string> stock = (number, quantity) => "<APInvoiceAddRq requestID=\"1\"><VendorNumber>901</VendorNumber><InvoiceNumber>" + number + "</InvoiceNumber><InvoiceDate>2025-03-10</InvoiceDate><Status>1</Status>"
+                + "<APInvoiceLineAdd><PartNumber>950</PartNumber><Description>Bolts</Description><Quantity>" + quantity + "</Quantity><Price>2</Price><AccountNumber>950</AccountNumber><InventoryLocation>1</InventoryLocation></APInvoiceLineAdd></APInvoiceAddRq>";
+            Ok(stock("INV-950", 10));
+            XmlElement refused = Response(stock("INV-951", -20));
+            Ok(stock("INV-952", -4));
+
+            Assert.Equal("14201", refused.GetAttribute("statusCode"));
+            Assert.Contains("has only 10 on hand", refused.GetAttribute("statusMessage"));
+            Assert.Contains("has only 6 on hand", Response(stock("INV-953", -7)).GetAttribute("statusMessage"));
+        }
+        finally
+        {
+            api.Execute("update lgrset set invmth = 0; delete from lgrded where dednum = 3");
+        }
+    }
+
     [Theory]
     [InlineData("unbalanced", "14400", "Total debits do not equal total credits")]
     [InlineData("job cost short", "14322", "The job cost does not equal the ledger amount")]

@@ -554,6 +554,9 @@ insert into fldprp select v.t, dsc, n, f, y, l, c, r, 0, q, lo, hi, e, x, x, 0, 
 -- invoices they pay apipyl. vndcrt: vendor certificates (stppay = 1 stops payment once expired). Posting periods that
 -- end on or before lgrset.lckdte are locked. lgrded numbers the ledger setup accounts: 1 A/R, 3 inventory, 6 A/P,
 -- 8 sales tax, 9 workers compensation deduction, 11 discounts taken, 12 use tax payable, 14 use tax expense.
+-- Inventory: quantities on hand of a part at a location (invqty) and the history of their moves (invhst).
+create table invqty (prtnum numeric, locnum numeric, qtyonh numeric);
+create table invhst (_idnum text unique, prtnum numeric, locnum numeric, qtychg numeric, untprc numeric, sernum text, srcnum numeric, recnum numeric, lgrrec numeric, invnum text, trndte date, actprd numeric, postyr numeric);
 create table lgrtrn (_idnum text unique, recnum numeric, lgrrec numeric, trnnum text, trndte date, dscrpt text, status numeric, srcnum numeric, actprd numeric, postyr numeric, entdte date, usrnme text, ntetxt text, usrdf1 text, usrdf2 text, pchord text, payee1 text, payee2 text, addrs1 text, addrs2 text, ctynme text, state_ text, zipcde text, vndnum numeric, bnkcat numeric, apinte text);
 create table lgtnln (_idnum text, _idref text references lgrtrn (_idnum) on delete cascade, recnum numeric, linnum numeric, dscrpt text, lgract numeric, subact numeric, dbtamt numeric, crdamt numeric, usrdf1 text);
 create table jobcst (_idnum text unique, recnum numeric, lgrrec numeric, jobnum numeric, phsnum numeric, cstcde numeric, csttyp numeric, dscrpt text, trnnum text, trndte date, entdte date, actprd numeric, postyr numeric, srcnum numeric, status numeric, bllsts numeric, vndnum numeric, cstamt numeric, blgamt numeric, empnum numeric, paytyp numeric, csthrs numeric, pieces numeric, grswge numeric, wrkord text, usrnme text, ntetxt text);
