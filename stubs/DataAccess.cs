@@ -469,7 +469,17 @@ namespace Sage.VELNENIX.DataAccess
     // A flag column of the current user's usrlst row.
     internal static bool UserFlag(string column)
     {
-      return DatabaseConnection.singleton.Database.ReadData("select " + column + " from usrlst where upper(usrnme) = upper('" + (DatabaseConnection.singleton.UserName ?? "").Replace("'", "''") + "')", false).GetFieldData().Contains("Y");
+      return Read("select " + column + " from usrlst where upper(usrnme) = upper(@p0)", DatabaseConnection.singleton.UserName ?? "").Contains("Y");
+    }
+
+    // The rows of a query on the current company.
+    internal static List<string> Read(string sql, params object[] values)
+    {
+      using (Connection connection = DatabaseConnection.singleton.Database.CreateConnection())
+      {
+        string fieldList;
+        return connection.Query(sql, out fieldList, values).GetFieldData();
+      }
     }
 
     private static List<int> Groups(Connection connection, string sql, params object[] values)
@@ -500,7 +510,7 @@ namespace Sage.VELNENIX.DataAccess
       {
         return true;
       }
-      string users = DatabaseConnection.singleton.Database.ReadData("select usrlst from actrec where recnum = " + job.ToString(CultureInfo.InvariantCulture), false).GetFieldData().FirstOrDefault() ?? "";
+      string users = Security.Read("select usrlst from actrec where recnum = @p0", (double)job).FirstOrDefault() ?? "";
       return users.Split(',', ';', ' ', '|').Any(u => string.Equals(u.Trim(), DatabaseConnection.singleton.UserName, StringComparison.OrdinalIgnoreCase));
     }
 
@@ -553,7 +563,7 @@ namespace Sage.VELNENIX.DataAccess
 
     public static List<int> UserGLSourceAccessList
     {
-      get { return DatabaseConnection.singleton.Database.ReadData("select srcnum from glssec where upper(usrnme) = upper('" + (DatabaseConnection.singleton.UserName ?? "").Replace("'", "''") + "')", false).GetFieldData().Select(s => (int)MiddleMan.Number(s)).ToList(); }
+      get { return Security.Read("select srcnum from glssec where upper(usrnme) = upper(@p0)", DatabaseConnection.singleton.UserName ?? "").Select(s => (int)MiddleMan.Number(s)).ToList(); }
     }
   }
 }
