@@ -436,9 +436,53 @@ namespace Sage.VELNENIX.DataAccess
       }
     }
 
+    // Unless the caller skips it, job (payroll) security leaves out the rows of jobs (employees) the user may not see:
+    // a table of the query that holds a job (employee) number, as the Qry checks find it, is read through a temporary
+    // view without the rows whose number JobSecurity (PayrollSecurity) refuses.
     public static RowData ReadData(this Connection connection, string sql, bool skipJobSecurity, out string fieldList, bool skipPayrollSecurity, bool skipGLSourceSecurity)
     {
-      return connection.Query(sql, out fieldList);
+      List<string> drops = new List<string>();
+      try
+      {
+        foreach (string table in Regex.Matches(sql, @"\w+").Cast<Match>().Select(m => m.Value.ToLowerInvariant()).Distinct())
+        {
+          string jobField = skipJobSecurity ? "" : table == "actrec" ? "recnum" : JobSecurity.GetFieldRelatedToJob(table);
+          string employeeField = skipPayrollSecurity ? "" : table == "employ" ? "recnum" : table == "dlypyr" ? "empnum" : "";
+          List<string> conditions = new List<string>();
+          if (jobField.Length > 0 && JobSecurity.UserSubjectToJobSecurity)
+          {
+            conditions.Add(Hidden(connection, table, jobField, JobSecurity.HasAccessToJobRecord, drops));
+          }
+          if (employeeField.Length > 0 && PayrollSecurity.PayrollAdminExists && !PayrollSecurity.UserHasPayrollAdminRights)
+          {
+            conditions.Add(Hidden(connection, table, employeeField, PayrollSecurity.HasAccessToEmployeeRecord, drops));
+          }
+          if (conditions.Count > 0)
+          {
+            connection.Execute("create temp view " + table + " as select * from main." + table + " where " + string.Join(" and ", conditions));
+            drops.Insert(0, "drop view temp." + table);
+          }
+        }
+        return connection.Query(sql, out fieldList);
+      }
+      finally
+      {
+        drops.ForEach(drop => connection.Execute(drop));
+      }
+    }
+
+    // Keeps the numbers of a table's field that the user may not reach in a temporary table; answers the condition
+    // that leaves them out.
+    private static string Hidden(Connection connection, string table, string field, Func<decimal, bool> hasAccess, List<string> drops)
+    {
+      string fieldList, secured = "temp.secured_" + table + "_" + field;
+      connection.Execute("create table " + secured + " (number numeric)");
+      drops.Add("drop table " + secured);
+      foreach (decimal number in connection.Query("select distinct coalesce(" + field + ", 0) from main." + table, out fieldList).GetFieldData().Select(MiddleMan.Number).Where(n => !hasAccess(n)))
+      {
+        connection.Execute("insert into " + secured + " values (@p0)", (double)number);
+      }
+      return "coalesce(" + field + ", 0) not in (select number from " + secured + ")";
     }
   }
 

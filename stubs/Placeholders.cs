@@ -1,6 +1,6 @@
 // Stand-in for the unavailable libraries whose namespaces 001_SageVELNENIXAPI only imports and uses nothing from:
-// MControls, Sage.VELNENIX.Foundation, .FoundationGlobals, .SMBDBHandle, .SMBME, .Database, .ApplicationTelemetry and
-// Sage.View.Activation. An empty class makes each namespace exist.
+// MControls, Sage.VELNENIX.Foundation, .FoundationGlobals, .SMBDBHandle, .SMBME, .Database and .ApplicationTelemetry.
+// An empty class makes each namespace exist.
 namespace MControls
 {
   internal static class Placeholder
@@ -44,13 +44,6 @@ namespace Sage.VELNENIX.Database
 }
 
 namespace Sage.VELNENIX.ApplicationTelemetry
-{
-  internal static class Placeholder
-  {
-  }
-}
-
-namespace Sage.View.Activation
 {
   internal static class Placeholder
   {

@@ -26,7 +26,7 @@ public class ApiCallsTests
         Assert.True(api.Api.IsValidSCAConnection("Demo", "Supervisor", "", out sqlOld, out admin, out exclusive, out badVersion));
         Assert.True(admin);
         Assert.False(api.Api.IsValidSCAConnection("Nowhere", "Supervisor", "", out sqlOld, out admin, out exclusive, out badVersion));
-        Assert.Equal(0, api.Api.IsApplicationAllowed("Supervisor", ""));
+        Assert.Equal(15034, api.Api.IsApplicationAllowed("Supervisor", ""));
         Assert.Equal(10002, api.Api.IsApplicationAllowed(" ", ""));
     }
 

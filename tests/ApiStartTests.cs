@@ -57,6 +57,16 @@ public class ApiStartTests
         Assert.Equal("12802", Response(api.Submit("<VendorQryRq requestID=\"1\"><ObjectRef><VendorNumber>13</VendorNumber></ObjectRef></VendorQryRq>"), "VendorQryRs").GetAttribute("statusCode"));
     }
 
+    [Fact]
+    public void ARepeatedRequestIdIsRefusedAndOnlyTheFirstRuns()
+    {
+        XmlNodeList rs = api.Submit("<VendorAddRq requestID=\"1\"><VendorNumber>14</VendorNumber><Name>First</Name></VendorAddRq><VendorAddRq requestID=\"1\"><VendorNumber>15</VendorNumber><Name>Second</Name></VendorAddRq>").SelectNodes("/MBXML/MBXMLMsgsRs/VendorAddRs");
+        Assert.Equal("0", ((XmlElement)rs[0]).GetAttribute("statusCode"));
+        Assert.Equal(1, rs[0].SelectNodes("ObjectRef").Count);
+        Assert.Equal("11001", ((XmlElement)rs[1]).GetAttribute("statusCode"));
+        Assert.Equal("12802", Response(api.Submit("<VendorQryRq requestID=\"1\"><ObjectRef><VendorNumber>15</VendorNumber></ObjectRef></VendorQryRq>"), "VendorQryRs").GetAttribute("statusCode"));
+    }
+
     [Theory]
     [InlineData("<MBXML><MBXMLSessionRq>", "10600")]
     [InlineData("<MBXML><MBXMLMsgsRq messageSetID=\"1\"><CompanyNamesGetRq requestID=\"1\"/></MBXMLMsgsRq></MBXML>", "10603")]
@@ -91,10 +101,14 @@ public class ApiStartTests
         string refused = api.Api.submitXML("<MBXML/>", "");
         Assert.Equal(0, api.Api.SetDataSource(""));
         int withoutSource = api.Api.EnableRequests();
+        bool validWithoutSource = api.Api.IsValidUser("Demo", "Supervisor", "");
+        int availableWithoutSource = api.Api.GetCompanyAvailability("Demo", "Supervisor", "");
         api.Api.SetDataSource(api.Folder);
         Assert.Equal(0, api.Api.EnableRequests());
 
         Assert.Equal("10007", ApiFixture.Load(refused).SelectSingleNode("/MBXML/MBXMLSessionRs/@statusCode").Value);
         Assert.Equal(5006, withoutSource);
+        Assert.False(validWithoutSource);
+        Assert.Equal(5006, availableWithoutSource);
     }
 }

@@ -11,16 +11,17 @@ public class CustomFieldTests
         this.api = api;
     }
 
-    private XmlElement AddVendorField(string tag)
+    private XmlElement AddField(string tag, string obj = "Vendor", string user = "Supervisor")
     {
-        string request = "<CFXML><CFXMLSessionRq><Company>Demo</Company><User>Supervisor</User></CFXMLSessionRq><CFXMLMsgsRq messageSetID=\"1\"><VendorCFAddRq requestID=\"1\"><ObjectRef><XmlTag>" + tag + "</XmlTag></ObjectRef><FieldDescription>" + tag + "</FieldDescription><FieldType>C</FieldType><CharacterLength>10</CharacterLength></VendorCFAddRq></CFXMLMsgsRq></CFXML>";
-        return (XmlElement)ApiFixture.Load(api.Api.SubmitCustomFieldsXML(request, "")).SelectSingleNode("/CFXML/CFXMLMsgsRs/VendorCFAddRs");
+        string request = "<CFXML><CFXMLSessionRq><Company>Demo</Company><User>" + user + "</User></CFXMLSessionRq><CFXMLMsgsRq messageSetID=\"1\"><" + obj + "CFAddRq requestID=\"1\"><ObjectRef><XmlTag>" + tag + "</XmlTag></ObjectRef><FieldDescription>" + tag + "</FieldDescription><FieldType>C</FieldType><CharacterLength>10</CharacterLength></" + obj + "CFAddRq></CFXMLMsgsRq></CFXML>";
+        XmlDocument rs = ApiFixture.Load(api.Api.SubmitCustomFieldsXML(request, ""));
+        return (XmlElement)(rs.SelectSingleNode("/CFXML/CFXMLMsgsRs/" + obj + "CFAddRs") ?? rs.SelectSingleNode("/CFXML/CFXMLSessionRs"));
     }
 
     [Fact]
     public void AddedVendorFieldIsWrittenAndReadThroughTheVendor()
     {
-        XmlElement add = AddVendorField("Rating");
+        XmlElement add = AddField("Rating");
         Assert.Equal("0", add.GetAttribute("statusCode"));
         Assert.Equal("Rating", add.SelectSingleNode("ObjectRef/XmlTag").InnerText);
 
@@ -34,9 +35,27 @@ public class CustomFieldTests
     }
 
     [Fact]
+    public void AddedJobFieldIsWrittenAndReadThroughTheJob()
+    {
+        Assert.Equal("0", AddField("Permit", "Job").GetAttribute("statusCode"));
+        api.Submit("<JobAddRq requestID=\"1\"><JobNumber>41</JobNumber><Name>Permitted</Name><JobCustomFieldAdd><Permit>P-7</Permit></JobCustomFieldAdd></JobAddRq>");
+        XmlNode qry = api.Submit("<JobQryRq requestID=\"1\"><ObjectRef><JobNumber>41</JobNumber></ObjectRef></JobQryRq>").SelectSingleNode("/MBXML/MBXMLMsgsRs/JobQryRs");
+        Assert.Equal("P-7", qry.SelectSingleNode("JobCustomField/Permit").InnerText);
+    }
+
+    [Fact]
+    public void OnlyTheCompanyAdministratorAddsFields()
+    {
+        api.Execute("insert into usrlst (usrnme, group1) values ('Designer', '1')");
+        bool sqlOld, badVersion, badUser;
+        Assert.Equal("10014", AddField("Shade", "Vendor", "Designer").GetAttribute("statusCode"));
+        Assert.False(api.Api.CustomFieldExists("Demo", "Supervisor", "", "VendorCF", "Shade", out sqlOld, out badVersion, out badUser));
+    }
+
+    [Fact]
     public void ATagAlreadyInUseIsRefused()
     {
-        AddVendorField("Grade");
-        Assert.Equal("12000", AddVendorField("Grade").GetAttribute("statusCode"));
+        AddField("Grade");
+        Assert.Equal("12000", AddField("Grade").GetAttribute("statusCode"));
     }
 }

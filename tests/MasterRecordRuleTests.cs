@@ -60,6 +60,7 @@ public class MasterRecordRuleTests
     [InlineData("<EmployeeQryRq requestID=\"1\"><ObjectRef><EmployeeNumber>801</EmployeeNumber></ObjectRef></EmployeeQryRq>", "Clerk", "12801")]
     [InlineData("<JobModRq requestID=\"1\"><ObjectRef><JobNumber>802</JobNumber></ObjectRef><RetentionRate>5</RetentionRate></JobModRq>", "Clerk", "12803")]
     [InlineData("<JobQryRq requestID=\"1\"><ObjectRef><JobNumber>801</JobNumber></ObjectRef></JobQryRq>", "Clerk", "14202")]
+    [InlineData("<JobAddWithWarningRq requestID=\"1\"><JobNumber>814</JobNumber><Name>Unchecked</Name></JobAddWithWarningRq>", "Supervisor", "12800")]
     [InlineData("<EmployeeQryRq requestID=\"1\"><ObjectRef><EmployeeNumber>801</EmployeeNumber></ObjectRef></EmployeeQryRq>", "Payclerk", "14205")]
     public void ARequestThatBreaksARuleAnswersWithItsCode(string request, string user, string code)
     {
@@ -75,6 +76,17 @@ public class MasterRecordRuleTests
         Assert.Equal("0", Submit("<JobQryRq requestID=\"1\"><ObjectRef><JobNumber>802</JobNumber></ObjectRef></JobQryRq>", "Clerk").GetAttribute("statusCode"));
         Assert.Equal("0", Submit("<JobAddRq requestID=\"1\"><JobNumber>831</JobNumber><Name>Clerks own</Name></JobAddRq>", "Clerk").GetAttribute("statusCode"));
         Assert.Equal("|CLERK|", Submit("<JobQryRq requestID=\"1\"><ObjectRef><JobNumber>831</JobNumber></ObjectRef></JobQryRq>").SelectSingleNode("Users").InnerText);
+    }
+
+    [Theory]
+    [InlineData("select JobNumber from Job where JobNumber &gt;= 801 and JobNumber &lt;= 802", "Clerk", "802")]
+    [InlineData("select EmployeeNumber from Employee where EmployeeNumber = 801", "Payclerk", "")]
+    [InlineData("select EmployeeNumber from Employee where EmployeeNumber = 801", "Boss", "801")]
+    public void SqlRunLeavesOutTheJobsAndEmployeesTheUserMayNotSee(string sql, string user, string numbers)
+    {
+        XmlElement rs = Submit("<SQLRunRq requestID=\"1\"><SQL>" + sql + "</SQL></SQLRunRq>", user);
+        Assert.Equal("0", rs.GetAttribute("statusCode"));
+        Assert.Equal(numbers, string.Join(",", System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<XmlElement>(rs.SelectNodes("xml/*[local-name()='data']/*")), row => row.Attributes[0].Value)));
     }
 
     [Fact]

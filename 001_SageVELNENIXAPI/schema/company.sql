@@ -1104,4 +1104,63 @@ create table udfdef (tblnam text, fldnme text, fldnum integer, xmltag text, fldt
 create table actp_u (_idnum text unique references actpay (_idnum) on delete cascade);
 insert into objlib values ('VendorCustomField', 'actp_u', 'Vendor', 'Y', 'Y', 'Y', 'Y', 2, 1, 0);
 insert into objkey values ('actp_u', '_idnum', 1, 0);
+create table acri_u (_idnum text unique references acrinv (_idnum) on delete cascade);
+create table actr_u (_idnum text unique references actrec (_idnum) on delete cascade);
+create table recc_u (_idnum text unique references reccln (_idnum) on delete cascade);
+create table acpi_u (_idnum text unique references acpinv (_idnum) on delete cascade);
+create table empl_u (_idnum text unique references employ (_idnum) on delete cascade);
+create table budg_u (_idnum text unique references budget (_idnum) on delete cascade);
+create table prmc_u (_idnum text unique references prmchg (_idnum) on delete cascade);
+create table pcho_u (_idnum text unique references pchord (_idnum) on delete cascade);
+create table subc_u (_idnum text unique references subcon (_idnum) on delete cascade);
+create table prop_u (_idnum text unique references propsl (_idnum) on delete cascade);
+create table untp_u (_idnum text unique references untprp (_idnum) on delete cascade);
+create table reqp_u (_idnum text unique references reqprp (_idnum) on delete cascade);
+create table fldr_u (_idnum text unique references fldrpt (_idnum) on delete cascade);
+create table eqpm_u (_idnum text unique references eqpmnt (_idnum) on delete cascade);
+create table tkfp_u (_idnum text unique references tkfprt (_idnum) on delete cascade);
+create table asse_u (_idnum text unique references assemb (_idnum) on delete cascade);
+create table ptot_u (_idnum text unique references ptotkf (_idnum) on delete cascade);
+create table sche_u (_idnum text unique references schedl (_idnum) on delete cascade);
+create table srvi_u (_idnum text unique references srvinv (_idnum) on delete cascade);
+insert into objlib values
+ ('ARInvoiceCustomField', 'acri_u', 'ARInvoice', 'Y', 'N', 'N', 'Y', 3, 3, 0),
+ ('JobCustomField', 'actr_u', 'Job', 'Y', 'Y', 'Y', 'Y', 6, 1, 0),
+ ('ClientCustomField', 'recc_u', 'Client', 'Y', 'Y', 'Y', 'Y', 3, 1, 0),
+ ('APInvoiceCustomField', 'acpi_u', 'APInvoice', 'Y', 'N', 'N', 'Y', 2, 3, 0),
+ ('EmployeeCustomField', 'empl_u', 'Employee', 'Y', 'Y', 'Y', 'Y', 5, 1, 0),
+ ('BudgetCustomField', 'budg_u', 'Budget', 'Y', 'Y', 'Y', 'Y', 6, 5, 0),
+ ('ChangeOrderCustomField', 'prmc_u', 'ChangeOrder', 'Y', 'Y', 'Y', 'Y', 6, 4, 0),
+ ('PurchaseOrderCustomField', 'pcho_u', 'PurchaseOrder', 'Y', 'Y', 'Y', 'Y', 6, 6, 0),
+ ('SubcontractCustomField', 'subc_u', 'Subcontract', 'Y', 'Y', 'Y', 'Y', 6, 7, 0),
+ ('ProposalCustomField', 'prop_u', 'Proposal', 'Y', 'Y', 'Y', 'Y', 9, 4, 0),
+ ('UnitaryProposalCustomField', 'untp_u', 'UnitaryProposal', 'Y', 'Y', 'Y', 'Y', 9, 5, 0),
+ ('RequestForProposalCustomField', 'reqp_u', 'RequestForProposal', 'Y', 'Y', 'Y', 'Y', 6, 8, 0),
+ ('DailyFieldReportCustomField', 'fldr_u', 'DailyFieldReport', 'Y', 'Y', 'Y', 'Y', 6, 7, 0),
+ ('EquipmentCustomField', 'eqpm_u', 'Equipment', 'Y', 'Y', 'Y', 'Y', 8, 1, 0),
+ ('PartCustomField', 'tkfp_u', 'Part', 'Y', 'Y', 'Y', 'Y', 9, 1, 0),
+ ('AssemblyCustomField', 'asse_u', 'Assembly', 'Y', 'Y', 'Y', 'Y', 9, 2, 0),
+ ('TakeoffCustomField', 'ptot_u', 'Takeoff', 'Y', 'Y', 'Y', 'Y', 9, 3, 0),
+ ('ScheduleCustomField', 'sche_u', 'Schedule', 'Y', 'Y', 'Y', 'Y', 6, 6, 0),
+ ('WorkOrderCustomField', 'srvi_u', 'WorkOrder', 'Y', 'Y', 'Y', 'Y', 11, 2, 0);
+insert into objkey values
+ ('acri_u', '_idnum', 1, 0),
+ ('actr_u', '_idnum', 1, 0),
+ ('recc_u', '_idnum', 1, 0),
+ ('acpi_u', '_idnum', 1, 0),
+ ('empl_u', '_idnum', 1, 0),
+ ('budg_u', '_idnum', 1, 0),
+ ('prmc_u', '_idnum', 1, 0),
+ ('pcho_u', '_idnum', 1, 0),
+ ('subc_u', '_idnum', 1, 0),
+ ('prop_u', '_idnum', 1, 0),
+ ('untp_u', '_idnum', 1, 0),
+ ('reqp_u', '_idnum', 1, 0),
+ ('fldr_u', '_idnum', 1, 0),
+ ('eqpm_u', '_idnum', 1, 0),
+ ('tkfp_u', '_idnum', 1, 0),
+ ('asse_u', '_idnum', 1, 0),
+ ('ptot_u', '_idnum', 1, 0),
+ ('sche_u', '_idnum', 1, 0),
+ ('srvi_u', '_idnum', 1, 0);
 create table lgrprd (postyr integer, actper integer, begdte date, enddte date);

@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Xml;
 using Sage.VELNENIX.BusinessLogic;
 using Sage.VELNENIX.DataAccess;
+using Sage.View.Activation;
 
 namespace Sage.VELNENIX.API
 {
@@ -163,10 +164,9 @@ namespace Sage.VELNENIX.API
             return (int)Close(status);
         }
 
-        // The code holds no licence or hosting check: a started API allows any named user.
         public Int32 IsApplicationAllowed(string userName, string password)
         {
-            return (int)(!mbAPIGlobal.IsAppInit ? enumErrorNumber.eAPINotIntialized : userName.Trim().Length == 0 ? enumErrorNumber.eMissingUsername : enumErrorNumber.eSuccess);
+            return !mbAPIGlobal.IsAppInit ? (int)enumErrorNumber.eAPINotIntialized : userName.Trim().Length == 0 ? (int)enumErrorNumber.eMissingUsername : LicenseServer.RequestLicense(userName, password);
         }
 
         public string submitXML(string strRQXML, string strPassword)
@@ -187,7 +187,7 @@ namespace Sage.VELNENIX.API
             enumErrorNumber status = OpenSession(strRQXML, rqDoc, customFields);
             if (status != enumErrorNumber.eSuccess)
             {
-                mbAPIGlobal.addStatusAttributes(sessionRs, status, mbApiErrCodes.eStatusError);
+                mbAPIGlobal.addStatusAttributes(sessionRs, Close(status), mbApiErrCodes.eStatusError);
                 return rsDoc.OuterXml;
             }
 
@@ -218,6 +218,12 @@ namespace Sage.VELNENIX.API
                     mbAPIRequestHandler rq = customFields ? null : new mbAPIRequestHandler();
                     CustomFieldAPIRequestHandler cfRq = customFields ? new CustomFieldAPIRequestHandler() : null;
                     string key = mbAPIGlobal.fmtMsgRqKey(msgID, rqID);
+                    if (controller.RsHandlers.findObj(key) != -1)
+                    {
+                        rs.getErrH().SetError((int)enumErrorNumber.eDuplicateId, rqID);
+                        continue;
+                    }
+
                     if (parsed != 0 || !(customFields ? cfRq.create(obj, verb) : rq.create(obj, verb)))
                     {
                         rs.getErrH().SetError((int)enumErrorNumber.eInvalidRequest, rqNode.LocalName);
@@ -331,7 +337,8 @@ namespace Sage.VELNENIX.API
                 return enumErrorNumber.eNoMBXMLRequests;
             }
 
-            return Open(company, user, password, customFields);
+            enumErrorNumber status = Open(company, user, password, customFields);
+            return status == enumErrorNumber.eSuccess && customFields && !Security.IsUserSupervisor(user) ? enumErrorNumber.eCompanyAdministratorRequiredToAddCustomFields : status;
         }
 
         // Opens the company for the user, as every call naming them does: the company must exist and be free of another's
@@ -342,6 +349,11 @@ namespace Sage.VELNENIX.API
             if (!mbAPIGlobal.IsAppInit)
             {
                 return enumErrorNumber.eAPINotIntialized;
+            }
+
+            if (mbAPIGlobal.strDataSource.Length == 0)
+            {
+                return enumErrorNumber.eDataSourceNotSet;
             }
 
             if (!MiddleMan.GetCompanyDatabases(DatabaseConnection.Server, false, 0, false, false, true).Exists(c => string.Equals(c, company, StringComparison.OrdinalIgnoreCase)))

@@ -46,7 +46,6 @@ internal class mbAPIRequestHandler
 				case "Del":
 				case "Qry":
 				case "AddNext":
-				case "AddWithWarning":
 				case "AddWithTaxability":
 				case "ModWithTaxability":
 				case "AddWithCustomPayTypes":
