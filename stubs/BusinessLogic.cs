@@ -102,7 +102,7 @@ namespace Sage.VELNENIX.BusinessLogic
     {
       string guid;
       MiddleMan.AddNewParentRecord(transaction, payments, new List<RecordDataInfo> { new RecordDataInfo("invrec", invoice.ToString(CultureInfo.InvariantCulture)), new RecordDataInfo("chknum", reference), new RecordDataInfo("trndte", date), new RecordDataInfo("amount", amount.ToString(CultureInfo.InvariantCulture)), new RecordDataInfo("dsctkn", discount.ToString(CultureInfo.InvariantCulture)), new RecordDataInfo("actper", per.ToString()), new RecordDataInfo("postyr", yr.ToString()), new RecordDataInfo("lgrrec", lgrRec.ToString(CultureInfo.InvariantCulture)), new RecordDataInfo("usrnme", user), new RecordDataInfo("entdte", MBDate.CurDte()) }, out guid);
-      transaction.Connection.Execute("update " + invoices + " set amtpad = ifnull(amtpad, 0) + @p0, dsctkn = ifnull(dsctkn, 0) + @p1, ttlpad = ifnull(ttlpad, 0) + @p0 + @p1, invbal = ifnull(invbal, 0) - @p0 - @p1, invnet = ifnull(invbal, 0) - @p0 - @p1 - ifnull(retain, 0), status = case when ifnull(invbal, 0) - @p0 - @p1 = 0 then 4 else status end where recnum = @p2", amount, discount, invoice);
+      transaction.Connection.Execute("update " + invoices + " set amtpad = ifnull(amtpad, 0) + @p0, dsctkn = ifnull(dsctkn, 0) + @p1, ttlpad = ifnull(ttlpad, 0) + @p0 + @p1, invbal = round(ifnull(invbal, 0) - @p0 - @p1, 2), invnet = round(ifnull(invbal, 0) - @p0 - @p1 - ifnull(retain, 0), 2), status = case when round(ifnull(invbal, 0) - @p0 - @p1, 2) = 0 then 4 else status end where recnum = @p2", amount, discount, invoice);
     }
 
     // Adds lines to a ledger transaction, one per "description\taccount\tsubaccount\tdebit\tcredit[\ttax id]" row

@@ -129,10 +129,10 @@ public class LedgerTests
     public void APPaymentWithDiscountPaysThePostedInvoice()
     {
         string invoice = Ok(Invoice("INV-902", 901, "<DiscountAvailable>5</DiscountAvailable>"));
-        XmlElement payment = Qry("APInvoicePay", Ok(Payment(invoice, 245, 5)));
+        XmlElement payment = Qry("APInvoicePay", Ok(Payment(invoice, 245.1m, 4.9m)));
 
-        Assert.Equal("4 0 245 5", Text(Qry("APInvoice", invoice), "Status InvoiceBalance AmountPaid DiscountTaken"));
-        Assert.Equal(new[] { "903 901 250 0", "901 0 0 245", "906 0 0 5" }, LedgerLines(payment.SelectSingleNode("LedgerRecordNumber").InnerText));
+        Assert.Equal("4 0 245.1 4.9", Text(Qry("APInvoice", invoice), "Status InvoiceBalance AmountPaid DiscountTaken"));
+        Assert.Equal(new[] { "903 901 250 0", "901 0 0 245.1", "906 0 0 4.9" }, LedgerLines(payment.SelectSingleNode("LedgerRecordNumber").InnerText));
     }
 
     [Fact]
