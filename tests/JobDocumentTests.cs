@@ -98,6 +98,16 @@ public class JobDocumentTests
         Assert.Equal(new[] { "30", "30", "60" }, new[] { "UnitaryProposalLine[1]/Total", "UnitaryProposalLine[2]/Total", "Total" }.Select(qry));
     }
 
+    // The line deleted is the first of phase 1, though second of all lines; the header total agrees with those left.
+    [Fact]
+    public void UnitaryProposalLineIsDeletedByItsLineNumberWithinItsPhase()
+    {
+        Ok("<UnitaryProposalAddRq requestID=\"1\"><ProposalNumber>602</ProposalNumber><JobNumber>601</JobNumber><UnitaryProposalLineAdd><Units>12</Units><UnitPrice>2.5</UnitPrice></UnitaryProposalLineAdd><UnitaryProposalLineAdd><PhaseNumber>1</PhaseNumber><Units>4</Units><UnitPrice>10</UnitPrice></UnitaryProposalLineAdd></UnitaryProposalAddRq>");
+        Ok("<UnitaryProposalModRq requestID=\"1\"><ObjectRef><ProposalNumber>602</ProposalNumber></ObjectRef><UnitaryProposalLineDel><ObjectRef><PhaseNumber>1</PhaseNumber><LineNumber>1</LineNumber></ObjectRef></UnitaryProposalLineDel></UnitaryProposalModRq>");
+        Func<string, string> qry = Qry("UnitaryProposal", "<ProposalNumber>602</ProposalNumber>");
+        Assert.Equal(new[] { "30", "30" }, new[] { "UnitaryProposalLine[last()]/Total", "Total" }.Select(qry));
+    }
+
     // 10 x 2.50 = 25.00, tax 6% 1.50, overhead 10% of 26.50 = 2.65, profit 5% of 29.15 = 1.46, bid 30.61; the second
     // line's quantity comes from the variable W = 3.
     [Fact]

@@ -1788,11 +1788,12 @@ namespace Sage.VELNENIX.API
 												else
 												{
 													// Other compound-key tables match column 1 as phsnum
-													// and use the row's position, nRow + 1, as the line
-													// number.
+													// and column 2 as linnum, the row's line number within
+													// its phase.
 													string phsnum = MBString.Str_Num_Val(this.mvarLinesData[iLTable].fieldData[1, nRow].data).ToString();
+													int linnum = (int)MBString.Str_Num_Val(this.mvarLinesData[iLTable].fieldData[2, nRow].data);
 													LineGuidCompoundKey found = this.mvarLinesInfo[iLTable].LineGUIDCompoundKeys.Where(lineKeys => lineKeys.PhaseNumber == phsnum
-														&& lineKeys.LineNumber == (nRow + 1)).FirstOrDefault<LineGuidCompoundKey>();
+														&& lineKeys.LineNumber == linnum).FirstOrDefault<LineGuidCompoundKey>();
 													if (found != null)
 													{
 														removalIdNums.Add(found.IdNum);
