@@ -95,12 +95,14 @@ public class CommitmentTests
         Ok("<SubcontractDelRq requestID=\"1\"><ObjectRef><RecordNumber>712</RecordNumber></ObjectRef></SubcontractDelRq>");
     }
 
+    // Only the taxable line is taxed (7.5%) in the totals.
     [Fact]
     public void RequestForProposalLinesAreTaxableUnlessSaidOtherwise()
     {
         Ok("<RequestForProposalAddRq requestID=\"1\"><RecordNumber>713</RecordNumber><JobNumber>702</JobNumber><TaxDistrict>701</TaxDistrict><RequestForProposalLineAdd><Quantity>4</Quantity><Price>25</Price></RequestForProposalLineAdd><RequestForProposalLineAdd><Quantity>8</Quantity><Price>50</Price><Taxable>N</Taxable></RequestForProposalLineAdd></RequestForProposalAddRq>");
         XmlElement qry = Qry("RequestForProposal", "713");
         Assert.Equal(new[] { "100", "Y", "400", "N" }, new[] { "RequestForProposalLine[1]/ExtendedTotal", "RequestForProposalLine[1]/Taxable", "RequestForProposalLine[2]/ExtendedTotal", "RequestForProposalLine[2]/Taxable" }.Select(p => Value(qry, p)));
+        Assert.Equal(new[] { "500", "7.5", "507.5" }, new[] { "Subtotal", "SalesTax", "Total" }.Select(p => Value(qry, p)));
     }
 
     // Requested prices add overhead and then profit to the estimate; the cost carries the first line's overhead.

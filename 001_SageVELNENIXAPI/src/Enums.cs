@@ -272,7 +272,7 @@ namespace Sage.VELNENIX.API
     US = 0,
     Canada = 1,
     Measure = US,
-    BaseLine = 2
+    BaseLine = US
   }
 
   
