@@ -72,7 +72,7 @@ public class CommitmentTests
     [Fact]
     public void PurchaseOrderTotalsItsLinesWithSalesTaxAndKeepsTheVendorOnceIssued()
     {
-        Ok("<PurchaseOrderAddRq requestID=\"1\"><RecordNumber>711</RecordNumber><VendorNumber>701</VendorNumber><TaxDistrict>701</TaxDistrict><PurchaseOrderLineAdd><Quantity>100</Quantity><Price>3.5</Price></PurchaseOrderLineAdd><PurchaseOrderLineAdd><Quantity>10</Quantity><Price>12</Price><Canceled>4</Canceled><Taxable>N</Taxable></PurchaseOrderLineAdd></PurchaseOrderAddRq>");
+        Ok("<PurchaseOrderAddRq requestID=\"1\"><RecordNumber>711</RecordNumber><VendorNumber>701</VendorNumber><Status>1</Status><TaxDistrict>701</TaxDistrict><PurchaseOrderLineAdd><Quantity>100</Quantity><Price>3.5</Price></PurchaseOrderLineAdd><PurchaseOrderLineAdd><Quantity>10</Quantity><Price>12</Price><Canceled>4</Canceled><Taxable>N</Taxable></PurchaseOrderLineAdd></PurchaseOrderAddRq>");
         XmlElement qry = Qry("PurchaseOrder", "711");
         Assert.Equal(new[] { "422", "26.25", "448.25", "48", "422", "Y" }, new[] { "Subtotal", "SalesTax", "Total", "Canceled", "Balance", "PurchaseOrderLine/Taxable" }.Select(p => Value(qry, p)));
 
@@ -156,7 +156,7 @@ public class CommitmentTests
     [Theory]
     [InlineData("<PurchaseOrderAddRq requestID=\"1\"><RecordNumber>741</RecordNumber><VendorNumber>701</VendorNumber><PurchaseOrderLineAdd><Quantity>1</Quantity><Price>5</Price><LedgerAccount>7020</LedgerAccount></PurchaseOrderLineAdd></PurchaseOrderAddRq>", "14201")]
     [InlineData("<PurchaseOrderAddRq requestID=\"1\"><RecordNumber>742</RecordNumber><VendorNumber>701</VendorNumber><PurchaseOrderLineAdd><PartNumber>701</PartNumber><Quantity>2</Quantity><Price>5</Price></PurchaseOrderLineAdd></PurchaseOrderAddRq>", "14201")]
-    [InlineData("<PurchaseOrderAddRq requestID=\"1\"><RecordNumber>743</RecordNumber><VendorNumber>701</VendorNumber><Status>1</Status><IssueDate>2024-03-01</IssueDate></PurchaseOrderAddRq>", "14201")]
+    [InlineData("<PurchaseOrderAddRq requestID=\"1\"><RecordNumber>747</RecordNumber><VendorNumber>701</VendorNumber><Status>2</Status><IssueDate>2024-03-01</IssueDate></PurchaseOrderAddRq>", "14201")]
     [InlineData("<SubcontractAddRq requestID=\"1\"><RecordNumber>744</RecordNumber><VendorNumber>701</VendorNumber><JobNumber>701</JobNumber><PhaseNumber>1</PhaseNumber><Status>3</Status><SubcontractLineAdd><CostCode>700</CostCode><CostType>4</CostType><Amount>5501</Amount></SubcontractLineAdd></SubcontractAddRq>", "14055")]
     [InlineData("<SubcontractModRq requestID=\"1\"><ObjectRef><RecordNumber>751</RecordNumber></ObjectRef><SubcontractLineDel><ObjectRef><LineNumber>1</LineNumber></ObjectRef></SubcontractLineDel></SubcontractModRq>", "14201")]
     [InlineData("<SubcontractDelRq requestID=\"1\"><ObjectRef><RecordNumber>751</RecordNumber></ObjectRef></SubcontractDelRq>", "14201")]

@@ -269,7 +269,7 @@ namespace Sage.VELNENIX.API
                 if (dh.get_HeaderFieldModified(dh.findHdrFld("pchord.issdat")) || dh.get_HeaderFieldModified(dh.findHdrFld("pchord.issbch")))
                 {
                     if (MBString.Str_Num_Val(dh.GetValue("pchord.status"))
-                        == 1)
+                        != 1)
                     {
                         rc = 14201;
                         eh.SetError(rc, "Cannot set Issue Date and Batch unless PO Status is Open");
