@@ -27,6 +27,10 @@ namespace Sage.S100C.SQL
       Sqlite = new SqliteConnection("Data Source=" + database.File + ";Version=3;");
       Sqlite.Open();
       Execute("PRAGMA busy_timeout = 10000; PRAGMA foreign_keys = ON");
+      if (File.Exists(Path.ChangeExtension(database.File, ".snapshot")))
+      {
+        Execute("attach database @p0 as dbo_SnapShot", Path.ChangeExtension(database.File, ".snapshot"));
+      }
     }
 
     internal Sage.S100C.Database.Database Database { get; }
@@ -42,7 +46,7 @@ namespace Sage.S100C.SQL
       return new Transaction(this, null);
     }
 
-    // A table's snapshot copy is kept in the attached database dbo_SnapShot, when the company has one attached.
+    // A table's snapshot copy is kept in dbo_SnapShot, the file <company>.snapshot attached when the company has one.
     public bool HasSnapshotTable(string table)
     {
       string fieldList;

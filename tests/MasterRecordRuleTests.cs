@@ -11,8 +11,8 @@ public class MasterRecordRuleTests
 
     // Clients 801 (active) and 802 (inactive, with location 5); jobs 801 (phase 1) and 802 (the clerk's); custom job status 17; a reserved
     // equipment number 877; a locked ledger account 8010; a rule on tax rates; vendor type 81 used by vendor 81; a
-    // restricted employee 801; users Clerk (group 2, job security), Payclerk (group 1) and Boss (group 1, payroll
-    // administrator); employees only for group 1, job retention only for group 1.
+    // restricted employee 801; employee number 881 in the payroll snapshot; users Clerk (group 2, job security), Payclerk
+    // (group 1) and Boss (group 1, payroll administrator); employees only for group 1, job retention only for group 1.
     public MasterRecordRuleTests(ApiFixture api)
     {
         this.api = api;
@@ -35,6 +35,7 @@ public class MasterRecordRuleTests
                 insert into grplst values (1, 'Office', 'Y', 'Y', 'Y', 'Y'), (2, 'Field', 'Y', 'N', 'N', 'N');
                 insert into mnusec values (5, 0, 0, 1);
                 insert into fldsec values ('actrec', 'retain', 1);");
+            api.Execute("attach database '" + System.IO.Path.Combine(api.Folder, "Demo.snapshot") + "' as snap; create table snap.employ (recnum numeric); insert into snap.employ values (881)");
             prepared = true;
         }
     }
@@ -53,6 +54,7 @@ public class MasterRecordRuleTests
     [InlineData("<PayTypeAddRq requestID=\"1\"><PayTypeNumber>811</PayTypeNumber><Name>Overtime</Name><LedgerAccount>8010</LedgerAccount><Subaccount>99</Subaccount></PayTypeAddRq>", "Supervisor", "14051")]
     [InlineData("<ClientAddRq requestID=\"1\"><ClientNumber>801</ClientNumber><Name>Again</Name></ClientAddRq>", "Supervisor", "12000")]
     [InlineData("<EquipmentAddRq requestID=\"1\"><EquipmentNumber>877</EquipmentNumber><Name>Reserved</Name></EquipmentAddRq>", "Supervisor", "12001")]
+    [InlineData("<EmployeeAddRq requestID=\"1\"><EmployeeNumber>881</EmployeeNumber><LastName>Former</LastName></EmployeeAddRq>", "Supervisor", "12001")]
     [InlineData("<LedgerAccountModRq requestID=\"1\"><ObjectRef><AccountNumber>8010</AccountNumber></ObjectRef><Name>Reopened</Name></LedgerAccountModRq>", "Supervisor", "12804")]
     [InlineData("<TaxEntityAddRq requestID=\"1\"><TaxEntityNumber>811</TaxEntityNumber><Name>Greedy</Name><TaxRate>25</TaxRate></TaxEntityAddRq>", "Supervisor", "14200")]
     [InlineData("<JobAddRq requestID=\"1\"><JobNumber>813</JobNumber><Name>Custom status</Name><JobStatus>17</JobStatus></JobAddRq>", "Supervisor", "14215")]
