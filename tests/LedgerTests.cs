@@ -33,6 +33,8 @@ public class LedgerTests
                 insert into cstcde (_idnum, recnum, cdenme) values ('l8-k901', 901, 'Concrete');
                 insert into actpay (_idnum, recnum, vndnme) values ('l8-v901', 901, 'Supply house'), ('l8-v902', 902, 'Rebar mill');
                 insert into pchord (_idnum, recnum, ordnum, vndnum, jobnum, phsnum, status, pchbal) values ('l8-o901', 901, 'PO-901', 902, 901, 1, 1, 200);
+                insert into pchord (_idnum, recnum, ordnum, vndnum, jobnum, phsnum, status, pchbal) values ('l8-o902', 902, 'PO-902', 902, 901, 1, 1, 300);
+                insert into pcorln (_idnum, _idref, recnum, linnum, prtdsc, linqty, linprc, rcvdte, cancel) values ('l8-ol1', 'l8-o902', 902, 1, 'Rebar', 1, 100, 0, 0), ('l8-ol2', 'l8-o902', 902, 2, 'Mesh', 1, 100, 0, 0), ('l8-ol3', 'l8-o902', 902, 3, 'Ties', 1, 100, 0, 0);
                 insert into bdgwrn values ('AccountsPayableInvoice', 902, 2, 1, 0, 0, 0);
                 insert into acrinv (_idnum, recnum, jobnum, invnum, status, invttl, invbal) values ('l8-r990', 990, 901, 'AR-990', 1, 1000, 1000);
                 insert into acpinv (_idnum, recnum, vndnum, invnum, status, actper, postyr, invttl, retain, invbal) values ('l8-i990', 990, 901, 'R-990', 1, 3, 2025, 400, 40, 400);");
@@ -133,6 +135,16 @@ public class LedgerTests
 
         Assert.Equal("4 0 245.1 4.9", Text(Qry("APInvoice", invoice), "Status InvoiceBalance AmountPaid DiscountTaken"));
         Assert.Equal(new[] { "903 901 250 0", "901 0 0 245.1", "906 0 0 4.9" }, LedgerLines(payment.SelectSingleNode("LedgerRecordNumber").InnerText));
+    }
+
+    // An invoice of the first of three order lines leaves the other two on the order's balance.
+    [Fact]
+    public void APInvoiceOfPartOfAPurchaseOrderKeepsTheRestOnItsBalance()
+    {
+        Ok("<APInvoiceAddRq requestID=\"1\"><VendorNumber>902</VendorNumber><InvoiceNumber>INV-904</InvoiceNumber><InvoiceDate>2025-03-10</InvoiceDate><Status>1</Status><JobNumber>901</JobNumber><PhaseNumber>1</PhaseNumber><PurchaseOrderNumber>PO-902</PurchaseOrderNumber>"
+            + "<APInvoiceLineAdd><Description>Rebar</Description><Quantity>1</Quantity><Price>100</Price><AccountNumber>905</AccountNumber></APInvoiceLineAdd>"
+            + "<APInvoiceJobCostAdd><JobNumber>901</JobNumber><PhaseNumber>1</PhaseNumber><CostCode>901</CostCode><CostAmount>100</CostAmount></APInvoiceJobCostAdd></APInvoiceAddRq>");
+        Assert.Equal("100 200", Text(Qry("PurchaseOrder", "902"), "Received Balance"));
     }
 
     [Fact]

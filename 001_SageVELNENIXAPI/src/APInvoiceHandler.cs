@@ -12,7 +12,7 @@ namespace Sage.VELNENIX.API {
         mbAPIDataHandler baseDH;
         MBObjStateHandler defHandler;
         mbAPIFieldLibrary mFldLib = mbAPIGlobal.GetFldLib();
-        decimal POBal, TaxDist, RetRte, PORec;
+        decimal POBal, TaxDist, RetRte, PORec, SubconRec;
         string Igd = string.Empty;
         Dictionary<int, decimal> inventoryLineValuation = new Dictionary<int, decimal>();
         decimal curInvOffSet = 0;
@@ -1108,7 +1108,7 @@ namespace Sage.VELNENIX.API {
                             eNumber = enumErrorNumber.eInternalError; // Function returned false.  Rollback and abort job
                         }
                     } else {
-                        eNumber = enumErrorNumber.eInternalError; // Function returned false.  Rollback and abort job
+                        // Referenced invoice/credit not found or its balance is too small; nothing to apply
                     }
                     pResultset = null;
                 }
@@ -1313,7 +1313,7 @@ namespace Sage.VELNENIX.API {
             string sqlCheckDupe = string.Empty;
             duplicateRecord = string.Empty;
 
-            sqlCheckDupe = "Select recnum From AcpInv Where UCase$(InvNum) = '" + MBString.Str_Pad_Wrd(invoiceNumber, 20, false).Replace("'", "''") + " ' and VndNum = " + vendor.ToString() + " And Status < " + ((int)InvoiceStatus.Void).ToString();
+            sqlCheckDupe = "Select recnum From AcpInv Where UCase$(InvNum) = '" + MBString.Str_Pad_Wrd(invoiceNumber.ToUpper(), 20, false).Replace("'", "''") + " ' and VndNum = " + vendor.ToString() + " And Status < " + ((int)InvoiceStatus.Void).ToString();
 
             string[] checkpay = new string[2];
 
@@ -1409,7 +1409,7 @@ namespace Sage.VELNENIX.API {
                 string txtMsd = string.Empty;
                 string whereQry = string.Empty;
                 string contractNumber = string.Empty;
-                contractNumber = MBString.Str_Pad_Wrd(ContractNumber, 20, false);
+                contractNumber = MBString.Str_Pad_Wrd(ContractNumber.ToUpper(), 20, false);
                 whereQry = "status,jobnum,phsnum,vndnum,dscrpt,rtnrte,recnum";
                 txtMsd = "Select " + whereQry + " From subcon Where UCase$(ctcnum) = '" + contractNumber.Replace("'", "''") + " '";
                 string[] refDatas = new string[8];
@@ -1420,6 +1420,7 @@ namespace Sage.VELNENIX.API {
                 if (data.Count > 0) {
                     refDatas = MBString.ConvertToStringArray(data[0]);
                     decimal curRef = MBString.Str_Num_Val(refDatas[7]);
+                    SubconRec = curRef;
                     invMir = (int)(MBString.Str_Num_Val(refDatas[1]));
                     if (mbAPIGlobal.UserSubjectToJobLevelSecurity && (JobSecurity.HasAccessToJobRecord(MBString.Str_Num_Val(refDatas[2])) == false)) {
                         return (int)enumErrorNumber.eInvalidApInvoiceNoAccessToSubcontractJob;
@@ -1714,9 +1715,12 @@ namespace Sage.VELNENIX.API {
                     curAvail = -1;
                     LinNum = (int)MBString.Str_Num_Val(poLine[2]);
 
-                    // This check eliminates a possible unhandled exception in .NET
-                    if (LinNum <= apInvoiceLines.Count) {
+                    // Order lines with no matching invoice row keep their received quantity at the order price
+                    {
                         var apInvoiceLine = apInvoiceLines.FirstOrDefault(x => x.RowNumber == LinNum);
+                        if (apInvoiceLine.RowNumber != LinNum) {
+                            apInvoiceLine.Price = MBString.Str_Num_Val(poLine[4]);
+                        }
 
                         txt_Qty = (MBString.Str_Num_Val(poLine[3]) + apInvoiceLine.Quantity).ToString();
 
@@ -1785,9 +1789,7 @@ namespace Sage.VELNENIX.API {
             decimal curTotalBalanceAmount = 0;
             string[] refs = new string[3];
 
-            string ContractNumber = baseDH.GetValue("acpinv.ctcnum");
-            ContractNumber = MBString.Str_Pad_Wrd(ContractNumber, 20, false);
-            decimal curSbc = MBString.Str_Num_Val(MiddleMan.GetField(transaction, "subcon", "recnum", ContractNumber, "ctcnum"));
+            decimal curSbc = SubconRec;
 
             int apLines = baseDH.findLineTable("apivln");
 
@@ -1797,7 +1799,8 @@ namespace Sage.VELNENIX.API {
                     Cur_Rmq = baseDH.GetValue("apivln.linref");
 
                     if (Cur_Rmq.Length > 0 && Cur_Rmq != "USETAX") {
-                        Stb_Ref = MiddleMan.GetField(transaction, "sbcnln", "cntrct,billed,remain", Cur_Rmq, "linref");
+                        Dictionary<string, string> lineKey = new Dictionary<string, string> { { "recnum", curSbc.ToString() }, { "linref", Cur_Rmq } };
+                        Stb_Ref = MiddleMan.GetField(transaction, "sbcnln", "cntrct,billed,remain", lineKey);
                         curSubc = MBString.Str_Num_Val(Str.Str_Nxt_Str(1, ref Stb_Ref, "\t"));
                         curBltd = MBString.Str_Num_Val(Str.Str_Nxt_Str(1, ref Stb_Ref, "\t"));
                         curRmnd = MBString.Str_Num_Val(Str.Str_Nxt_Str(1, ref Stb_Ref, "\t"));
@@ -1806,7 +1809,7 @@ namespace Sage.VELNENIX.API {
                         fields = "billed\tremain";
                         values = curNewBltd.ToString() + "\t" + curNewRmnd.ToString();
 
-                        MiddleMan.IsUpdatedField(transaction, "sbcnln", fields, values, Cur_Rmq, "linref", false);
+                        MiddleMan.IsUpdatedRecord(transaction, "sbcnln", fields, values, lineKey);
                     }
                 }
             }

@@ -305,7 +305,7 @@ namespace Sage.VELNENIX.API
                             // Check whether the invoice has been linked to a subcontract with an AIA form.
                             if (!String.IsNullOrEmpty(curSubcontractRecordNo))
                             {
-                                int curPayStatus = (int)(MBString.Str_Num_Val(MiddleMan.GetField(mbAPIGlobal.GetController().Session.Connection, "subcon", "paysts", curSubcontractRecordNo, "ctcnum")));
+                                int curPayStatus = (int)(MBString.Str_Num_Val(MiddleMan.GetField(mbAPIGlobal.GetController().Session.Connection, "subcon", "paysts", curSubcontractRecordNo.ToUpper(), "ctcnum")));
                                 if (curPayStatus == 1)
                                 {
                                     string[] errLocal = new string[3];
