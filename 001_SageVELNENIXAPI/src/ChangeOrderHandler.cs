@@ -192,7 +192,7 @@ namespace Sage.VELNENIX.API
 
 				nLinTbl = oDta.findLineTable("sbcgln");
 				if ( nLinTbl !=  -1) {
-					for (int i = 0; i <= oDta.get_LinesRowCount(nLinTbl); i++) {
+					for (int i = 0; i <= oDta.get_LinesRowCount(nLinTbl) - 1; i++) {
 						if (oDta.get_LinesRowModified(nLinTbl,i) & !oDta.isRowDeleted(nLinTbl,i+1)) {
 						    oDta.CurrentLine = i + 1;
 							sCtc = oDta.GetValue("sbcgln.vndctc");
