@@ -184,7 +184,7 @@ namespace Sage.VELNENIX.API
                 }
             }
             newColumnXmlTag = string.Empty;
-            return false;
+            return true;
 		}
 
         /// <summary>
@@ -341,6 +341,8 @@ namespace Sage.VELNENIX.API
                 CustomFieldObject newCfo = this.customFieldObjects.FirstOrDefault(x => x.IsNewObject == true);
                 string parentTableName = MiddleMan.GetUDFParentTableName(newCfo.tblnam);
                 DatabaseConnection.singleton.Database.ExecuteNonQuery("DISABLE TRIGGER [ProtectSageSchema] ON DATABASE");
+                try
+                {
                 // Maps the type letter to a column type: C, P, S and Z become Char with the field
                 // length; N becomes Float with length, decimals and the low and high bounds; D
                 // becomes DateTime; X becomes Calculated. Any other letter adds no column, but the
@@ -388,7 +390,11 @@ namespace Sage.VELNENIX.API
                 // Reloads the database's static column properties cache after the column change
                 // and before the trigger is enabled again.
                 DatabaseConnection.singleton.Database.ExecuteNonQuery("EXEC [Common].[Refresh_LoadStaticColumnPropertiesCache_dbo]");
-                DatabaseConnection.singleton.Database.ExecuteNonQuery("ENABLE TRIGGER [ProtectSageSchema] ON DATABASE");
+                }
+                finally
+                {
+                    DatabaseConnection.singleton.Database.ExecuteNonQuery("ENABLE TRIGGER [ProtectSageSchema] ON DATABASE");
+                }
             }
             return;
         }
