@@ -85,7 +85,7 @@ namespace Sage.VELNENIX.API
                                     strNode = oChildElementNode.Name;
 
                                     if (strNode == "XmlTag")
-                                        strValue = oChildNode.InnerText;
+                                        strValue = oChildElementNode.InnerText;
 
                                 }
 
