@@ -40,7 +40,7 @@ namespace Sage.VELNENIX.API
             // a the Credit or Invoice level only, like we do for posting detail, outlay, draws
             // also make sure we don't do payroll stuff, we still just post credit and debit
             errorMessage = string.Empty;
-            return enumErrorNumber.eInternalError;
+            return enumErrorNumber.eSuccess;
 
         }
     }
