@@ -136,8 +136,11 @@ namespace Sage.VELNENIX.API
                                 bool allowFolderAccessChecks = true;
                                 try {
                                     string folderFullPath = System.IO.Path.GetDirectoryName(Sage.VELNENIX.PathUtilities.PathHelper.CompanyDataFolderUNC + baseDH.BuildTargetPath("TestFileName.txt", folderName, baseDH.HeaderTableName.ToLower(), tableName));
+                                    bool folderExisted = System.IO.Directory.Exists(folderFullPath);
                                     System.IO.Directory.CreateDirectory(folderFullPath);
-                                    System.IO.Directory.Delete(folderFullPath);
+                                    if (!folderExisted) {
+                                        System.IO.Directory.Delete(folderFullPath);
+                                    }
                                 } catch (Exception ex) {
                                     allowFolderAccessChecks = false;
                                 }
@@ -611,6 +614,7 @@ namespace Sage.VELNENIX.API
                         case "jobphs.phsnum":
                         case "biditm.itmnum":
                         case "clnloc.locnum":
+                        case "srvloc.locnum":
                         case "lgrsub.recnum":
                             //' these cannot be related by the exact data value alone, they are part of a compound mapping
                             break;
