@@ -79,6 +79,7 @@ namespace Sage.VELNENIX.API
             if (strGroup[i].Length > 0)
             {
               strSEC_DATA = MiddleMan.GetField(connection, "grplst", "pmsave,pmvoid,chgprd,prtchk", strGroup[i].Trim(), "recnum");
+              strGroupNo = strSavData = strVoidData = strPeriodData = strChkData = string.Empty;
               if (strSEC_DATA.Length > 0)
               {
                 strGroupNo = strGroup[i].Trim();
