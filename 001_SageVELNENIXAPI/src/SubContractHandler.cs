@@ -457,7 +457,7 @@ namespace Sage.VELNENIX.API {
 
                         for (int i = 1; i <= dh.get_LinesRowCount(iSbcnln); i++)
                         {
-                            if (!list.Contains(i))
+                            if (!list.Contains(i) && !dh.isRowDeleted(iSbcnln, i))
                             {
                                 list.Add(i);
                                 dh.CurrentLine = i; // start at the first line
@@ -476,7 +476,7 @@ namespace Sage.VELNENIX.API {
                                         dh.CurrentLine = j;
                                         decimal thisCostCode = MBString.Str_Num_Val(dh.GetValue("sbcnln.cstcde")); // get the cost code
                                         int thisCostType = (int)MBString.Str_Num_Val(dh.GetValue("sbcnln.csttyp")); // get the cost type
-                                        if (thisCostCode == costCode && thisCostType == costType)
+                                        if (thisCostCode == costCode && thisCostType == costType && !dh.isRowDeleted(iSbcnln, j))
                                         {
                                             // This is the cost code and cost type comparison we are looking for
                                             list.Add(j);
@@ -515,7 +515,7 @@ namespace Sage.VELNENIX.API {
                                         {
                                             if (thisCostCode > costCode || (thisCostCode == costCode && thisCostType > costType))
                                             {
-                                                break; // We went to a later cost code or cost type, so exit for loop
+                                                continue; // Lines may be unsorted, so keep scanning the later lines
                                             }
                                         }
                                     }
