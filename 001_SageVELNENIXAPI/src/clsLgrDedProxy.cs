@@ -155,6 +155,7 @@ namespace Sage.VELNENIX.API
                 {
                     TtlJob = 0;
                     TtlCln = 0;
+                    TtlLoc = 0;
                     StxEty = MBString.Str_Nxt_Str(1, ref EntNme);
 
                     if (!avoidLdgRecGet)
