@@ -3,6 +3,7 @@ using Sage.VELNENIX.API.Setup;
 using Sage.VELNENIX.DataAccess;
 using Sage.VELNENIX.StringUtilities;
 using System;
+using System.Globalization;
 using System.Linq;
 
 
@@ -112,7 +113,7 @@ namespace Sage.VELNENIX.API
                 if (baseDH.CustomFieldObjects.Where(p => p.fldnme == customfieldObject.fldnme && p.tblnam == customfieldObject.tblnam).Count() > 1)
                 {
 
-                    eh.SetError(MBBUSINESS.E_XMLTAGExists, customfieldObject.xmltag + " " + baseDH.ObjName);
+                    eh.SetError(MBBUSINESS.E_XMLTAGExists, customfieldObject.fldnme + " " + baseDH.ObjName);
 
                     return eh.GetErrorCode();
 
@@ -250,8 +251,8 @@ namespace Sage.VELNENIX.API
                         }
 
                         // Calculate Length
-                        int MaxValLen = MaxVal.ToString().Count(Char.IsDigit) + (customfieldObject.flddec > 0 ? 1 : 0);
-                        int MinValLen = MinVal.ToString().Count(Char.IsDigit) + (customfieldObject.flddec > 0 ? 1 : 0);
+                        int MaxValLen = MaxVal.ToString("F" + customfieldObject.flddec, CultureInfo.InvariantCulture).Count(Char.IsDigit) + (customfieldObject.flddec > 0 ? 1 : 0);
+                        int MinValLen = MinVal.ToString("F" + customfieldObject.flddec, CultureInfo.InvariantCulture).Count(Char.IsDigit) + (customfieldObject.flddec > 0 ? 1 : 0);
 
                         customfieldObject.fldlen = Math.Max(MaxValLen, MinValLen);
 
