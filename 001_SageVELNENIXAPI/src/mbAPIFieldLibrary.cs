@@ -424,7 +424,10 @@ namespace Sage.VELNENIX.API
 
                 if ((mBInit == false))
                 {
-                    InitCommon(mbAPIGlobal.GetSession().Connection, strCompanyName, isCustomFieldOperation);
+                    if (!InitCommon(mbAPIGlobal.GetSession().Connection, strCompanyName, isCustomFieldOperation))
+                    {
+                        return false;
+                    }
                 }
 
                 mStrCompanyName = strCompanyName;
