@@ -2104,7 +2104,7 @@ namespace Sage.VELNENIX.API
                         var actName = MiddleMan.GetField(connection, "lgract", "shtnme", acnt.ToString(), "recnum");
 
                         // Record the account and account name
-                        failureMessage = failureMessage + acnt.ToString() + " - " + actName + strSeperator;
+                        failureMessage = failureMessage + strSeperator + acnt.ToString() + " - " + actName;
 
                         // Failure message is comma delimited list of accounts
                         strSeperator = ", ";
@@ -2155,7 +2155,12 @@ namespace Sage.VELNENIX.API
                             if (!jobNumbers.Contains(cstJbn))
                             {
                                 // Job may not exist on line, but if it does, it is a value and the action may be taken!
-                                Dbs_Job_Sts(connection, cstJbn, fidx, ref WIP, out warningMessage);
+                                string jobWarning;
+                                Dbs_Job_Sts(connection, cstJbn, fidx, ref WIP, out jobWarning);
+                                if (jobWarning.Length > 0)
+                                {
+                                    warningMessage = warningMessage.Length > 0 ? warningMessage + "(#)" + jobWarning : jobWarning;
+                                }
 
                                 // WIP can only be turned on if there is a non-zero invoice amount. So,
                                 // if this is the first time we are seeing this job number store it
@@ -2256,7 +2261,12 @@ namespace Sage.VELNENIX.API
                             if (!eqpNumbers.Contains(cstEqp))
                             {
                                 // Equipment may not exist on line, but if it does, it is a value and the action may be taken!
-                                Dbs_Eqp_Sts(connection, 0, cstEqp, fidx, out warningMessage);
+                                string equipmentWarning;
+                                Dbs_Eqp_Sts(connection, 0, cstEqp, fidx, out equipmentWarning);
+                                if (equipmentWarning.Length > 0)
+                                {
+                                    warningMessage = warningMessage.Length > 0 ? warningMessage + "(#)" + equipmentWarning : equipmentWarning;
+                                }
                                 eqpNumbers.Add(cstEqp);
                             }
 
