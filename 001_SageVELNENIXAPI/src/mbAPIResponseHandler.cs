@@ -29,7 +29,7 @@ internal class mbAPIResponseHandler
 		
 		mNodeResp = rNode;
 		rNode.SetAttribute("requestID", strRqID);
-		return false;
+		return true;
 	}
 	
 	public int getRespCode()
