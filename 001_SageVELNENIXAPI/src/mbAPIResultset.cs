@@ -188,7 +188,7 @@ namespace Sage.VELNENIX.API
 
         public string getRow(int lngRowNumber)
         {
-            if (RowPresent(lngRowNumber - 1))
+            if (lngRowNumber > 0 && RowPresent(lngRowNumber))
             {
                 return mvarResultRows[lngRowNumber - 1];
             }
