@@ -133,14 +133,25 @@ namespace Sage.VELNENIX.API
 											transaction.Rollback();
 										}
 									}
+									else
+									{
+										bRollback = true;
+										returnValue = (int)enumErrorNumber.eSQLExecuteError;
+										eh.SetError(returnValue, "Unable to save data.");
+										transaction.Rollback();
+									}
 								}
 
 							} // Save and Post
 
 							// commit the transaction
-							if (!bRollback)
+							if (!bRollback && returnValue == 0)
 							{
 								transaction.Commit();
+							}
+							else if (!bRollback)
+							{
+								transaction.Rollback();
 							}
 						}
 					}
