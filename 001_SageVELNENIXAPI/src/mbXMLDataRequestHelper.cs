@@ -532,6 +532,10 @@ namespace Sage.VELNENIX.API
                     impliedKeys = objRefNode2Keys(refNode, tbl);
                     if (string.Compare(tbl.ToLower(), "routin") == 0)
                     {
+                        if (impliedKeys == null)
+                        {
+                            return 12805;
+                        }
                         impliedKeys[1] = dh.get_HeaderData(0);
                         string[] arr1 = new string[impliedKeys.GetUpperBound(0)];   //For routing
                         if (impliedKeys != null)
@@ -819,7 +823,7 @@ namespace Sage.VELNENIX.API
             else
             {
                 strVerb = sNdName.Substring((sNdName.Length - Math.Min(sNdName.Length, 3)));
-                sNdName = sNdName.Substring(0, (sNdName.Length - 3));
+                sNdName = sNdName.Substring(0, (sNdName.Length - Math.Min(sNdName.Length, 3)));
             }
 
             if (!mbAPIGlobal.isDHVerb(strVerb))
