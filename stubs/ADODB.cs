@@ -61,6 +61,8 @@ namespace ADODB
     void AddNew(object fieldList, object values);
 
     void Save(object destination, PersistFormatEnum persistFormat);
+
+    void Close();
   }
 
   // A recordset made in memory: fields are appended, then each AddNew adds a row whose values are set through
@@ -155,6 +157,12 @@ namespace ADODB
         w.WriteEndElement();
       }
       ((StreamClass)destination).Text = text.ToString();
+    }
+
+    // closing drops the records held in memory
+    public void Close()
+    {
+      rows.Clear();
     }
 
     private class Column : Field

@@ -539,7 +539,7 @@ namespace Sage.VELNENIX.API
                                     //where clause exits and the comparison parameter is date then parse \" characters and squiggles
                                     if (whereClause && tempFldName != "")
                                     {
-                                        if (mFldLib.isDateType(tblNamePart + "." + tempFldName) == true)
+                                        if (mFldLib.isDateType((tempFldName.IndexOf('.') + 1) == 0 ? tblNamePart + "." + tempFldName : tempFldName) == true)
                                         {
                                             intTokenIndex = 0;
                                             for (int i = intIndex + 1; i <= (sqlTokens.GetUpperBound(0)); i++)
@@ -639,7 +639,7 @@ namespace Sage.VELNENIX.API
 
             if (outStr != "")
             {
-                outStr.Replace("\"", "#");
+                outStr = outStr.Replace("\"", "#");
             }
 
             return outStr;
@@ -828,7 +828,7 @@ namespace Sage.VELNENIX.API
                             objADORS.Fields.Append(fieldName, fldType, maxSize, ADODB.FieldAttributeEnum.adFldIsNullable, Type.Missing);
                             objADORS.Fields[(colNum - 1)].NumericScale = fldNumericScale;
                         }
-                        catch (DataException expError)
+                        catch (Exception expError)
                         {
                             Log.Exception(expError, "", "");
                             objADORS.Fields.Append(fieldName + "_" + colNum.ToString().Trim(), fldType, maxSize, ADODB.FieldAttributeEnum.adFldIsNullable, Type.Missing);
@@ -899,12 +899,17 @@ namespace Sage.VELNENIX.API
                     }
 
                     //Save and convert the recordset into a string variable
+                    if (ADOStreamObject != null)
+                    {
+                        ADOStreamObject.Close();
+                    }
                     ADOStreamObject = new ADODB.StreamClass();
                     objADORS.Save(ADOStreamObject, ADODB.PersistFormatEnum.adPersistXML);
 
 
                     string ADOStreamContents;
                     ADOStreamContents = ADOStreamObject.ReadText(ADOStreamObject.Size);
+                    objADORS.Close();
                     //Load it into an XML document
                     loader = new System.Xml.XmlDocument();
 
