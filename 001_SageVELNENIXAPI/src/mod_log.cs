@@ -58,7 +58,7 @@ namespace Sage.VELNENIX.API
                         log_msg.AppendFormat("Stack Trace: ", new object[0]);
                         // Frame 0 is this method itself, so the loop starts at 1 and lists at most
                         // ten frames.
-                        int fc = Math.Min(10, st.FrameCount);
+                        int fc = Math.Min(10, st.FrameCount - 1);
                         for (int i = 1; i <= fc; i++)
                         {
                             StackFrame sf = st.GetFrame(i);
