@@ -852,10 +852,10 @@ namespace Sage.VELNENIX.PayrollTax
             }
             catch (Exception ex)
             {
-                // The new exception keeps the message and the inner exception of the caught one,
-                // but not the caught exception itself. Callers see the type Exception whatever was
+                // The new exception keeps the message of the caught one and holds the caught
+                // exception as its inner exception. Callers see the type Exception whatever was
                 // thrown by the tables.
-                throw new Exception(ex.Message, ex.InnerException);
+                throw new Exception(ex.Message, ex);
             }
 
             //Additional State Withholding is added after rounding
