@@ -104,6 +104,16 @@ public class PayrollTaxTests
         Assert.Equal(expected, State(Unlocked(), "IA", 1, 2000m, (decimal)federal, 2));
     }
 
+    // Louisiana, 2000 biweekly: 42 + 1.6% × (2000 − 12500 / 26) + 1.35% × (2000 − 50000 / 26) = 67.35.
+    // District of Columbia, 100 with 2 allowances: 2600 − 3550 is below 0, so no tax rather than −1.46.
+    [Theory]
+    [InlineData("LA", 2000, 0, 67.35)]
+    [InlineData("DC", 100, 2, 0)]
+    public void StateTaxKeepsFractionalThresholdsAndIsNeverNegative(string state, double gross, int allowances, double expected)
+    {
+        Assert.Equal((decimal)expected, State(Unlocked(), state, 1, (decimal)gross, 0m, allowances));
+    }
+
     // An unlisted (or lowercase) code has no income tax; only the additional withholding is kept.
     [Theory]
     [InlineData("XX")]

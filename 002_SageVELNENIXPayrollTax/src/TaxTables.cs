@@ -1179,6 +1179,8 @@ namespace Sage.VELNENIX.PayrollTax
 
             //Convert stateTax to a per payperiod value
             stateTax /= annualNumberPayPeriods;
+            if (stateTax < 0)
+                stateTax = 0;
 
             return stateTax;
         }
@@ -1911,9 +1913,9 @@ namespace Sage.VELNENIX.PayrollTax
                 if (grossPayPerYear <= 12500)
                     stateTax = .021M * taxableGross - (minTax + maxTax);
                 else if ((grossPayPerYear <= 50000))
-                    stateTax = .021M * taxableGross + .016M * (taxableGross - (12500 / payrollsPerYear)) - (minTax + maxTax);
+                    stateTax = .021M * taxableGross + .016M * (taxableGross - (12500M / payrollsPerYear)) - (minTax + maxTax);
                 else
-                    stateTax = .021M * taxableGross + .016M * (taxableGross - (12500 / payrollsPerYear)) + .0135M * (taxableGross - (50000 / payrollsPerYear)) - (minTax + maxTax);
+                    stateTax = .021M * taxableGross + .016M * (taxableGross - (12500M / payrollsPerYear)) + .0135M * (taxableGross - (50000M / payrollsPerYear)) - (minTax + maxTax);
             }
             else
             {
@@ -1929,9 +1931,9 @@ namespace Sage.VELNENIX.PayrollTax
                 if (grossPayPerYear <= 25000)
                     stateTax = .021M * taxableGross - (minTax + maxTax);
                 else if ((grossPayPerYear <= 100000))
-                    stateTax = .021M * taxableGross + .0165M * (taxableGross - (25000 / payrollsPerYear)) - (minTax + maxTax);
+                    stateTax = .021M * taxableGross + .0165M * (taxableGross - (25000M / payrollsPerYear)) - (minTax + maxTax);
                 else
-                    stateTax = .021M * taxableGross + .0165M * (taxableGross - (25000 / payrollsPerYear)) + .0135M * (taxableGross - (100000 / payrollsPerYear)) - (minTax + maxTax);
+                    stateTax = .021M * taxableGross + .0165M * (taxableGross - (25000M / payrollsPerYear)) + .0135M * (taxableGross - (100000M / payrollsPerYear)) - (minTax + maxTax);
             }
             // The result is already per period, so only a floor at 0 is applied.
             if (stateTax < 0)
@@ -3292,8 +3294,10 @@ namespace Sage.VELNENIX.PayrollTax
             else
                 stateTax = (decimal)3449.20 + ((annualTaxableWages - 100000) * (decimal).05563);
             
-            // Negative wages give a negative tax here, because no floor is applied.
+            // A negative tax from negative wages is floored at 0.
             stateTax /= annualNumberPayPeriods;
+            if (stateTax < 0)
+                stateTax = 0;
 
             return stateTax;
         }
@@ -3651,8 +3655,10 @@ namespace Sage.VELNENIX.PayrollTax
             else
                 stateTax = (decimal)6008.50 + ((annualTaxableWages - 139400) * (decimal).0599);
 
-            // There is no floor here, so negative wages pass through as a negative tax.
+            // A negative tax from negative wages is floored at 0.
             stateTax /= annualNumberPayPeriods;
+            if (stateTax < 0)
+                stateTax = 0;
 
             return stateTax;
         }
