@@ -84,7 +84,7 @@ namespace Sage.VELNENIX.API
 
             if (warningMessage.Length > 0)
             {
-               // Bug 14292 have to replace the "This vendor" on items that the GUI hasn't added the VndNme and VndNum inforamtion to
+               // have to replace the "This vendor" on items that the GUI hasn't added the VndNme and VndNum inforamtion to
                 warningMessage = warningMessage.Replace("This vendor", "Vendor " + vendorNumber.ToString() + " - " + vendorName);
                 eh.SetWarning(999, warningMessage);
             }
@@ -254,8 +254,8 @@ namespace Sage.VELNENIX.API
                             decimal curInvoiceTotal = MBString.Str_Num_Val(MBString.Str_Nxt_Stx(ref Fields, "\t"));
                             decimal invoiceBalance = MBString.Str_Num_Val(MBString.Str_Nxt_Stx(ref Fields, "\t"));
                             decimal curDiscAmtAvail = MBString.Str_Num_Val(MBString.Str_Nxt_Stx(ref Fields, "\t"));
-                            decimal curRetentionAmt = MBString.Str_Num_Val(MBString.Str_Nxt_Stx(ref Fields, "\t"));   // Bug 16203 - Need to know retention
-                            decimal curSetPayAmount = MBString.Str_Num_Val(MBString.Str_Nxt_Stx(ref Fields, "\t"));   // Bug 16203 - Need to know set pay amount
+                            decimal curRetentionAmt = MBString.Str_Num_Val(MBString.Str_Nxt_Stx(ref Fields, "\t"));   // Need to know retention
+                            decimal curSetPayAmount = MBString.Str_Num_Val(MBString.Str_Nxt_Stx(ref Fields, "\t"));   // Need to know set pay amount
                             string discountDate = MBString.Str_Nxt_Stx(ref Fields, "\t");
                          
                             if (curStatus == (int)enumInvoiceStatus.eVoid)
@@ -295,7 +295,7 @@ namespace Sage.VELNENIX.API
                             string tempYear, tempPeriod;
                             if (Ledger.IsPaymentPeriodBeforeInvoicePeriod(mbAPIGlobal.GetController().Session.Connection, invoiceNumber, "acpinv", postingPeriod, postingYear, out tempYear, out tempPeriod))
                             {
-                                // Bug 17669 - This should give error not warning
+                                // This should give error not warning
                                 string err = "Payments cannot be posted to periods prior to the invoice. You selected " + tempPeriod + " for posting the payments, but invoice record " + invoiceNumber.ToString() + " for vendor " + vendorNumber.ToString()
                                             + " is posted to " + tempYear + ". The selected period needs to be " + tempYear + " or later.";
                                 eh.SetError((int)enumErrorNumber.eLedgerAccount , err);
@@ -380,7 +380,7 @@ namespace Sage.VELNENIX.API
                                 }
                             }
 
-                            // Bug 16203 UW: Linking an AP Payment to an Invalid AP Invoice
+                            // Linking an AP Payment to an Invalid AP Invoice
                             decimal amountTotal, amountPaidTotal, balanceTotal, setPayTotal;
 
                             // Get the totals amounts from SCDPAY for the current record

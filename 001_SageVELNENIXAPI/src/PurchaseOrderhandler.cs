@@ -435,7 +435,7 @@ namespace Sage.VELNENIX.API
                         }
                     }
 
-                    // Issue 3822 Line validation
+                    // Line validation
                     if ((inventoryLocation != 0) && (ledgerAccount != mbGlobals.LgrDed(3)))
                     {
                         rc = 14201;

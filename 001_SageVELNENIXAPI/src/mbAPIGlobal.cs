@@ -1045,7 +1045,7 @@ namespace Sage.VELNENIX.API
                 strObj = tempStr.Substring(0, tempStr.Length - 3);
             }
 
-            // CSMB-1303 - The XML version of the API treats Run requests as object requests;
+            // The XML version of the API treats Run requests as object requests;
             // however, Model has those Reply and Request Run Ledger methods in the Header
             // partial class i.e. no need to check for api object type for Run method.
             if (isDHVerb(strVerb))
@@ -2087,7 +2087,7 @@ namespace Sage.VELNENIX.API
         }
 
         /// <summary>
-        /// AP-9131 Block posting to admin or misc expense accounts when a cost type has not been assigned
+        /// Block posting to admin or misc expense accounts when a cost type has not been assigned
         /// </summary>
         public static bool BlockedAccountUnassignedCostType(Connection connection, decimal[] ledgerCostByType, List<decimal> directExpenseAccountsWithoutCostType, out string failureMessage)
         {
@@ -2110,9 +2110,7 @@ namespace Sage.VELNENIX.API
                         strSeperator = ", ";
                     }
 
-                    // CSMB-3518 
                     // Make behavior consistent with other messages blocked from taking action, blocked as a warning
-                    // AP-9131 
                     // Jira asks that this blocked account message behave as a warning message rather than failure, which was inconsistent with the calculation
                     return true;
                 }
@@ -2376,7 +2374,7 @@ namespace Sage.VELNENIX.API
                             changeTotal = 0;
 
                             // Instead of using the BudgetCheckExists and BldgTlc table logic we are just going to check to see if the budget is empty
-                            // on each line of the loop.  This will overcome the solution to issue CSMB-6713 without getting into large code changes.
+                            // on each line of the loop.  This will overcome the earlier solution without getting into large code changes.
                             switch ((int)CstTy)
                             {
                                 case 1:
@@ -2537,9 +2535,9 @@ namespace Sage.VELNENIX.API
 
                             if (hasBudgetWarning && bdgPrc + changeTotal == 0)
                             {
-                                // CSMB-5118  Allow users to post to a job with a null budget amount; however
+                                // Allow users to post to a job with a null budget amount; however
                                 // Inform the user of job cost lines that have a null budget amount.
-                                // CSMB-5694  As specified by the Spec, this error appears on each processing attempt
+                                // As specified by the Spec, this error appears on each processing attempt
                                 // irrespective of the started phase state.
                                 jobNme = MiddleMan.GetField(connection, "actrec", "jobnme", Jbn.ToString(), "recnum");
 
@@ -2554,8 +2552,8 @@ namespace Sage.VELNENIX.API
                                 cdeNme = MiddleMan.GetField(connection, "cstcde", "cdenme", Cde.ToString(), "recnum");
                                 typNme = MiddleMan.GetField(connection, "csttyp", "typnme", CstTy.ToString(), "recnum");
 
-                                // CSMB-5236 - Synchronize the user experience between the Sage 100 Contractor API and Sage 100 Contractor
-                                // CSMB-5740: Noticed the pattern "\(#\)" does not match the "(#)". Not sure if the "(" is a OR clause delimeter.
+                                // Synchronize the user experience between the Sage 100 Contractor API and Sage 100 Contractor
+                                // Noticed the pattern "\(#\)" does not match the "(#)". Not sure if the "(" is a OR clause delimeter.
                                 if (warningMessage.Length > 0)
                                 {
                                     warningMessage = warningMessage + "(#)";
@@ -2601,7 +2599,7 @@ namespace Sage.VELNENIX.API
 
                                     foreach (var nextRow in costLinesWithSameCostData)
                                     {
-                                        // CSMB-5638 - A warning with a line containing the same job cost data must only be issued once.
+                                        // A warning with a line containing the same job cost data must only be issued once.
                                         costLinesWithUnapprovedChanges.Add(nextRow.RowNumber);
                                         adjustedCostAmount += nextRow.CostAmount;
 
@@ -2683,7 +2681,7 @@ namespace Sage.VELNENIX.API
                                             continueLine = overTolerenceRow.ToString();
                                         }
 
-                                        // CSMB-6074: Update required to support P/J phases in API.
+                                        // Update required to support P/J phases in API.
                                         var phaseName = string.Empty;
                                         string warnLineDetails = string.Empty;
 
@@ -2739,7 +2737,7 @@ namespace Sage.VELNENIX.API
 
         /// <summary>
         /// Helper method to retrieve the line number with additional information
-        /// CSMB-4522 - some members of the lastRow has nulls provided. The API considers that as an error.
+        /// some members of the lastRow has nulls provided. The API considers that as an error.
         /// </summary>
         private static List<JobCostLine> GetJobCostCostLines(int lastRow, mbAPIDataHandler dh)
         {

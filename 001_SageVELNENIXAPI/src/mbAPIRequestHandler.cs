@@ -228,7 +228,7 @@ internal class mbAPIRequestHandler
                                 if (mDh.SaveData(tran, mStrVerb, out strTableName) > 0)
                                 {
                                     tran.Commit();
-                                    // artf200572 script was not generated for timecardpayroll during script job!! 2008-02 
+                                    // script was not generated for timecardpayroll during script job!! 2008-02 
                                     // this change is meant to re-generate script for employee, since this overrides the standard 
                                     // publish; we need to override it with the proper publish code, if the standard code
                                     // behavior has to be changed.
