@@ -7,9 +7,9 @@ namespace Sage.VELNENIX.API
     using Sage.VELNENIX.DataAccess;
     using System;
 
-    internal class Module27
+    internal class QueryCount
     {
-        static Module27()
+        static QueryCount()
         {
             new mbAPIGlobal();
         }
