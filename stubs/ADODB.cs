@@ -1,5 +1,5 @@
 // Stand-in for the ADODB COM interop library (ActiveX Data Objects), used only to write a query result as ADO XML.
-// Only what 001_SageVELNENIXAPI calls: a recordset built in memory and saved as XML text into a stream.
+// Only what SageVELNENIXAPI calls: a recordset built in memory and saved as XML text into a stream.
 using System;
 using System.Collections.Generic;
 using System.Data;

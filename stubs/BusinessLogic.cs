@@ -1,6 +1,6 @@
 // Stand-in for the unavailable Sage.VELNENIX.BusinessLogic library (GL posting and checks, ledger setup, periods, job
 // budget warnings, inventory, Canadian sales tax, vendor certificates, purchase order rules and their enums); Date and
-// RegistryIO are in BusinessLogicUtilities.cs. Only what 001_SageVELNENIXAPI calls; posting periods come from the company
+// RegistryIO are in BusinessLogicUtilities.cs. Only what SageVELNENIXAPI calls; posting periods come from the company
 // table lgrprd, the ledger setup from the company tables lgrset and lgrded, ledger transactions go to lgrtrn and lgtnln,
 // Canadian sales tax rates come from ca_tax, over-budget settings from bdgwrn and the job totals they are checked against
 // from the budgets, change orders, job costs, purchase orders and subcontracts, inventory quantities from invqty.

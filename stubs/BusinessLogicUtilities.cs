@@ -1,5 +1,5 @@
 // Stand-in for the parts of the unavailable Sage.VELNENIX.BusinessLogic library that need no database: Date and
-// RegistryIO. Only what 001_SageVELNENIXAPI calls. RegistryIO reads settings, not the Windows registry.
+// RegistryIO. Only what SageVELNENIXAPI calls. RegistryIO reads settings, not the Windows registry.
 using System;
 using Sage.VELNENIX.DateUtilities;
 

@@ -1,5 +1,5 @@
 // Stand-in for the unavailable Sage.VELNENIX.BusinessObjects library (and its .AP part: A/P payments). Only what
-// 001_SageVELNENIXAPI calls.
+// SageVELNENIXAPI calls.
 using System.Collections.Generic;
 using System.Linq;
 using Sage.S100C.SQL;

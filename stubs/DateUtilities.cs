@@ -1,4 +1,4 @@
-// Stand-in for the unavailable Sage.VELNENIX.DateUtilities library (MBDate). Only what 001_SageVELNENIXAPI calls.
+// Stand-in for the unavailable Sage.VELNENIX.DateUtilities library (MBDate). Only what SageVELNENIXAPI calls.
 // Dates are kept as text in the program's date format: MM/DD/YYYY, or DD/MM/YYYY once the Canada format is set.
 using System;
 using System.Globalization;

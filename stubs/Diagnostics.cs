@@ -1,5 +1,5 @@
 // Stand-in for the unavailable Sage.Diagnostics library (Log) and for the unavailable Sage.ApplicationTelemetry
-// library (AppTel, Datum.ScopeType). Only what 001_SageVELNENIXAPI calls. Telemetry is not rebuilt: AppTel sends nothing.
+// library (AppTel, Datum.ScopeType). Only what SageVELNENIXAPI calls. Telemetry is not rebuilt: AppTel sends nothing.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,5 @@
 // Stand-in for the unavailable Sage.VELNENIX.FileUtilities library (MBFile, PathUtils). Only what
-// 001_SageVELNENIXAPI calls.
+// SageVELNENIXAPI calls.
 using System;
 using System.IO;
 using Sage.VELNENIX.PathUtilities;

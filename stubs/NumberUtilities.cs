@@ -1,4 +1,4 @@
-// Stand-in for the unavailable Sage.VELNENIX.NumberUtilities library (MBNumber). Only what 001_SageVELNENIXAPI calls.
+// Stand-in for the unavailable Sage.VELNENIX.NumberUtilities library (MBNumber). Only what SageVELNENIXAPI calls.
 using System;
 
 namespace Sage.VELNENIX.NumberUtilities

@@ -1,5 +1,5 @@
 // Stand-in for the unavailable Sage.VELNENIX.PathUtilities library (PathHelper, FileAttachmentSettings). Only what
-// 001_SageVELNENIXAPI calls. The folders are settings: each comes from an environment variable when it is set,
+// SageVELNENIXAPI calls. The folders are settings: each comes from an environment variable when it is set,
 // otherwise from the folder of this assembly.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for the unavailable libraries whose namespaces 001_SageVELNENIXAPI only imports and uses nothing from:
+// Stand-in for the unavailable libraries whose namespaces SageVELNENIXAPI only imports and uses nothing from:
 // MControls, Sage.VELNENIX.Foundation, .FoundationGlobals, .SMBDBHandle, .SMBME, .Database and .ApplicationTelemetry.
 // An empty class makes each namespace exist.
 namespace MControls

@@ -1,5 +1,5 @@
 // Stand-in for the unavailable Sage.VELNENIX.StringUtilities library (MBString string and number routines and the
-// entity-key attributes). Only the members that 001_SageVELNENIXAPI calls; each behaves as its callers use it.
+// entity-key attributes). Only the members that SageVELNENIXAPI calls; each behaves as its callers use it.
 using System;
 using System.Globalization;
 using System.Text;
