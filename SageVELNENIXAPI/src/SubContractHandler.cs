@@ -511,13 +511,6 @@ namespace Sage.VELNENIX.API {
                                                 }
                                             }
                                         }
-                                        else
-                                        {
-                                            if (thisCostCode > costCode || (thisCostCode == costCode && thisCostType > costType))
-                                            {
-                                                continue; // Lines may be unsorted, so keep scanning the later lines
-                                            }
-                                        }
                                     }
 
                                     // Now we have totals, compare them to see if it is over budget
