@@ -126,18 +126,24 @@ public class CommitmentTests
         Assert.Equal(Value(qry, "OrderNumber"), Value(qry, "InvoiceNumber"));
     }
 
-    // The change order's approved subcontract lines change the contract: one an existing line, one a new line.
+    // The change order's approved subcontract lines change the contract: one an existing line, one a new line (the
+    // first of subcontract 722); moved to subcontract 721, the new line leaves 722's totals as they were before it.
     [Fact]
     public void ChangeOrderCarriesItsChangesIntoTheSubcontract()
     {
         Ok("<SubcontractAddRq requestID=\"1\"><RecordNumber>721</RecordNumber><VendorNumber>701</VendorNumber><JobNumber>702</JobNumber><PhaseNumber>1</PhaseNumber><Status>3</Status><SubcontractLineAdd><Description>Walls</Description><Amount>5000</Amount></SubcontractLineAdd><SubcontractLineAdd><Description>Roof</Description><Amount>2500</Amount></SubcontractLineAdd></SubcontractAddRq>");
-        Ok("<ChangeOrderAddRq requestID=\"1\"><RecordNumber>721</RecordNumber><JobNumber>702</JobNumber><PhaseNumber>1</PhaseNumber><Status>1</Status><ChangeOrderSubcontractLineAdd><VendorNumber>701</VendorNumber><Subcontract>721</Subcontract><SubcontractLine>1</SubcontractLine><Amount>800</Amount><ChangeStatus>1</ChangeStatus></ChangeOrderSubcontractLineAdd><ChangeOrderSubcontractLineAdd><Description>Porch</Description><VendorNumber>701</VendorNumber><Subcontract>721</Subcontract><Amount>300</Amount><ChangeStatus>1</ChangeStatus></ChangeOrderSubcontractLineAdd></ChangeOrderAddRq>");
+        Ok("<SubcontractAddRq requestID=\"1\"><RecordNumber>722</RecordNumber><VendorNumber>701</VendorNumber><JobNumber>702</JobNumber><PhaseNumber>1</PhaseNumber><Status>3</Status></SubcontractAddRq>");
+        Ok("<ChangeOrderAddRq requestID=\"1\"><RecordNumber>721</RecordNumber><JobNumber>702</JobNumber><PhaseNumber>1</PhaseNumber><Status>1</Status><ChangeOrderSubcontractLineAdd><VendorNumber>701</VendorNumber><Subcontract>721</Subcontract><SubcontractLine>1</SubcontractLine><Amount>800</Amount><ChangeStatus>1</ChangeStatus></ChangeOrderSubcontractLineAdd><ChangeOrderSubcontractLineAdd><Description>Porch</Description><VendorNumber>701</VendorNumber><Subcontract>722</Subcontract><Amount>300</Amount><ChangeStatus>1</ChangeStatus></ChangeOrderSubcontractLineAdd></ChangeOrderAddRq>");
         XmlElement qry = Qry("Subcontract", "721");
-        Assert.Equal(new[] { "1100", "8600", "8600", "5800", "Porch", "300" }, new[] { "ChangesTotal", "ContractTotal", "RemainingTotal", "SubcontractLine[1]/Contract", "SubcontractLine[3]/Description", "SubcontractLine[3]/Remaining" }.Select(p => Value(qry, p)));
-        Assert.Equal("3", Value(Qry("ChangeOrder", "721"), "ChangeOrderSubcontractLine[2]/SubcontractLine"));
+        Assert.Equal(new[] { "800", "8300", "8300", "5800" }, new[] { "ChangesTotal", "ContractTotal", "RemainingTotal", "SubcontractLine[1]/Contract" }.Select(p => Value(qry, p)));
+        qry = Qry("Subcontract", "722");
+        Assert.Equal(new[] { "300", "Porch", "300" }, new[] { "ContractTotal", "SubcontractLine[1]/Description", "SubcontractLine[1]/Remaining" }.Select(p => Value(qry, p)));
+        Assert.Equal("1", Value(Qry("ChangeOrder", "721"), "ChangeOrderSubcontractLine[2]/SubcontractLine"));
 
-        Ok("<ChangeOrderModRq requestID=\"1\"><ObjectRef><RecordNumber>721</RecordNumber></ObjectRef><ChangeOrderSubcontractLineMod><ObjectRef><LineNumber>1</LineNumber></ObjectRef><Amount>650</Amount></ChangeOrderSubcontractLineMod></ChangeOrderModRq>");
-        Assert.Equal("650", Value(Qry("Subcontract", "721"), "SubcontractLine[1]/Change"));
+        Ok("<ChangeOrderModRq requestID=\"1\"><ObjectRef><RecordNumber>721</RecordNumber></ObjectRef><ChangeOrderSubcontractLineMod><ObjectRef><LineNumber>1</LineNumber></ObjectRef><Amount>650</Amount></ChangeOrderSubcontractLineMod><ChangeOrderSubcontractLineMod><ObjectRef><LineNumber>2</LineNumber></ObjectRef><Subcontract>721</Subcontract><SubcontractLine>0</SubcontractLine></ChangeOrderSubcontractLineMod></ChangeOrderModRq>");
+        qry = Qry("Subcontract", "721");
+        Assert.Equal(new[] { "650", "950", "8450", "Porch" }, new[] { "SubcontractLine[1]/Change", "ChangesTotal", "ContractTotal", "SubcontractLine[3]/Description" }.Select(p => Value(qry, p)));
+        Assert.Equal(new[] { "0", "0" }, new[] { "ContractTotal", "SubcontractLine[1]/Remaining" }.Select(p => Value(Qry("Subcontract", "722"), p)));
         Ok("<ChangeOrderDelRq requestID=\"1\"><ObjectRef><RecordNumber>721</RecordNumber></ObjectRef></ChangeOrderDelRq>");
         Assert.Equal("7500", Value(Qry("Subcontract", "721"), "ContractTotal"));
     }

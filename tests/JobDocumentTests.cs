@@ -119,13 +119,40 @@ public class JobDocumentTests
         Assert.Equal(new[] { "6", "240", "2" }, new[] { "TakeoffLine[2]/Quantity", "TakeoffLine[2]/BidPrice", "TakeoffLine[2]/ObjectRef/LineNumber" }.Select(qry));
     }
 
-    // 10 sheets sold by the dozen: 12 x 2.50 = 30, tax 1.80, overhead 3.18, profit 1.749, bid 36.729.
+    // 10 sheets sold by the dozen: 12 x 2.50 = 30, tax 1.80, overhead 3.18, profit 1.749, bid 36.73. A second line of
+    // 5 sheets, once deleted, no longer counts towards the dozens.
     [Fact]
     public void TakeoffRoundsAPartUpToWholePackages()
     {
         Ok("<TakeoffAddRq requestID=\"1\"><TakeoffNumber>602</TakeoffNumber><TakeoffLineAdd><PartNumber>604</PartNumber><Quantity>10</Quantity><Price>2.5</Price><TaxDistrict>601</TaxDistrict><OverheadPercent>10</OverheadPercent><ProfitPercent>5</ProfitPercent></TakeoffLineAdd></TakeoffAddRq>");
         Func<string, string> qry = Qry("Takeoff", "<TakeoffNumber>602</TakeoffNumber>");
-        Assert.Equal(new[] { "10", "12", "30", "1.8", "3.18", "1.749", "36.729" }, new[] { "Quantity", "ExtendedQuantity", "ExtendedTotal", "SalesTax", "OverheadAmount", "ProfitAmount", "BidPrice" }.Select(f => qry("TakeoffLine/" + f)));
+        Assert.Equal(new[] { "10", "12", "30", "1.8", "3.18", "1.749", "36.73" }, new[] { "Quantity", "ExtendedQuantity", "ExtendedTotal", "SalesTax", "OverheadAmount", "ProfitAmount", "BidPrice" }.Select(f => qry("TakeoffLine/" + f)));
+
+        Ok("<TakeoffModRq requestID=\"1\"><ObjectRef><TakeoffNumber>602</TakeoffNumber></ObjectRef><TakeoffLineAdd><PartNumber>604</PartNumber><Quantity>5</Quantity><Price>2.5</Price></TakeoffLineAdd></TakeoffModRq>");
+        Ok("<TakeoffModRq requestID=\"1\"><ObjectRef><TakeoffNumber>602</TakeoffNumber></ObjectRef><TakeoffLineDel><ObjectRef><BidItemNumber>0</BidItemNumber><PhaseNumber>0</PhaseNumber><LineNumber>2</LineNumber></ObjectRef></TakeoffLineDel></TakeoffModRq>");
+        Assert.Equal("12", Qry("Takeoff", "<TakeoffNumber>602</TakeoffNumber>")("TakeoffLine/ExtendedQuantity"));
+    }
+
+    // In the Canadian edition a line's PST is at its vendor's rate (6%), even when the vendor's number is also the
+    // takeoff's record number, whose own job's rate (7%) is for lines without a vendor.
+    [Fact]
+    public void CanadianTakeoffLineTakesItsVendorsPST()
+    {
+        api.Execute("insert into ca_tax (prvabr, gstrte, pstrte, hstrte) values ('T6', 5, 6, 0), ('T7', 5, 7, 0); insert into actpay (_idnum, recnum, vndnme, state_) values ('00000000-0000-0000-0000-000000000621', 621, 'Glass', 'T6'); insert into actrec (_idnum, recnum, jobnme, state_) values ('00000000-0000-0000-0000-000000000621', 621, 'North', 'T7')");
+        api.Submit("");
+        Environment.SetEnvironmentVariable("VELNENIX_EDITION", "Canada");
+        try
+        {
+            Assert.Equal(0, api.Api.IntializeAPI());
+            Ok("<TakeoffAddRq requestID=\"1\"><TakeoffNumber>621</TakeoffNumber><JobNumber>621</JobNumber><TakeoffLineAdd><PartNumber>601</PartNumber><Quantity>10</Quantity><Price>10</Price><VendorNumber>621</VendorNumber><SubjectToPST>Y</SubjectToPST></TakeoffLineAdd><TakeoffLineAdd><PartNumber>601</PartNumber><Quantity>10</Quantity><Price>10</Price><SubjectToPST>Y</SubjectToPST></TakeoffLineAdd></TakeoffAddRq>");
+            Func<string, string> qry = Qry("Takeoff", "<TakeoffNumber>621</TakeoffNumber>");
+            Assert.Equal(new[] { "6", "7" }, new[] { "TakeoffLine[1]/SalesTax", "TakeoffLine[2]/SalesTax" }.Select(qry));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("VELNENIX_EDITION", null);
+            api.Api.IntializeAPI();
+        }
     }
 
     [Fact]

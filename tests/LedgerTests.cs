@@ -37,14 +37,15 @@ public class LedgerTests
                 insert into pcorln (_idnum, _idref, recnum, linnum, prtdsc, linqty, linprc, rcvdte, cancel) values ('l8-ol1', 'l8-o902', 902, 1, 'Rebar', 1, 100, 0, 0), ('l8-ol2', 'l8-o902', 902, 2, 'Mesh', 1, 100, 0, 0), ('l8-ol3', 'l8-o902', 902, 3, 'Ties', 1, 100, 0, 0);
                 insert into bdgwrn values ('AccountsPayableInvoice', 902, 2, 1, 0, 0, 0);
                 insert into acrinv (_idnum, recnum, jobnum, invnum, status, invttl, invbal) values ('l8-r990', 990, 901, 'AR-990', 1, 1000, 1000);
-                insert into acpinv (_idnum, recnum, vndnum, invnum, status, actper, postyr, invttl, retain, invbal) values ('l8-i990', 990, 901, 'R-990', 1, 3, 2025, 400, 40, 400);");
+                insert into acpinv (_idnum, recnum, vndnum, invnum, status, actper, postyr, invttl, retain, invbal) values ('l8-i990', 990, 901, 'R-990', 1, 3, 2025, 400, 40, 400);
+                insert into usrlst (usrnme, group1) values ('Journal', '1'); insert into glssec values ('Journal', 1);");
             prepared = true;
         }
     }
 
-    private XmlElement Response(string request)
+    private XmlElement Response(string request, string user = "Supervisor")
     {
-        return (XmlElement)api.Submit(request).SelectSingleNode("/MBXML/MBXMLMsgsRs/*");
+        return (XmlElement)api.Submit(request, user).SelectSingleNode("/MBXML/MBXMLMsgsRs/*");
     }
 
     // The record number of what a request that must succeed added.
@@ -167,6 +168,11 @@ public class LedgerTests
             XmlElement invoice = Qry("ARInvoice", record);
             Assert.Equal("1000 100 45 63 1008", Text(invoice, "Subtotal HoldbackAmount GSTAmount PSTAmount InvoiceTotal"));
             Assert.Equal(new[] { "902 902 1008 0", "910 0 100 0", "904 0 0 1000", "908 0 0 63", "909 0 0 45" }, LedgerLines(invoice.SelectSingleNode("LedgerRecordNumber").InnerText));
+
+            // a discount available of 2.5% of 1000.30 is kept in cents
+            api.Execute("update actrec set dsccnt = 2.5 where recnum = 902");
+            record = Ok("<ARInvoiceAddRq requestID=\"1\"><JobNumber>902</JobNumber><InvoiceNumber>AR-903</InvoiceNumber><InvoiceDate>2025-03-20</InvoiceDate><Status>1</Status><ARInvoiceLineAdd><Description>Steps</Description><Quantity>1</Quantity><Price>1000.30</Price><AccountNumber>904</AccountNumber></ARInvoiceLineAdd></ARInvoiceAddRq>");
+            Assert.Equal("25.01", Text(Qry("ARInvoice", record), "DiscountAvailable"));
         }
         finally
         {
@@ -207,14 +213,16 @@ public class LedgerTests
     [InlineData("locked", "14308", "The accounting period is locked")]
     [InlineData("over PO", "14335", "Purchase Order Balance:  200.00")]
     [InlineData("over balance", "14365", "The payment exceeds the invoice balance less discount and retention")]
+    [InlineData("no source right", "14201", "You need GL Transaction Source Security permission")]
     public void APostingThatBreaksARuleIsRefused(string rule, string code, string text)
     {
         string request = rule == "unbalanced" ? Entry("2025-03-14", 400)
             : rule == "job cost short" ? Entry("2025-03-14", 500, 400)
             : rule == "locked" ? Entry("2025-02-14", 500)
             : rule == "over PO" ? Invoice("INV-903", 902, "<PurchaseOrderNumber>PO-901</PurchaseOrderNumber>")
+            : rule == "no source right" ? Entry("2025-03-14", 500).Replace("GeneralLedgerAddRq", "GeneralLedgerAddWithWarningRq")
             : Payment("990", 400, 0);
-        XmlElement response = Response(request);
+        XmlElement response = Response(request, rule == "no source right" ? "Journal" : "Supervisor");
         Assert.Equal(code, response.GetAttribute("statusCode"));
         Assert.Contains(text, response.GetAttribute("statusMessage"));
     }

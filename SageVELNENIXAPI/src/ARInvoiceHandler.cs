@@ -213,7 +213,7 @@ namespace Sage.VELNENIX.API
 				}
 				else
 				{
-					bjh.PutValue("acrinv.dscavl", MBString.Str_Fmt_Num(_Gvc, 0));
+					bjh.PutValue("acrinv.dscavl", MBString.Str_Fmt_Num(_Gvc));
 					bjh.PutValue("acrinv.invbal", MBString.Str_Fmt_Cur(_invSubTtl - _invHldTtl + _invPstAmtTtl + _invGstAmtTtl + _invHstAmtTtl));
 					bjh.PutValue("acrinv.invnet", MBString.Str_Fmt_Cur(_invSubTtl - _invHldTtl + _invPstAmtTtl + _invGstAmtTtl + _invHstAmtTtl));
 					bjh.PutValue("acrinv.amtpad", "");

@@ -241,7 +241,7 @@ namespace Sage.VELNENIX.API
             }
 
             // Add Check if this user CAN INSERT this Transaction SourceSecutity  -- (GL Source = 3)
-            if(strVerb == "Add" && GLSourceSecurity.UserSubjectToGLSourceSecurity && !GLSourceSecurity.UserGLSourceAccessList.Contains(3))
+            if(strVerb.StartsWith("Add") && GLSourceSecurity.UserSubjectToGLSourceSecurity && !GLSourceSecurity.UserGLSourceAccessList.Contains(3))
             {
                 eh.SetError(14201, "You need GL Transaction Source Security permission to save new ledger transactions in this company.");
                 return 14201;
@@ -619,8 +619,12 @@ namespace Sage.VELNENIX.API
                     try
                     {
                         var testFilePath = Path.GetDirectoryName(PathHelper.CompanyDataFolderUNC + baseDH.BuildTargetPath("TestFileName.txt", strPrntbl, "lgrtrn", strFileType));
+                        bool folderExisted = Directory.Exists(testFilePath);
                         Directory.CreateDirectory(testFilePath);
-                        System.IO.Directory.Delete(testFilePath);
+                        if (!folderExisted)
+                        {
+                            System.IO.Directory.Delete(testFilePath);
+                        }
                     }
                     catch
                     {

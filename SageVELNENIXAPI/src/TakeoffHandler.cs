@@ -201,7 +201,8 @@ namespace Sage.VELNENIX.API
 
                     CanadaSalesTax.GetCanadaSalesTaxRates(mbAPIGlobal.GetController().Session.Connection, actRec, out GST, out PST, out HST, out isCompound);
 
-                    vendorRates.Add(ptoRecNum, new VendorRates(GST, PST, HST, isCompound));
+                    // kept under the negated record number, apart from the vendors' rates
+                    vendorRates.Add(-ptoRecNum, new VendorRates(GST, PST, HST, isCompound));
                 }
             }
             takeoffLineIndex = this.baseDH.findLineTable("tkflin");
@@ -344,7 +345,7 @@ namespace Sage.VELNENIX.API
                                 }
                                 else
                                 {
-                                    vendorRates.TryGetValue(MBString.Str_Num_Val(baseDH.GetValue("tkflin.recnum")), out vendor);
+                                    vendorRates.TryGetValue(-MBString.Str_Num_Val(baseDH.GetValue("tkflin.recnum")), out vendor);
                                 }
 
                                 decimal gst = 0;
@@ -432,7 +433,7 @@ namespace Sage.VELNENIX.API
                 LinPrt = baseDH.get_LinesData(takeoffLineIndex, row, 6);
                 LinQty = MBString.Str_Num_Val(baseDH.get_LinesData(takeoffLineIndex, row, 14));
 
-                if (LinPrt.Length > 0)
+                if (LinPrt.Length > 0 && !baseDH.isRowDeleted(takeoffLineIndex, row + 1))
                 {
                     if (!allParts.ContainsKey(key))
                     {
@@ -587,7 +588,7 @@ namespace Sage.VELNENIX.API
                     }
                     else
                     {
-                        vendorRates.TryGetValue(MBString.Str_Num_Val(baseDH.GetValue("tkflin.recnum")), out vendor);
+                        vendorRates.TryGetValue(-MBString.Str_Num_Val(baseDH.GetValue("tkflin.recnum")), out vendor);
                     }
 
                     if (baseDH.get_LinesData(takeoffLineIndex, row, 16).ToUpper().StartsWith("Y"))
@@ -618,8 +619,8 @@ namespace Sage.VELNENIX.API
             // Bid Price = Extention Retail Price + Overheard Amount + Profit Amount + Sales Tax 
             decimal bidPrice = extensionRetailPrice + overheadAmount + profitAmount + taxAmount;
 
-            baseDH.PutValue("tkflin.extttl", MBString.Str_Fmt_Num(extensionRetailPrice, 0));
-            baseDH.PutValue("tkflin.bidprc", MBString.Str_Fmt_Num(bidPrice, 0));
+            baseDH.PutValue("tkflin.extttl", MBString.Str_Fmt_Num(extensionRetailPrice));
+            baseDH.PutValue("tkflin.bidprc", MBString.Str_Fmt_Num(bidPrice));
 
 
         }

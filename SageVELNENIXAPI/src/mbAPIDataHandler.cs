@@ -1592,13 +1592,18 @@ namespace Sage.VELNENIX.API
 
 												bool targetDirectoryTest = true;
 												// Probes the folder that BuildTargetPath would use
-												// for a test file by creating and deleting it; any
-												// failure marks the target location unusable.
+												// for a test file by creating it, and deleting it again
+												// when it was new; any failure marks the target
+												// location unusable.
 												try
 												{
 													string targetPath = System.IO.Path.GetDirectoryName(PathHelper.CompanyDataFolderUNC + this.BuildTargetPath("TestFileName.txt", attachmentParentTable, currTable, commonNameOfOwnerTable));
+													bool folderExisted = System.IO.Directory.Exists(targetPath);
 													System.IO.Directory.CreateDirectory(targetPath);
-													System.IO.Directory.Delete(targetPath);
+													if (!folderExisted)
+													{
+														System.IO.Directory.Delete(targetPath);
+													}
 												}
 												catch
 												{ targetDirectoryTest = false; }
@@ -4303,7 +4308,7 @@ namespace Sage.VELNENIX.API
                                         if (MBString.Str_Num_Val(ctclin) > 0)
                                         {
                                             updateAmt = -amount;
-                                            UpdateExistingContractLine(transaction, updateAmt, vndn,
+                                            UpdateExistingContractLine(transaction, updateAmt, previousVendorContract,
                                                 contractLineGUID, ref subcontractRecordsUpdated);
                                             updateAmt = bdgprc;
                                             UpdateExistingContractLine(transaction, updateAmt, vndn,
@@ -4312,7 +4317,7 @@ namespace Sage.VELNENIX.API
                                         else
                                         {
                                             updateAmt = -amount;
-                                            UpdateExistingContractLine(transaction, updateAmt, vndn,
+                                            UpdateExistingContractLine(transaction, updateAmt, previousVendorContract,
                                                 contractLineGUID, ref subcontractRecordsUpdated);
                                             AddLine(transaction, vndn, dh, ref subcontractRecordsUpdated);
                                         }
@@ -4333,7 +4338,7 @@ namespace Sage.VELNENIX.API
                                     if (previousChangeStatus == 1 && (cngln != 1))
                                     {
                                         updateAmt = -amount;
-                                        UpdateExistingContractLine(transaction, updateAmt, vndn,
+                                        UpdateExistingContractLine(transaction, updateAmt, previousVendorContract,
                                             contractLineGUID, ref subcontractRecordsUpdated);
                                     }
                                 }
@@ -4493,12 +4498,16 @@ namespace Sage.VELNENIX.API
                 strSql = "Select linnum from sbcnln Where recnum = " + curContractRecNum.ToString() + " Order By linnum desc";
                 string newSQL = string.Empty;
                 // The stored lines are ordered by linnum descending, so the first row is the
-                // highest line number and the new line takes the next, e.g. 7 gives 8;
-                // dataLinnumValue[0] is read without a count check.
+                // highest line number and the new line takes the next, e.g. 7 gives 8; a
+                // subcon without lines gets line 1.
                 RowData rowLinData = Sage.VELNENIX.DataAccess.MiddleMan.ReadData(transaction, strSql, true, out newSQL, " top 1 ", false, false);
                 List<string> dataLinnumValue = rowLinData.GetFieldData();
-                string[] linnumResult = MBString.ConvertToStringArray(dataLinnumValue[0]);
-                linnum = MBString.Str_Num_Val(linnumResult[1]);
+                linnum = 0;
+                if (dataLinnumValue.Count > 0)
+                {
+                    string[] linnumResult = MBString.ConvertToStringArray(dataLinnumValue[0]);
+                    linnum = MBString.Str_Num_Val(linnumResult[1]);
+                }
                 ++linnum;
 
                 // The link is a new GUID as 32 upper-case hex digits, stored on both the new

@@ -461,6 +461,7 @@ namespace Sage.VELNENIX.API
                 strCurrTkn = string.Empty;
                 string tempFldName = string.Empty;
                 bool newString = false;
+                List<string> checkedNames = new List<string>(Array.ConvertAll(mTableNames, t => t.ToLower()));
                 bool whereClause = false;
 
                 whereClause = false;
@@ -561,6 +562,10 @@ namespace Sage.VELNENIX.API
                                 if (tempFldName != "")
                                 {
                                     sqlTokens[intIndex] = tempFldName;
+                                    foreach (System.Text.RegularExpressions.Match word in System.Text.RegularExpressions.Regex.Matches(tempFldName.ToLower(), @"[a-z_][a-z0-9_.$]*"))
+                                    {
+                                        checkedNames.Add(word.Value);
+                                    }
                                 }
                             }
                             else
@@ -583,6 +588,14 @@ namespace Sage.VELNENIX.API
 
                 strTemp = strTemp.Replace(" = ", "=");
                 strTemp = strTemp.Replace(" , ", ",");
+                // Only the names checked above, numbers and plain SQL words may reach the database
+                // outside quoted literals.
+                if (!hasOnlyCheckedWords(strTemp, checkedNames))
+                {
+                    nRetVal = 12604;
+                    errHandler.SetError(nRetVal);
+                    return nRetVal;
+                }
                 mStrSql = strTemp;
 
                 return (nRetVal);
@@ -968,6 +981,57 @@ namespace Sage.VELNENIX.API
         #endregion
 
         #region Private Methods
+
+        private static readonly string[] mSqlWords = { "select", "distinct", "from", "where", "and", "or", "not", "like", "in", "is", "null", "between", "order", "by", "asc", "desc" };
+
+        /// <summary>
+        /// Reads the statement as the database does: a quoted literal (where a doubled quote stays
+        /// inside) is skipped and a number passes; any other word must be one of checkedNames or
+        /// mSqlWords; a statement separator, bracket, comment or a star left untranslated fails it.
+        /// </summary>
+        private bool hasOnlyCheckedWords(string sql, List<string> checkedNames)
+        {
+            for (int i = 0; i < sql.Length; i++)
+            {
+                char c = sql[i];
+                string next = sql.Substring(i + 1, Math.Min(1, sql.Length - i - 1));
+                if (c == '\'' || c == '"')
+                {
+                    for (i++; i < sql.Length; i++)
+                    {
+                        if (sql[i] == c)
+                        {
+                            if (i + 1 < sql.Length && sql[i + 1] == c)
+                            {
+                                i++;
+                            }
+                            else
+                            {
+                                break;
+                            }
+                        }
+                    }
+                }
+                else if (char.IsLetter(c) || c == '_')
+                {
+                    int start = i;
+                    while (i + 1 < sql.Length && (char.IsLetterOrDigit(sql[i + 1]) || sql[i + 1] == '_' || sql[i + 1] == '.' || sql[i + 1] == '$'))
+                    {
+                        i++;
+                    }
+                    string word = sql.Substring(start, i - start + 1).ToLower();
+                    if (Array.IndexOf(mSqlWords, word) < 0 && !checkedNames.Contains(word))
+                    {
+                        return false;
+                    }
+                }
+                else if (c == ';' || c == '[' || c == '`' || c == '*' || (c == '-' && next == "-"))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
 
         private int getAllTableColumns(ref string inputStr, ref string colNames)
         {
