@@ -994,7 +994,6 @@ namespace Sage.VELNENIX.API
             for (int i = 0; i < sql.Length; i++)
             {
                 char c = sql[i];
-                string next = sql.Substring(i + 1, Math.Min(1, sql.Length - i - 1));
                 if (c == '\'' || c == '"')
                 {
                     for (i++; i < sql.Length; i++)
@@ -1025,7 +1024,7 @@ namespace Sage.VELNENIX.API
                         return false;
                     }
                 }
-                else if (c == ';' || c == '[' || c == '`' || c == '*' || (c == '-' && next == "-"))
+                else if (c == ';' || c == '[' || c == '`' || c == '*' || (c == '-' && i + 1 < sql.Length && sql[i + 1] == '-'))
                 {
                     return false;
                 }
